@@ -1,0 +1,7 @@
+namespace Renletec.Cml
+{
+    static class ProductFeatures
+    {
+        public const uint RENLETEC_FM_MODELER_SE = 1;
+    }
+}

@@ -1,0 +1,8 @@
+namespace Renletec.DAL.Services
+{
+	public enum FTSMatch
+	{
+		MatchAny,
+		MatchAll
+	}
+}

@@ -1,0 +1,7 @@
+namespace Renletec.DAL.Services
+{
+	public interface IServiceBase
+	{
+		bool IsRunning { get; }
+	}
+}

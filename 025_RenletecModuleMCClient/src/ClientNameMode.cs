@@ -1,0 +1,12 @@
+namespace Renletec.Module.MC.Client
+{
+    /// <summary>
+    /// Chooses how the client name appears in export file names.
+    /// </summary>
+    public enum ClientNameMode
+    {
+        NoName,
+        Scrambled,
+        Full,
+    }
+}

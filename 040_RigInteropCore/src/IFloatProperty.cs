@@ -1,0 +1,27 @@
+using System;
+using System.Runtime.CompilerServices;
+using System.Runtime.InteropServices;
+
+namespace Rig.Interop.Core;
+
+/// <summary>
+/// Slot order is fixed by position; reordering members breaks calls into the native vtable.
+/// </summary>
+[ComImport]
+[InterfaceType(ComInterfaceType.InterfaceIsIUnknown)]
+[Guid("b5626e05-0d75-4814-934c-3b36bb0cad88")]
+internal interface IFloatProperty
+{
+	[MethodImpl(MethodImplOptions.PreserveSig)]
+	[return: MarshalAs(UnmanagedType.I1)]
+	bool IsReadOnly();
+
+	/// <summary>
+	/// PreserveSig returns the raw float; no HRESULT is checked, so failures go unreported.
+	/// </summary>
+	[MethodImpl(MethodImplOptions.PreserveSig)]
+	float GetValue();
+
+	[MethodImpl(MethodImplOptions.PreserveSig)]
+	void SetValue([In] float value);
+}

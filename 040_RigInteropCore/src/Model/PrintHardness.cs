@@ -1,0 +1,13 @@
+namespace Rig.Interop.Core.Model;
+
+/// <summary>
+/// Ordered from soft to hard, 0 to 4; keep the sequence if ordinals are compared.
+/// </summary>
+public enum PrintHardness
+{
+	kHardnessVerySoft,
+	kHardnessSoft,
+	kHardnessNormal,
+	kHardnessHard,
+	kHardnessVeryHard
+}

@@ -1,0 +1,12 @@
+using Rig.Interop.Resources;
+using System;
+
+namespace Rig.Interop.Xml
+{
+    /// <summary>
+    /// The version selects which stored revision of the resource is returned.
+    /// </summary>
+    public delegate MillBlockResource MillBlockResourceResolver(Guid libraryID, Guid resourceID, int version);
+
+    public delegate ShapeResource ShapeResourceResolver(Guid libraryID, Guid resourceID, int version);
+}
