@@ -1,0 +1,5 @@
+using Xunit;
+namespace Renletec.Tests
+{
+    public class SmokeTests { [Fact] public void Runs() => Assert.True(true); }
+}
