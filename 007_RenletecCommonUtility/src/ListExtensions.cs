@@ -104,6 +104,15 @@ namespace Renletec.Common.Utility
             // Returns the source count even if destination.Add ignored or rejected an item.
             return source.Count;
         }
+
+        /// <summary>
+        /// Adds the items of any sequence, e.g. a query, to the list.
+        /// </summary>
+        public static void AddRange<T>(this IList<T> destination, IEnumerable<T> source)
+        {
+            foreach(var item in source)
+                destination.Add(item);
+        }
         #endregion
 
         #region Dispose

@@ -11,7 +11,6 @@ using Rig.Interop.Resources;
 using Prism.Ioc;
 using System.IO;
 using System.Xml;
-using Renletec.Common.Utility.Diagnostics;
 using Renletec.Common.Xml;
 
 namespace Renletec.DAL

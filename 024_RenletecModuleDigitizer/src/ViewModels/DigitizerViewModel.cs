@@ -13,7 +13,6 @@ using Renletec.Common.Data.Storage;
 using Renletec.Common.Params;
 using Renletec.Common.Prism.Commands;
 using Renletec.Common.Utility;
-using Renletec.Common.Utility.IO;
 using Renletec.DAL.Models;
 
 using Rig.Interop;

@@ -1,0 +1,9 @@
+namespace Renletec.Common.Utility
+{
+    public enum DiskSpaceState
+    {
+        Ok,
+        NoDisk,
+        NotEnoughSpace
+    }
+}

@@ -1,0 +1,7 @@
+namespace Renletec.Common.Utility
+{
+    public interface ITypedValue<T>
+    {
+        T Value { get; set; }
+    }
+}
