@@ -1,7 +1,6 @@
 using System.Windows.Media.Media3D;
 using Rig.Interop.Core.Geometry;
 using Rig.Interop.Core.Resources;
-using Renletec.Common.Utility.Diagnostics;
 
 namespace Rig.Interop.Core.Model
 {

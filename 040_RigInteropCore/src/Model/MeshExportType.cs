@@ -7,5 +7,8 @@ public enum MeshExportType
 {
 	kMillMesh,
 	kPrintMesh,
-	kSTLMesh
+	kSTLMesh,
+	Original = kMillMesh,
+	WithGluing = kPrintMesh,
+	General = kSTLMesh
 }

@@ -9,5 +9,10 @@ public enum PrintHardness
 	kHardnessSoft,
 	kHardnessNormal,
 	kHardnessHard,
-	kHardnessVeryHard
+	kHardnessVeryHard,
+	VerySoft = kHardnessVerySoft,
+	Soft = kHardnessSoft,
+	Normal = kHardnessNormal,
+	Hard = kHardnessHard,
+	VeryHard = kHardnessVeryHard
 }

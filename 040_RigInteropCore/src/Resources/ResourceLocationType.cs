@@ -6,5 +6,12 @@ namespace Rig.Interop.Core.Resources;
 public enum ResourceLocationType
 {
 	kLocationFileSystem,
-	kLocationArchive
+	kLocationArchive,
+	kLocationFile = kLocationFileSystem,
+	File = kLocationFileSystem,
+	Folder = kLocationFileSystem,
+	UnpackedFolder = kLocationFileSystem,
+	LooseFile = kLocationFileSystem,
+	COMPACT = kLocationArchive,
+	EmbeddedInStream = kLocationArchive
 }

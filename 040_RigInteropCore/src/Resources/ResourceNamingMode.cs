@@ -6,5 +6,9 @@ namespace Rig.Interop.Core.Resources;
 public enum ResourceNamingMode
 {
 	ResourceName,
-	ResourceID
+	ResourceID,
+	None = ResourceName,
+	Explicit = ResourceName,
+	Caseless = ResourceName,
+	Reference = ResourceID
 }
