@@ -33,6 +33,12 @@ public enum AppFolder
 	Overlay2D,
     MeshImport,
 	MeshExport,
+	V_Spike,
+	ImportData = DataImport,
+	Export = DataExport,
+	ExportTemp = MeshExport,
+	MillImports = MillCenterExport,
+	DefaultExport = ReportsExport,
 }
 
 public static class AppFolderExtensions
@@ -80,6 +86,7 @@ public static class AppFolderExtensions
         AppFolder.Overlay2D => "Overlay2D",
 		AppFolder.MeshImport => "STLImport",
 		AppFolder.MeshExport => "STLExport",
+		AppFolder.V_Spike => "VSpike",
 		_ => throw new ArgumentException($"Unknown application folder {value}")
 	};
 
@@ -113,6 +120,7 @@ public static class AppFolderExtensions
 		AppFolder.Overlay2D => @"2D Overlays",
 		AppFolder.MeshImport => @"Exchange\STL-Import",
 		AppFolder.MeshExport => @"Exchange\STL-Export",
+		AppFolder.V_Spike => @"Exchange\V-Spike",
 		_ => throw new ArgumentException($"Unknown application folder {value}")
 	};
 }
