@@ -47,5 +47,21 @@ namespace Renletec.Common.Data
 
             AsyncDispose(lazyView.Value, beforeDisposeAction);
         }
+
+        /// <summary>
+        /// Disposes a disposable value on a pool thread; any other value is left alone.
+        /// </summary>
+        public static void AsyncDispose(this object value)
+        {
+            if (value is IDisposable)
+                ThreadPool.QueueUserWorkItem(o => ((IDisposable)o).Dispose(), value);
+        }
+
+        public static void AsyncDispose<T>(this Lazy<T> lazyValue)
+        {
+            if (lazyValue == null || !lazyValue.IsValueCreated) return;
+
+            AsyncDispose((object)lazyValue.Value);
+        }
     }
 }

@@ -9,7 +9,6 @@ using System.Windows.Threading;
 
 using Renletec.Common;
 using Renletec.Common.Data;
-using Renletec.Common.Data.Storage;
 using Renletec.Common.Params;
 using Renletec.Common.Prism.Commands;
 using Renletec.Common.Utility;
