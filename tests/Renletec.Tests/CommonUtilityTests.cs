@@ -1,0 +1,71 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using Renletec.Common.Utility;
+using Xunit;
+
+namespace Renletec.Tests
+{
+    public class CommonUtilityTests
+    {
+        [Fact]
+        public void FoldersAreCombinedAndCreatedWhereTheyCanBe()
+        {
+            var root = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
+            var folder = root.Combine("Taltefen", "Install Logs");
+            Assert.Equal(Path.Combine(root, "Taltefen", "Install Logs"), folder);
+
+            Assert.True(folder.EnsureDirectory());
+            Assert.True(Directory.Exists(folder));
+
+            var file = root.Combine("blocked");
+            File.WriteAllText(file, string.Empty);
+            Assert.False(file.Combine("sub").EnsureDirectory());
+            Directory.Delete(root, true);
+        }
+
+        [Fact]
+        public void NumbersAreReadFromTextOrNotAtAll()
+        {
+            Assert.Equal(1.5, new NumericConvertor<double>().Convert("1,5"));
+            Assert.Equal(12, new NumericConvertor<int>().Convert(" 12 "));
+            Assert.Equal(7, new NumericConvertor<int>().Convert(7L));
+            Assert.Null(new NumericConvertor<int>().Convert("twelve"));
+            Assert.Null(new NumericConvertor<decimal>().Convert("12"));
+        }
+
+        [Fact]
+        public void LazyIsResetOnlyOnceItsValueExists()
+        {
+            var resets = 0;
+            var lazy = new Lazy<int>(() => 42);
+            lazy.Reset(() => ++resets);
+            Assert.Equal(0, resets);
+
+            Assert.Equal(42, lazy.Value);
+            lazy.Reset(() => ++resets);
+            Assert.Equal(1, resets);
+            Assert.Throws<ArgumentNullException>(() => lazy.Reset(null));
+        }
+
+        [Fact]
+        public void SelectionIsKeptInRangeAndReselectedWhenItNoLongerFits()
+        {
+            var list = new List<string> { "a", "b", "c" };
+            Assert.Equal(2, list.SynchronizeSelectedItem(7, s => true, () => 0));
+            Assert.Equal(0, list.SynchronizeSelectedItem(1, s => s != "b", () => 0));
+            Assert.Equal(-1, new List<string>().SynchronizeSelectedItem(0, s => true, () => -1));
+        }
+
+        [Fact]
+        public void HresultIsSplitIntoItsParts()
+        {
+            var hr = new Hresult(unchecked((int)0x80070005));
+            Assert.Equal(1, hr.Severity);
+            Assert.Equal(Hresult.FACILITY_WIN32, hr.Facility);
+            Assert.Equal(5, hr.Code);
+            Assert.False(Hresult.Succeeded(hr.Value));
+            Assert.True(Hresult.Succeeded(1));
+        }
+    }
+}
