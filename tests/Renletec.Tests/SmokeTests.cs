@@ -1,5 +1,0 @@
-using Xunit;
-namespace Renletec.Tests
-{
-    public class SmokeTests { [Fact] public void Runs() => Assert.True(true); }
-}
