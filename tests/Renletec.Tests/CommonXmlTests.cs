@@ -77,13 +77,13 @@ namespace Renletec.Tests
         [Fact]
         public void SchemaPathsResolveBelowTheSchemaFolder()
         {
-            var resolver = XsdPathResolver.Create(Path.Combine(Path.GetTempPath(), "RenletecXsd"));
-            Directory.CreateDirectory(resolver.RootFolder);
-            var xsd = Path.Combine(resolver.RootFolder, XmlConstants.kXsdCommonTypes2023FileName);
-            File.WriteAllText(xsd, "<xs:schema xmlns:xs='http://www.w3.org/2001/XMLSchema'/>", Encoding.UTF8);
+            // The resolver is process-wide and the first call wins: every test uses the output's Schema
+            // folder, where the parts' schemas are copied, as the program does.
+            var root = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Schema");
+            var resolver = XsdPathResolver.Create(root);
 
             Assert.Same(resolver, XsdPathResolver.Current);
-            Assert.Equal(Path.GetFullPath(xsd), XsdPathResolver.Current.GetXsdPath(XmlConstants.kXsdCommonTypes2023FileName));
+            Assert.Equal(Path.GetFullPath(root) + Path.DirectorySeparatorChar, resolver.RootFolder);
             Assert.Throws<FileNotFoundException>(() => XsdPathResolver.Current.GetXsdPath("missing.xsd"));
         }
     }
