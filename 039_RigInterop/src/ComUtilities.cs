@@ -1,5 +1,4 @@
 using Renletec.Common.Utility;
-using Renletec.Common.Marshalling;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -641,8 +640,8 @@ namespace Rig.Interop
                 direction = new vec3(r.Direction);
             }
 
-            [TypeConverter(typeof(Renletec.Common.Marshalling.PickRay))]
-            public Renletec.Common.Marshalling.PickRay ToPickRay()
+            [TypeConverter(typeof(PickRay))]
+            public PickRay ToPickRay()
             {
                 return new PickRay(origin.ToPoint3D(), direction.ToVector3D());
             }
@@ -1067,7 +1066,8 @@ namespace Rig.Interop
         {
             kClass2DParser = 8,
             kClass3DParser = 9,
-            kClassGeneric = 10
+            kClassGeneric = 10,
+            kGenericClass = kClassGeneric
         }
 
         [ComImport]

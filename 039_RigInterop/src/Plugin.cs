@@ -1,7 +1,6 @@
 using System;
 using System.Runtime.InteropServices;
 using Rig.Interop.Com;
-using Rig.Interop.Utility;
 
 namespace Rig.Interop
 {

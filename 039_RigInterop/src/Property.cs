@@ -5,7 +5,6 @@ using System.Linq.Expressions;
 using System.Reflection;
 using Renletec.Common.Utility;
 using Rig.Interop.Com;
-using Rig.Interop.Utility;
 
 namespace Rig.Interop
 {

@@ -12,5 +12,6 @@ public enum ParserCaps
 	kParserCanWrite = 0x2,
 	kParserReducesGeo = 0x4,
 	kParserIsInteractive = 0x8,
-	kParserIsAutoImport = 0x10
+	kParserIsAutoImport = 0x10,
+	kParserIsSaveable = kParserCanWrite
 }
