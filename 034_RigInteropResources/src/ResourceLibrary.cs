@@ -1,7 +1,6 @@
 using System;
 using System.Xml;
 using Rig.Interop.Core.Resources;
-using Rig.Interop.Nativos;
 using Rig.Interop.Resources.ResourceDS;
 using Renletec.Common.Xml;
 

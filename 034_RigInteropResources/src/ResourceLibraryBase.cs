@@ -1,6 +1,5 @@
 using System;
 using Rig.Interop.Core.Resources;
-using Rig.Interop.Nativos;
 using Rig.Interop.Resources.ResourceDS;
 
 namespace Rig.Interop.Resources

@@ -3,7 +3,6 @@ using Renletec.Common.Xml;
 using Rig.Interop.Com;
 using Rig.Interop.Core;
 using Rig.Interop.Core.Resources;
-using Rig.Interop.Nativos;
 
 namespace Rig.Interop.Resources
 {

@@ -46,10 +46,11 @@ namespace Rig.Interop.Resources
 
 		/// <summary>
 		/// The caller owns the stream and must dispose it. m_name stays null, so LocationUri is
-		/// null and Exists returns true.
+		/// null and Exists returns true. leaveOpen true opens the package read-only, false opens it
+		/// for update; the stream is left open either way, because the callers go on using it.
 		/// </summary>
-		public ZipResourceAccessor( Stream stream, bool readOnly )
-			: this( stream, readOnly, true )
+		public ZipResourceAccessor( Stream stream, bool leaveOpen )
+			: this( stream, leaveOpen, true )
 		{
 		}
 

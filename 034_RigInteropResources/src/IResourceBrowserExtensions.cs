@@ -1,0 +1,9 @@
+namespace Rig.Interop.Resources;
+
+/// <summary>
+/// Lets a library or resource say whether a ResourceBrowser lists it.
+/// </summary>
+public interface IResourceBrowserExtensions
+{
+    bool IsVisible { get; }
+}
