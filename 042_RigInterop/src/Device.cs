@@ -4,7 +4,6 @@ using Ri = Rig.Interop;
 
 namespace Rig.Interop
 {
-	using Common;
 	using System.ComponentModel;
 	using System.Runtime.CompilerServices;
 

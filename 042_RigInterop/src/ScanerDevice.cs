@@ -1,6 +1,7 @@
 using System;
 using System.Windows.Media.Imaging;
 using Rig.Interop.Com;
+using Rotation = Rig.Interop.Com.Rotation;
 
 namespace Rig.Interop
 {

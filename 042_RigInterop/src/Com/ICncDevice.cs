@@ -41,6 +41,11 @@ namespace Rig.Interop.Com
 		/// <summary>
 		/// Z-axis drive skiping.
 		/// </summary>
+		/// <summary>
+		/// Plain drive, no option set.
+		/// </summary>
+		kCncDriveNormal = 0x0,
+
 		kCncIgnoreZ = 0x1,
 	}
 

@@ -13,6 +13,9 @@ namespace Rig.Interop.Com
         kSideLeft = 0,
         kSideRight = 1,
         kSideBoth = 2,
+        Left = kSideLeft,
+        Right = kSideRight,
+        Scanner = kSideBoth,
     };
 
     public enum Rotation
@@ -20,14 +23,28 @@ namespace Rig.Interop.Com
         kRotateNone = 0,
         kRotate90CW = 1,
         kRotate180CW = 2,
-        kRotate270CW = 3
+        kRotate270CW = 3,
+        None = kRotateNone,
+        Clockwise90 = kRotate90CW,
+        HalfTurn = kRotate180CW,
+        Clockwise270 = kRotate270CW,
+        ROTATION_0 = kRotateNone,
+        ROTATION_90 = kRotate90CW,
+        ROTATION_180 = kRotate180CW,
+        ROTATION_270 = kRotate270CW
     };
 
     public enum MirrorMode
     {
         kMirrorNone = 0,
         kMirrorHorizontal = 1,
-        kMirrorVertical = 2
+        kMirrorVertical = 2,
+        None = kMirrorNone,
+        LeftRight = kMirrorHorizontal,
+        UpDown = kMirrorVertical,
+        MIRRORMODE_NONE = kMirrorNone,
+        MIRRORMODE_HORIZONTAL = kMirrorHorizontal,
+        MIRRORMODE_VERTICAL = kMirrorVertical
     };
 
     /// <summary>
@@ -38,7 +55,8 @@ namespace Rig.Interop.Com
     {
         kResolutionLow = 0,
         kResolutionMedium = 1,
-        kResolutionHight = 2
+        kResolutionHight = 2,
+        Medium = kResolutionMedium
     };
 
     [Guid("67c36ec7-178b-4efc-9d0d-835b3faa4371")]

@@ -31,6 +31,18 @@ namespace Rig.Interop.Com
 		/// Device error.
 		/// </summary>
 		kDeviceError,
+
+		Disconnected = kDeviceDisconected,
+		NotAvailable = kDeviceDisconected,
+		Ready = kDeviceReady,
+		Busy = kDeviceBusy,
+		Error = kDeviceError,
+
+		/// <summary>
+		/// States the native device never reports: no device has them.
+		/// </summary>
+		Disabled = -2,
+		Undefined = -1,
 	}
 
 	/// <summary>
@@ -51,7 +63,9 @@ namespace Rig.Interop.Com
 		kDeviceDigi,
 		kDeviceCnc,
 		kDeviceCamera2D,
-		kDeviceScanner
+		kDeviceScanner,
+		DeviceType_Camera = kDeviceCamera2D,
+		Scanner = kDeviceScanner
 	};
 
 	/// <summary>
