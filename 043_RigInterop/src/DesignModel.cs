@@ -170,6 +170,15 @@ namespace Rig.Interop
         }
 
         /// <summary>
+        /// Exports the mill mesh of this foot design to the specified format writer.
+        /// </summary>
+        /// <param name="writer">The format writer.</param>
+        public void ExportMillMesh(GeoFormatWriter writer)
+        {
+            ExportMesh(writer, Core.Model.MeshExportType.kMillMesh);
+        }
+
+        /// <summary>
         /// Gets the foot dimension.
         /// </summary>
         /// <returns>The foot dimension.</returns>
@@ -216,6 +225,7 @@ namespace Rig.Interop
             return Core.ComObject.FromRCW<Core.Model.PrintingBlockSubmodel>(this.ComPointer);
         }
 
+#if SHAPE_INSTANCE // the shape cluster is out of the build: ShapeInstance is missing (README)
         /// <summary>
         /// Creates a submodel to access all shape collections of the design.
         /// </summary>
@@ -239,6 +249,7 @@ namespace Rig.Interop
 
             return Core.ComObject.FromRCW<Core.Model.ShapesReadonlyCollection>(m_footDesign.enumShapes());
         }
+#endif
 
         /// <summary>
         /// Binds the specified com object to this interop instance.

@@ -16,6 +16,8 @@ namespace Rig.Interop
         kFlipsideNone = 0,
         kFlipsideSimple = 1,
         kFlipsidePapersheet = 2,
+        Absent = kFlipsideNone,
+        Present = kFlipsideSimple,
     }
 
     public enum FootDataUsage

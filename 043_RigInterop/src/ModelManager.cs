@@ -80,6 +80,7 @@ namespace Rig.Interop
                 resource.ResourceUrl, ref libraryId));
         }
 
+#if SHAPE_INSTANCE // the shape cluster is out of the build: ShapeInstance is missing (README)
         /// <summary>
         /// Creates a shape instance from a resource url.
         /// </summary>
@@ -91,6 +92,7 @@ namespace Rig.Interop
             return new ShapeInstance(m_engine.createFootShape(new ComResourceAccessorAdaptor(resource.Library.ResourceAccessor),
                 resource.ResourceUrl, ref libraryId));
         }
+#endif
         
         /// <summary>
         /// Converts the geometry from a reader to a writer instance.

@@ -3,9 +3,7 @@ using System.IO;
 using System.Xml;
 using Renletec.Common.Utility;
 using Renletec.Common.Xml;
-using Rig.Interop.Core.Exceptions;
 using Rig.Interop.Core.Resources;
-using Rig.Interop.Core.Plan;
 
 namespace Rig.Interop.Resources
 {

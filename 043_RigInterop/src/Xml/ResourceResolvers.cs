@@ -8,5 +8,7 @@ namespace Rig.Interop.Xml
     /// </summary>
     public delegate MillBlockResource MillBlockResourceResolver(Guid libraryID, Guid resourceID, int version);
 
+#if SHAPE_INSTANCE // the shape cluster is out of the build: ShapeInstance is missing (README)
     public delegate ShapeResource ShapeResourceResolver(Guid libraryID, Guid resourceID, int version);
+#endif
 }
