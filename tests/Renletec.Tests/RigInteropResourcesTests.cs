@@ -46,14 +46,10 @@ namespace Renletec.Tests
 
         public RigInteropResourcesTests()
         {
-            // The schemas ship beside the assembly; the resolver is process-wide and may already
-            // point at another folder, so they are copied to wherever it looks.
+            // The schemas ship to the output's Schema folder, where the program's start points the
+            // process-wide resolver.
             Directory.CreateDirectory(m_root);
-            var shipped = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Schema");
-            var resolver = XsdPathResolver.Create(Path.Combine(Path.GetTempPath(), "RenletecXsd"));
-            Directory.CreateDirectory(resolver.RootFolder);
-            foreach (var xsd in Directory.GetFiles(shipped, "rig*.xsd"))
-                File.Copy(xsd, Path.Combine(resolver.RootFolder, Path.GetFileName(xsd)), true);
+            XsdPathResolver.Create(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Schema"));
         }
 
         public void Dispose()
