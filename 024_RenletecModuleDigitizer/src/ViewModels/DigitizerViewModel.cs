@@ -9,11 +9,9 @@ using System.Windows.Threading;
 
 using Renletec.Common;
 using Renletec.Common.Data;
-using Renletec.Common.Data.Storage;
 using Renletec.Common.Params;
 using Renletec.Common.Prism.Commands;
 using Renletec.Common.Utility;
-using Renletec.Common.Utility.IO;
 using Renletec.DAL.Models;
 
 using Rig.Interop;
