@@ -17,7 +17,7 @@ namespace Renletec.Tests
         private readonly BinaryFormatter m_formatter = new BinaryFormatter { AssemblyFormat = FormatterAssemblyStyle.Simple };
 
         [Fact]
-        public void ServerWritesFilesAndAnswersEachRequestUntilShutdown()
+        public async Task ServerWritesFilesAndAnswersEachRequestUntilShutdown()
         {
             var folder = Path.Combine(Path.GetTempPath(), "uac-" + Guid.NewGuid().ToString("N"));
             var target = Path.Combine(folder, "sub", "device.cfg");
@@ -37,8 +37,8 @@ namespace Renletec.Tests
                 Assert.Equal(UacOperations.FileWrite, failed.Operation);
 
                 m_formatter.Serialize(pipe, new DataPackage(UacOperations.Shutdown));
-                Assert.True(server.Wait(5000));
-                Assert.Equal(0, server.Result);
+                Assert.Same(server, await Task.WhenAny(server, Task.Delay(5000)));
+                Assert.Equal(0, await server);
             }
 
             Directory.Delete(folder, true);

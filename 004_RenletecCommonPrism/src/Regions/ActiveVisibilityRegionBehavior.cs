@@ -71,7 +71,7 @@ public class ActiveVisibilityRegionBehavior : RegionBehavior
         }
     }
 
-    private static void SetVisibility(IEnumerable<UIElement> elements, Visibility visibility)
+    private void SetVisibility(IEnumerable<UIElement> elements, Visibility visibility)
     {
         // Hidden views are disabled as well, so they take no input.
         bool enabled = visibility == Visibility.Visible;

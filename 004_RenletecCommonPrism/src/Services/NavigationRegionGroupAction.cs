@@ -12,6 +12,8 @@ namespace Renletec.Common.Prism.Services
         CollapseGroup,
         PopupGroup,
         GroupExpanded,
-        GroupCollapsed
+        GroupCollapsed,
+        GroupEmpty,
+        GroupNotEmpty
     }
 }

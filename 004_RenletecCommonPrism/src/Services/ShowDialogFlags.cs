@@ -12,5 +12,8 @@ namespace Renletec.Common.Prism.Services
         EnableResize        = 0x0002,
         ShowMaximized       = 0x0004,
         Borderless          = 0x0008,
+
+        Resizable           = EnableResize,
+        UseBorderlessDialog = Borderless,
     }
 }
