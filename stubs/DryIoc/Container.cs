@@ -1,8 +1,9 @@
 // Stand-in for the DryIoc container library (not served by any registry here), written from the
-// tree's callers: the modules' RegisterTypes (011, 012, 013-016, 018, 023) and Prism's container
-// adapter. It registers types, delegates, mappings and initializers, keeps singletons, resolves
-// keyed services and all implementations of a service, and builds concrete types through their
-// widest resolvable constructor.
+// tree's callers: the modules' RegisterTypes (011, 012, 013-016, 018, 023), which call the generic
+// forms as members of the container, and Prism's container adapter. It registers types,
+// delegates, mappings and initializers, keeps singletons, resolves keyed services and all
+// implementations of a service, and builds concrete types through their widest resolvable
+// constructor.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -34,17 +35,17 @@ namespace DryIoc
     }
 
     /// <summary>
-    /// Rules for constructor parameters, chained: each <see cref="Parameters.Type{T}"/> call adds
-    /// a rule for the parameters of one type.
+    /// Rules for constructor parameters, chained: each <see cref="Type{T}"/> call adds a rule for
+    /// the parameters of one type.
     /// </summary>
     public sealed class ParameterSelector
     {
         private readonly ParameterSelector m_previous;
-        private readonly Type m_type;
+        private readonly System.Type m_type;
         private readonly object m_serviceKey;
         private readonly IfUnresolved m_ifUnresolved;
 
-        internal ParameterSelector(ParameterSelector previous, Type type, object serviceKey, IfUnresolved ifUnresolved)
+        internal ParameterSelector(ParameterSelector previous, System.Type type, object serviceKey, IfUnresolved ifUnresolved)
         {
             m_previous = previous;
             m_type = type;
@@ -52,7 +53,13 @@ namespace DryIoc
             m_ifUnresolved = ifUnresolved;
         }
 
-        internal bool TryGetRule(Type parameterType, out object serviceKey, out IfUnresolved ifUnresolved)
+        /// <summary>Resolves the parameters of type <typeparamref name="T"/> with the given key and fallback.</summary>
+        public ParameterSelector Type<T>(object serviceKey = null, IfUnresolved ifUnresolved = IfUnresolved.Throw)
+        {
+            return new ParameterSelector(this, typeof(T), serviceKey, ifUnresolved);
+        }
+
+        internal bool TryGetRule(System.Type parameterType, out object serviceKey, out IfUnresolved ifUnresolved)
         {
             for (var rule = this; rule != null; rule = rule.m_previous)
             {
@@ -75,10 +82,9 @@ namespace DryIoc
         /// <summary>The selector with no rules: every parameter is resolved by its type.</summary>
         public static readonly ParameterSelector Of = new ParameterSelector(null, null, null, IfUnresolved.Throw);
 
-        /// <summary>Resolves the parameters of type <typeparamref name="T"/> with the given key and fallback.</summary>
-        public static ParameterSelector Type<T>(this ParameterSelector source, object serviceKey = null, IfUnresolved ifUnresolved = IfUnresolved.Throw)
+        public static ParameterSelector Type<T>(ParameterSelector source, object serviceKey = null, IfUnresolved ifUnresolved = IfUnresolved.Throw)
         {
-            return new ParameterSelector(source, typeof(T), serviceKey, ifUnresolved);
+            return source.Type<T>(serviceKey, ifUnresolved);
         }
     }
 
@@ -116,39 +122,21 @@ namespace DryIoc
     {
         void Register(Type serviceType, Type implementationType, IReuse reuse = null, Made made = null, object serviceKey = null);
 
+        void Register<TService>(IReuse reuse = null, Made made = null);
+
         void RegisterDelegate(Type serviceType, Func<IResolverContext, object> factory, IReuse reuse = null, object serviceKey = null);
+
+        void RegisterDelegate<TService>(Func<IResolverContext, TService> factory);
 
         /// <summary>Makes <paramref name="serviceType"/> also resolve to the default registration of <paramref name="registeredServiceType"/>.</summary>
         void RegisterMapping(Type serviceType, Type registeredServiceType);
 
-        /// <summary>Runs <paramref name="initialize"/> on every created instance of <paramref name="targetType"/> or a type derived from it.</summary>
-        void RegisterInitializer(Type targetType, Action<object, IResolverContext> initialize);
+        void RegisterMapping<TService, TRegisteredService>();
+
+        /// <summary>Runs <paramref name="initialize"/> on every created instance of <typeparamref name="TTarget"/> or a type derived from it.</summary>
+        void RegisterInitializer<TTarget>(Action<TTarget, IResolverContext> initialize);
 
         bool IsRegistered(Type serviceType, object serviceKey = null);
-    }
-
-    /// <summary>The generic forms the tree calls on <see cref="IContainer"/>.</summary>
-    public static class Registrator
-    {
-        public static void Register<TService>(this IContainer container, IReuse reuse = null, Made made = null)
-        {
-            container.Register(typeof(TService), typeof(TService), reuse, made);
-        }
-
-        public static void RegisterDelegate<TService>(this IContainer container, Func<IResolverContext, TService> factory)
-        {
-            container.RegisterDelegate(typeof(TService), r => factory(r));
-        }
-
-        public static void RegisterMapping<TService, TRegisteredService>(this IContainer container)
-        {
-            container.RegisterMapping(typeof(TService), typeof(TRegisteredService));
-        }
-
-        public static void RegisterInitializer<TTarget>(this IContainer container, Action<TTarget, IResolverContext> initialize)
-        {
-            container.RegisterInitializer(typeof(TTarget), (o, r) => initialize((TTarget)o, r));
-        }
     }
 
     public sealed class Container : IContainer
@@ -168,9 +156,19 @@ namespace DryIoc
             Add(serviceType, serviceKey, new Factory { ImplementationType = implementationType, IsSingleton = reuse != null, Parameters = made?.Parameters });
         }
 
+        public void Register<TService>(IReuse reuse = null, Made made = null)
+        {
+            Register(typeof(TService), typeof(TService), reuse, made);
+        }
+
         public void RegisterDelegate(Type serviceType, Func<IResolverContext, object> factory, IReuse reuse = null, object serviceKey = null)
         {
             Add(serviceType, serviceKey, new Factory { Delegate = factory, IsSingleton = reuse != null });
+        }
+
+        public void RegisterDelegate<TService>(Func<IResolverContext, TService> factory)
+        {
+            RegisterDelegate(typeof(TService), r => factory(r));
         }
 
         public void RegisterMapping(Type serviceType, Type registeredServiceType)
@@ -183,11 +181,16 @@ namespace DryIoc
             }
         }
 
-        public void RegisterInitializer(Type targetType, Action<object, IResolverContext> initialize)
+        public void RegisterMapping<TService, TRegisteredService>()
+        {
+            RegisterMapping(typeof(TService), typeof(TRegisteredService));
+        }
+
+        public void RegisterInitializer<TTarget>(Action<TTarget, IResolverContext> initialize)
         {
             lock (m_sync)
             {
-                m_initializers.Add(new KeyValuePair<Type, Action<object, IResolverContext>>(targetType, initialize));
+                m_initializers.Add(new KeyValuePair<Type, Action<object, IResolverContext>>(typeof(TTarget), (o, r) => initialize((TTarget)o, r)));
             }
         }
 
