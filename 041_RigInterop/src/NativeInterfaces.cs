@@ -26,6 +26,11 @@ namespace Rig.Interop
         kGroupGuides = 30,
         kGroupController = 40,
         kGroupGripper = 50,
+        Model = kGroupModel,
+        Markups = kGroupOverlay,
+        ErgonomicOverlay = kGroupOverlay,
+        Layers = kGroupOverlay,
+        RG_ANNOTATION = kGroupOverlay,
     }
 
     /// <summary>
@@ -36,6 +41,8 @@ namespace Rig.Interop
         kFormatBMP = 1,
         kFormatJPG = 2,
         kFormatPNG = 3,
+        Bmp = kFormatBMP,
+        Jpeg = kFormatJPG,
     }
 
     /// <summary>
@@ -85,6 +92,15 @@ namespace Rig.Interop
 		kXToolMod7		= 0x80,
 		kXToolMod8		= 0x100,
 		kXToolMod9		= 0x200,
+		kToolModifierNone	= 0,
+		kToolModifierDrag	= kXToolMove,
+		kToolModifierSelection	= kXToolCapture,
+		kToolModifierDeselection= kXToolRelease,
+		kToolModifierWheel	= kXToolDepthChange,
+		XTM_NONE		= kToolModifierNone,
+		XTM_MOVE		= kXToolMove,
+		XTM_LBUTTON		= kXToolCapture,
+		XTM_COMPLETE	= kXToolRelease,
 	}
     #endregion
 

@@ -43,6 +43,11 @@ namespace Rig.Interop.Com
         kViewFront = 4,
         kViewRear = 5,
         kViewPerspective = 6,
+        Top = kViewTop,
+        kFront = kViewFront,
+        VIEWDIR_LEFT = kViewLeft,
+        kIsometricTrimetric = kViewPerspective,
+        VIEWDIR_ISO = kViewPerspective,
     }
 
     [Flags]

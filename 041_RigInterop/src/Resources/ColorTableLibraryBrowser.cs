@@ -1,5 +1,7 @@
+using System;
 using Renletec.Common.Xml;
 using Rig.Interop.Core.Resources;
+using Rig.Interop.Resources.ResourceDS;
 
 namespace Rig.Interop.Resources
 {
@@ -24,6 +26,14 @@ namespace Rig.Interop.Resources
         protected override Resource LoadResourceImpl(IResourceLibrary library, string resourceUrl)
         {
             return ColorTableResource.LoadResource(library, resourceUrl);
+        }
+
+        /// <summary>
+        /// Colour tables are only read here: nothing in the program writes a colour table file.
+        /// </summary>
+        protected override void SaveResourceImpl(IResourceDescriptor resource, IResourceLibrary resourceLibrary, ResourceManagerDS.LibrariesRow libRow)
+        {
+            throw new NotSupportedException("Color tables are read-only.");
         }
     }
 }

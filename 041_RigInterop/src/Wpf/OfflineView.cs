@@ -25,6 +25,7 @@ namespace Rig.Interop.Wpf
         {
             DeriveFromModel,
             ViewSize,
+            PageSizeInPixels = DeriveFromModel,
         }
 
         public Color BackgroundColor
