@@ -1,5 +1,5 @@
 using Rig.Interop;
-using Rig.Interop.Wpf.OfflineView;
+using Rig.Interop.Wpf;
 
 namespace Rig.RenderFarm.Core
 {

@@ -2,7 +2,7 @@ using System;
 using System.IO;
 using System.Windows.Media;
 using Rig.Interop;
-using Rig.Interop.Wpf.OfflineView;
+using static Rig.Interop.Wpf.OfflineView;
 using Rig.RenderFarm.Core;
 
 namespace Rig.RenderFarm.RenderTasks
