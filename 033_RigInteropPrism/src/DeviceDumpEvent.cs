@@ -1,5 +1,4 @@
 using System;
-using Rig.Interop.Hardware;
 using Prism.Events;
 
 namespace Rig.Interop.Prism
