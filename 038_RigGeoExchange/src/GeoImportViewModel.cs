@@ -13,6 +13,7 @@ using System.ComponentModel;
 using System.Linq;
 using System.Threading;
 using System.Windows.Media.Media3D;
+using IInteractivityService = Renletec.Common.Prism.Services.IInteractivityService;
 
 namespace Rig.GeoExchange
 {

@@ -11,5 +11,7 @@ namespace Rig.GeoExchange
         kToolRotation,
         kToolAlign,
         kToolCutterPlane,
+        Cutter = kToolCutterPlane,
+        CutPoints = kToolAlign,
     }
 }

@@ -1,0 +1,17 @@
+using System;
+using Rig.GeoExchange;
+using Xunit;
+
+namespace Renletec.Tests
+{
+    public class RigGeoExchangeTests
+    {
+        [Fact]
+        public void ImportUnitsScaleToMillimetres()
+        {
+            Assert.Equal(50.8f, 2 * GeoUnits.kUnitsInch.ToScaleFactor(), 3);
+            Assert.Equal(1000f, GeoUnits.kUnitsMeter.ToScaleFactor());
+            Assert.Throws<ArgumentException>(() => ((GeoUnits)42).ToScaleFactor());
+        }
+    }
+}
