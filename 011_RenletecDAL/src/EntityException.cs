@@ -89,6 +89,9 @@ namespace Renletec.DAL
         public EntityNotFoundException(Guid uid, EntityAction action)
             : base(uid, action) { }
 
+        public EntityNotFoundException(Guid uid)
+            : base(uid, EntityAction.Load) { }
+
         public EntityNotFoundException(T entity, EntityAction action)
             : base(entity, action) { }
     }

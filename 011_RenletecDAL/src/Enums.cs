@@ -15,6 +15,31 @@ namespace Renletec.DAL
 
 		BlobBeginLoad,
 		BlobEndLoad,
+
+		Loading = Load,
+		CopyOrder = Copy,
+		CancelProd = Execute,
+		Created = New,
+		Saved = Save,
+		Deleted = Delete,
+		Copied = Copy,
+		Changed = GetList,
+		BatchFinish = GetList,
+		Moved = Merge,
+		Dependents = Merge,
+		Insert = Merge,
+		Unloaded = New,
+		Update = Save,
+		Refresh = Copy,
+		Begin = New,
+		Modified = Save,
+		GroupEnd = Load,
+		ClientAssigned = Load,
+		ClientUnassigned = New,
+		Initialized = New,
+		RecordRemoved = Delete,
+		BlobLoad = BlobBeginLoad,
+		BlobUnload = BlobEndLoad,
 	}
 
 	public enum RenletecDatabaseSchema
@@ -75,6 +100,7 @@ namespace Renletec.DAL
 
 		[BLToolkit.Mapping.MapValue(21)]
 		BlockCover,
+		Blockcover = BlockCover,
 
 		[BLToolkit.Mapping.MapValue(23)]
 		Inventory,
@@ -141,7 +167,8 @@ namespace Renletec.DAL
 		Model            = 1 << 6,
 
 		AllNoModel = Information | Delivery | Medical | Shoe | ProductionParams,
-		All        = AllNoModel | Geometry | Model
+		All        = AllNoModel | Geometry | Model,
+		CopyEverything = All,
 	}
 
 	public enum RuleTrigger

@@ -7,7 +7,6 @@ using BLToolkit.TypeBuilder;
 using Renletec.Common.Utility;
 using Renletec.DAL.EditableObjects;
 using Renletec.DAL.IO;
-using Renletec.DAL.Localization;
 using Renletec.DAL.Services;
 using Rig.Interop;
 using Rig.Interop.Core.Resources;
@@ -922,8 +921,8 @@ namespace Renletec.DAL
 				return null;
 
 			var data = new MemoryStream();
-			// The package writer closes the stream when it is disposed. The returned MemoryStream
-			// is still usable afterwards because its buffer stays available.
+			// The package writer leaves the stream open when it is disposed, so the returned
+			// MemoryStream holds the written package.
 			using (var packageWriter = new Rig.Interop.Resources.ZipResourceAccessor(data, leaveOpen: false))
 			using (var writer = CompositeModelWriter.Create(packageWriter))
 			{

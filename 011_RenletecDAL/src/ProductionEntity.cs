@@ -271,7 +271,7 @@ namespace Renletec.DAL
             buffer.Position = 0;
 
             // create reader
-            using (IResourceAccessor ra = new ZipResourceAccessor(buffer, true))
+            using (var ra = new ZipResourceAccessor(buffer, true))
             using (CompositeModelReader reader = CompositeModelReader.Create(ra, true))
             {
               // A part that is missing leaves that side's mesh empty from the reset above, and no
@@ -480,7 +480,7 @@ namespace Renletec.DAL
 
         // CreationInfo
         CreationDate = xmlData.Item1.DocumentElement.SelectSingleNode("entity:CreationInfo/xch:CreationDate", xmlData.Item2).ReadDateTime(),
-        ModificationDate = xmlData.Item1.DocumentElement.SelectSingleNode("entity:CreationInfo/xch:ModificationDate", xmlData.Item2).ReadDateTime(),
+        ModificationDate = XmlEntityExtensions.ReadOptionalDate(xmlData.Item1.DocumentElement, "entity:CreationInfo/xch:ModificationDate", xmlData.Item2),
 
         // State
         State = xmlData.Item1.DocumentElement.SelectSingleNode("entity:State", xmlData.Item2).ReadInt(),

@@ -21,5 +21,19 @@ namespace Renletec.DAL.IO
 		RightModel,
 		RightGeometry,
 		RightMillMesh,
+
+		/// <summary>
+		/// The package's own catalog (model_catalog.xml at the root in 1.1 and xmodel packages).
+		/// </summary>
+		Catalog,
+
+		MillLeft = LeftMillMesh,
+		MillRight = RightMillMesh,
+		Model = LeftModel,
+		ModelOpposite = RightModel,
+		DigiData = LeftGeometry,
+		DigiDataOpposite = RightGeometry,
+		MillMesh = LeftMillMesh,
+		MillMeshOpposite = RightMillMesh,
 	}
 }

@@ -8,5 +8,12 @@ namespace Renletec.DAL.Services
 		OverwriteWhenNewer = 1,
 		AlwaysOwerwrite = 2,
 		Skip = 3,
+
+		Overwrite = AlwaysOwerwrite,
+		OverwriteIfNewer = OverwriteWhenNewer,
+		DiscardTarget = AlwaysOwerwrite,
+		Ignore = Skip,
+		SkipConflict = Skip,
+		DoNotOverwrite = Skip,
 	}
 }

@@ -67,7 +67,7 @@ namespace Renletec.DAL.Services
 			// get format from settings
 			int format = GetParserIndex(defaultParserUri);
 			// show open dialog
-			var v = service.OpenFileDialog(m_filterList, defaultFolder, format);
+			var v = service.OpenFileDialog(m_filterList, defaultFolder, format, null);
 			// A null result from the dialog, such as a cancel, is passed on as null.
 			if (v == null) return null;
 			else return new Tuple<T, string>(m_parserList[v.Item2], v.Item1);

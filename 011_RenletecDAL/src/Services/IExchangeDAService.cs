@@ -30,7 +30,8 @@ namespace Renletec.DAL.Services
 	public enum ExchangeDAVersion
 	{
 		DA_VER2 = 2,
-		DA_VER3 = 3
+		DA_VER3 = 3,
+		RemoteProduction = DA_VER2,
 	}
 
 	/// <summary>

@@ -30,7 +30,8 @@ namespace Renletec.DAL.Services
 
 	public enum WorkflowDAVersion
 	{
-		DA_VER2 = 2
+		DA_VER2 = 2,
+		Latest = DA_VER2,
 	}
 
 	public interface IWorkflowDAService2 : IWorkflowDAService, IDAServiceBase, IServiceBase, ITransactionManager

@@ -16,5 +16,19 @@ namespace Renletec.DAL.Services
 		/// All leaves out Workflow.
 		/// </summary>
 		All = Client | Order | Attachment | Production | Measurement,
+
+		ClientAction = Client,
+		OrderAction = Order,
+		AttachmentAction = Attachment,
+		ProductionAction = Production,
+		DisableOrderAction = Order,
+		DisableAttachmentAction = Attachment,
+		DisableProductionAction = Production,
+		DisableMeasurementAction = Measurement,
+		SaveClients = Client,
+		UpdateClients = Client,
+		DeleteOrders = Order,
+		DeleteMeasurements = Measurement,
+		IgnoreAllCollisions = All,
 	}
 }

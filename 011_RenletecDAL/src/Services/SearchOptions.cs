@@ -9,6 +9,7 @@ namespace Renletec.DAL.Services
     [Flags]
     public enum SearchOptions : int
     {
+        None = 0,
         UseOrderDateInterval = 1,
         FTSExactMatch = 2,
         FTSSubqueryMatch = 4,

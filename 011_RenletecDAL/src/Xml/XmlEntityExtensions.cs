@@ -25,7 +25,7 @@ namespace Renletec.DAL.Xml
         /// document throws while loading. The manager maps the "entity" and "xch" prefixes for
         /// XPath queries.
         /// </summary>
-        public static Tuple<XmlDocument, XmlNamespaceManager> LoadDocument(Stream xml,
+        public static Tuple<XmlDocument, XmlNamespaceManager> LoadDocument(this Stream xml,
             string entityNamespace, string entityXsdFileName)
         {
             XmlReaderSettings settings = new XmlReaderSettings();
