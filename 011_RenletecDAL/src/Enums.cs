@@ -16,6 +16,7 @@ namespace Renletec.DAL
 		BlobBeginLoad,
 		BlobEndLoad,
 
+		// The names other parts throw with or filter the context events on.
 		Loading = Load,
 		CopyOrder = Copy,
 		CancelProd = Execute,

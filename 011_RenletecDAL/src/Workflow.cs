@@ -83,7 +83,7 @@ namespace Renletec.DAL
                 {
                     // Both using blocks must close before the stream is rewound, because the
                     // archive is only complete once the writer and accessor are disposed. The
-                    // false argument is presumably there to keep memStream open afterwards.
+                    // false argument opens the package for writing; memStream stays open.
                     using (var modelSource = new ZipResourceAccessor( memStream, false ))
                     using (CompositeModelWriter writer = CompositeModelWriter.Create( modelSource ))
                     {
