@@ -2,7 +2,6 @@ using Renletec.Common.Params;
 using Renletec.Common.Prism.Modularity;
 using Renletec.DAL.Models;
 using Renletec.DAL.Services;
-using DryIoc;
 using Prism.DryIoc;
 using Prism.Ioc;
 
