@@ -9,6 +9,7 @@ using System.Collections.ObjectModel;
 using System.Collections.Specialized;
 using System.Collections.Generic;
 using System.Linq;
+using Renletec.Common.Utility;
 using Renletec.Controls.Resources;
 using Strings = Renletec.Controls.Resources.Strings;
 using Renletec.Controls.Charting;
