@@ -1,5 +1,4 @@
 using Prism.Regions;
-using Rig.Module.Kobra.UI.ViewModels;
 using System.Windows;
 using System.Windows.Controls;
 
