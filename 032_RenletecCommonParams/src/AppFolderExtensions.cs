@@ -1,4 +1,6 @@
 using System;
+using System.IO;
+using System.Reflection;
 
 namespace Renletec.Common.Params;
 
@@ -123,4 +125,17 @@ public static class AppFolderExtensions
 		AppFolder.V_Spike => @"Exchange\V-Spike",
 		_ => throw new ArgumentException($"Unknown application folder {value}")
 	};
+
+	/// <summary>
+	/// Default path of a folder: <see cref="ToFolderName"/> below the user's documents folder of the
+	/// product (the application service's UserDataFolder), or below the public documents folder of
+	/// the product for workgroup folders (its CommonDocumentsFolder).
+	/// </summary>
+	public static string ToDefaultFolder(this AppFolder value)
+	{
+		var product = Assembly.GetEntryAssembly()?.GetCustomAttribute<AssemblyProductAttribute>()?.Product ?? string.Empty;
+		var root = Path.Combine(Environment.GetFolderPath(value.IsWorkgroupFolder() ? Environment.SpecialFolder.CommonDocuments : Environment.SpecialFolder.Personal), product);
+		var name = value.ToFolderName();
+		return name == null ? root : Path.Combine(root, name);
+	}
 }

@@ -12,7 +12,14 @@ namespace Renletec.Infrastructure.Converters
     {
         Short = 0,
         Long,
-        Scrambled
+        Scrambled,
+        // The names the modules use: the first and last name in full (as opposed to scrambled),
+        // the client's name (a client holds no company), and the addressed full name with
+        // salutation and title.
+        Full = Short,
+        NameOrCompany = Short,
+        FullName = Long,
+        Center = Long
     }
 
     /// <summary>
