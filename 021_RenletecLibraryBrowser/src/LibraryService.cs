@@ -61,7 +61,8 @@ namespace Renletec.LibraryBrowser
             }
 
             m_loader.Browser = browser;
-            m_loader.LoadLibraries(scanFolder.AddBackslash(), ResourceLocationType.Folder, fileFilter, true, true);
+            // Pack files are archives, one library each; only archive locations list files.
+            m_loader.LoadLibraries(scanFolder.AddBackslash(), ResourceLocationType.EmbeddedInStream, fileFilter, true, true);
         }
 
         private IResourceLibrary LoadLibrary(ResourceBrowser browser, string folder, Guid libraryID, string libraryName)
