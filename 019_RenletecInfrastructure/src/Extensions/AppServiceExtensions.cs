@@ -23,10 +23,10 @@ namespace Renletec.Infrastructure.Extensions
         }
 
         /// <summary>
-        /// The default applies only when the setting has no stored value; a null service leaves the
-        /// expander's current state untouched.
+        /// The default applies only when the setting has no stored value (expanded unless given);
+        /// a null service leaves the expander's current state untouched.
         /// </summary>
-        public static void LoadUser(this IApplicationService appService, Expander expander, string key, string name, bool defaultValue)
+        public static void LoadUser(this IApplicationService appService, Expander expander, string key, string name, bool defaultValue = true)
         {
             if (appService == null) return;
             appService.UserSettings.Load(expander, key, name, defaultValue);
