@@ -5,7 +5,6 @@ using System.Text;
 using Renletec.Common.Data;
 using Renletec.Common.Utility;
 using Renletec.DAL;
-using Renletec.DAL.Entities;
 using Renletec.DAL.Extensions;
 using Renletec.DAL.Services;
 using Prism.Ioc;
