@@ -26,6 +26,10 @@ namespace Renletec.MC.Common
     Standard = 1,
     Production = 2,
     SearchList = 4,
+    // The names the export screens (025) use.
+    SelectedCustomer = Standard,
+    CompleteSet = Standard,
+    SelectedProductionOnly = Production,
   }
 
   public enum MillCenterExportTarget
