@@ -305,7 +305,7 @@ namespace Renletec.DAL
                 if (IsNew)
                     throw new InvalidOperationException();
 
-                service.Merge(Uid, uidSource);
+                service.Merge(uidSource, Uid);
                 Refresh(service);
             }
         }
