@@ -34,6 +34,7 @@ namespace Renletec.DAL.SingleFile
             containerRegistry.RegisterSingleton<IOrderDAService, OrderDAService>();
             containerRegistry.RegisterSingleton<IProductionDAService, ProductionDAService>();
             containerRegistry.RegisterManySingleton<WorkflowDAService>(typeof(IWorkflowDAService), typeof(IWorkflowDAService2));
+            containerRegistry.RegisterManySingleton<SearchService>(typeof(ISearchService), typeof(ISearchService2));
 
             // Every service deriving from DAServiceBase gets Initialize after construction, so one
             // created while the dataset is already running reports itself started.

@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 
-using DAL.SingleFile.DataSetFile;
-
 using Renletec.Common.Data;
 using Renletec.DAL.SingleFile.Services;
 

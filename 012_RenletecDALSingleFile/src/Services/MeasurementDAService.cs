@@ -208,6 +208,8 @@ namespace Renletec.DAL.SingleFile.Services
                     return false;
                 }
                 bool deleteSuccess = true;
+                // Read before the row is removed: a removed row holds no data.
+                Guid uidClient = row.uidClient;
                 try
                 {
                     // The side file is deleted before the row is removed, so a failure there keeps
@@ -218,7 +220,7 @@ namespace Renletec.DAL.SingleFile.Services
                     // touch client
                     lock (model.ClientTable)
                     {
-                        FileModel.ClientTableRow clientRow = model.ClientTable.FindByuidClient(row.uidClient);
+                        FileModel.ClientTableRow clientRow = model.ClientTable.FindByuidClient(uidClient);
                         clientRow.ysnModified = true;
                     }
                 }

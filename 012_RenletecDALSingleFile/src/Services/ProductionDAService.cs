@@ -14,7 +14,7 @@ namespace Renletec.DAL.SingleFile.Services
     using RalmeLor.Services;
     using Prism.Events;
 
-    public class ProductionDAService : DAServiceBase, IProductionDAService, IProductionDAExtensions
+    public partial class ProductionDAService : DAServiceBase, IProductionDAService, IProductionDAExtensions
     {
         #region Constructor
 

@@ -15,7 +15,7 @@ namespace Renletec.DAL.SingleFile.Services
     using RalmeLor.Services;
     using Prism.Events;
 
-    public class WorkflowDAService : DAServiceBase, IWorkflowDAService2
+    public partial class WorkflowDAService : DAServiceBase, IWorkflowDAService2
     {
         #region Worflows
 
