@@ -81,14 +81,14 @@ namespace Renletec.DAL.SingleFile.Services
                 if (model.ClientTable.FindByuidClient(uidSource) == null) { throw new EntityNotFoundException<ClientEntity>(uidSource, EntityAction.Merge); }
 
                 // The client uid is part of the stored XML, so each moved row is rewritten.
-                foreach (FileModel.OrderTableRow row in model.OrderTable.Where(r => r.uidClient == uidSource))
+                foreach (FileModel.OrderTableRow row in model.OrderTable.Where(r => r.uidClient == uidSource).ToList())
                 {
                     OrderEntity order = InstanceOf<OrderEntity>.Create();
                     row.xmlObject = Rewrite(order, row.xmlObject, () => order.UidClient = uidTarget);
                     row.uidClient = uidTarget;
                     row.ysnModified = true;
                 }
-                foreach (FileModel.MeasurementTableRow row in model.MeasurementTable.Where(r => r.uidClient == uidSource))
+                foreach (FileModel.MeasurementTableRow row in model.MeasurementTable.Where(r => r.uidClient == uidSource).ToList())
                 {
                     MeasurementEntity measurement = InstanceOf<MeasurementEntity>.Create();
                     row.xmlObject = Rewrite(measurement, row.xmlObject, () => measurement.UidClient = uidTarget);
