@@ -178,7 +178,7 @@ namespace Renletec.Tests
             return container;
         }
 
-        private sealed class Info : IModuleInfo
+        internal sealed class Info : IModuleInfo
         {
             public Info(Type type)
             {

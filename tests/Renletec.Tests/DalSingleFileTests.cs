@@ -339,7 +339,7 @@ namespace Renletec.Tests
         /// <summary>
         /// The smallest application service: the product and a temporary folder.
         /// </summary>
-        private sealed class TempApplication : ApplicationService
+        internal sealed class TempApplication : ApplicationService
         {
             private readonly Guid m_productID;
 
