@@ -227,6 +227,10 @@ namespace Renletec.Tests
             client = Import(Reader("renletec://format/cosinos/orthosoft"), Text(Orthosoft("", "24121980")));
             Assert.Equal("NA", client.CreationInfo.CreationUser);
             Assert.StartsWith("C", client.Id);
+
+            // A record without a birthday is stored with the store's stub and reads back without one.
+            client = Import(Reader("renletec://format/cosinos/orthosoft"), Text(Orthosoft("4712", "")));
+            Assert.Null(client.Birthdate);
         }
 
         [Fact]

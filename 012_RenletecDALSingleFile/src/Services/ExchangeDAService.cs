@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using RalmeLor.Services;
 using Renletec.Common.Data;
 using Renletec.Common.Utility;
 using Renletec.DAL.Services;
@@ -138,6 +139,12 @@ namespace Renletec.DAL.SingleFile.Services
                 if (client.LastName == "$SE$")
                 {
                     client.LastName = string.Empty;
+                }
+
+                if (!client.Birthdate.HasValue)
+                {
+                    // As in ClientDAService.Save: the stub stands for a missing birthdate.
+                    client.Birthdate = SEDataConstants.kBirthdateStub.Date;
                 }
 
                 tableRow.uidClient = client.Uid;
