@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Media;
 
@@ -43,6 +44,26 @@ namespace Renletec.Common.Utility.Windows
             }
 
             return null;
+        }
+
+        /// <summary>
+        /// Every descendant of type <typeparamref name="T"/> in the visual tree, depth first.
+        /// </summary>
+        public static IEnumerable<T> FindChldren<T>(this DependencyObject parent) where T : DependencyObject
+        {
+            for (int i = 0; i < VisualTreeHelper.GetChildrenCount(parent); i++)
+            {
+                var child = VisualTreeHelper.GetChild(parent, i);
+                if (child is T found)
+                {
+                    yield return found;
+                }
+
+                foreach (var descendant in child.FindChldren<T>())
+                {
+                    yield return descendant;
+                }
+            }
         }
     }
 }
