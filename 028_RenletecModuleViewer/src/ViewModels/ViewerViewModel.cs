@@ -19,6 +19,7 @@ using Renletec.Services;
 
 using Rig.Interop;
 using Rig.Interop.Core;
+using Rig.Interop.Prism;
 using Rig.Interop.Resources;
 
 using Renletec.Module.Viewer.Utility;
@@ -465,7 +466,7 @@ namespace Renletec.Module.Viewer.ViewModels
         }
         private DesignModel RebindModelProperties(ShapeDesign side, DesignModel model)
         {
-            Property<bool> property = ShapeDesign.Left == side ? m_leftIsCompatible : m_rightIsCompatible;
+            Rig.Interop.Property<bool> property = ShapeDesign.Left == side ? m_leftIsCompatible : m_rightIsCompatible;
             if (null != model && model.IsBound)
             {
                 model.Properties.BindProperty(property);
@@ -496,8 +497,8 @@ namespace Renletec.Module.Viewer.ViewModels
         /// <summary>
         /// Property to hold value of compatible bind; if both left and right agree then we are compatible
         /// </summary>
-        private readonly Property<bool> m_leftIsCompatible = new Property<bool>("model/is_compatible");
-        private readonly Property<bool> m_rightIsCompatible = new Property<bool>("model/is_compatible");
+        private readonly Rig.Interop.Property<bool> m_leftIsCompatible = new Rig.Interop.Property<bool>("model/is_compatible");
+        private readonly Rig.Interop.Property<bool> m_rightIsCompatible = new Rig.Interop.Property<bool>("model/is_compatible");
         private bool m_isCompatible = true;
         #endregion
     }

@@ -109,9 +109,9 @@ namespace Renletec.Module.Viewer.Views
 		private RigObject m_hoverObject;
 		private RigObject m_selectedObject;
 
-		private readonly Property<double> m_footLength = new Property<double>("foot/metrics/length");
-		private readonly Property<double> m_footWidth = new Property<double>("foot/metrics/width");
-		private readonly Property<double> m_toeLineLength = new Property<double>("foot/metrics/toeline_length");
+		private readonly Rig.Interop.Property<double> m_footLength = new Rig.Interop.Property<double>("foot/metrics/length");
+		private readonly Rig.Interop.Property<double> m_footWidth = new Rig.Interop.Property<double>("foot/metrics/width");
+		private readonly Rig.Interop.Property<double> m_toeLineLength = new Rig.Interop.Property<double>("foot/metrics/toeline_length");
 
 		private Point? m_lastReflectivePostion;
 		private bool m_shiftModifier;
@@ -294,11 +294,11 @@ namespace Renletec.Module.Viewer.Views
 		/// </summary>
 		public ICommand ToggleModifierCommand { get; }
 
-		internal Property<double> FootLength { get; private set; }
+		internal Rig.Interop.Property<double> FootLength { get; private set; }
 
-		internal Property<double> FootWidth { get; private set; }
+		internal Rig.Interop.Property<double> FootWidth { get; private set; }
 
-		internal Property<double> FootToeLineLength { get; private set; }
+		internal Rig.Interop.Property<double> FootToeLineLength { get; private set; }
 
 		/// <summary>
 		/// VNode点击请求

@@ -76,7 +76,7 @@ namespace Rig.Interop.Wpf
             }
         }
 
-        public static void SelectObject(this D3DView view, RigObject obj, bool select, XToolModifier toolModifiers)
+        public static void SelectObject(this D3DView view, RigObject obj, bool select = true, XToolModifier toolModifiers = XToolModifier.kToolModifierNone)
         {
             view.SelectObjects(new[] { obj }, select, toolModifiers);
         }
@@ -131,7 +131,7 @@ namespace Rig.Interop.Wpf
             }
         }
 
-        public static void HoverObject(this D3DView view, RigObject obj, bool hover, XToolModifier toolModifiers)
+        public static void HoverObject(this D3DView view, RigObject obj, bool hover = true, XToolModifier toolModifiers = XToolModifier.kToolModifierNone)
         {
             view.HoverObjects(new[] { obj }, hover, toolModifiers);
         }
