@@ -269,7 +269,7 @@ namespace Renletec.Tests
         /// A store as the program joins it: 011's registrations, the module's, the module's
         /// initialization and the application's startup command.
         /// </summary>
-        private Store Start(Guid? productID = null)
+        internal Store Start(Guid? productID = null)
         {
             var app = new TempApplication(Path.Combine(Path.GetTempPath(), "sf-" + Guid.NewGuid().ToString("N")), productID ?? Products.Guids.TaltefenSE);
             var container = new DryIocContainerExtension();
@@ -286,7 +286,7 @@ namespace Renletec.Tests
             return store;
         }
 
-        private sealed class Store
+        internal sealed class Store
         {
             public Store(DryIocContainerExtension container, TempApplication app)
             {

@@ -10,7 +10,7 @@ using System.Windows.Media.Imaging;
 using Rig.Interop;                                          // PropertyManagerExtensions
 using Rig.Interop.Core.Resources;
 using Rig.Interop.Resources;
-using Rig.Interop.Wpf.OfflineView;
+using static Rig.Interop.Wpf.OfflineView;
 using Rig.RenderFarm;
 using Rig.RenderFarm.RenderTasks;
 

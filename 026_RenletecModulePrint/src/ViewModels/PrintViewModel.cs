@@ -645,7 +645,7 @@ namespace Renletec.Module.Print.ViewModels
 
             if (result.IsError)
             {
-                InteractionService.SafeShowMessage(Messages.ID_E_LOAD_FAILED, MessageBoxButton.OK, MessageBoxImage.Hand, result.Error);
+                InteractionService.SafeShowMessage(Renletec.Common.Resources.Messages.ID_E_LOAD_FAILED, MessageBoxButton.OK, MessageBoxImage.Hand, result.Error);
             }
             else
             {
