@@ -27,6 +27,11 @@ namespace Renletec.Infrastructure.Interactivity
     /// </summary>
     public object DefaultValue { get; set; }
     #endregion
+
+    /// <summary>
+    /// Marker type: as <see cref="DefaultValue"/>, the default comes from the control's GetDefaultValue for the zone
+    /// </summary>
+    public sealed class UseDynamic { private UseDynamic() { } }
   }
 
   #endregion

@@ -75,7 +75,7 @@ namespace Renletec.Infrastructure.Interactivity.Resources {
         }
         
         /// <summary>
-        ///   Recherche une chaîne localisée semblable à Nombre de caractères oversizé (Max 12 caractères).
+        ///   Recherche une chaîne localisée semblable à Nombre de caractères oversizé (Max 128 caractères).
         /// </summary>
         public static string ID_E_FILENAME_LENGTH {
             get {

@@ -1,4 +1,3 @@
-using Renletec.Common.Prism.ComponentModel;
 using Renletec.Common.Prism.Interactivity;
 using Renletec.Common.Prism.Modularity;
 using Renletec.Common.Prism.Services;

@@ -7,7 +7,6 @@ using System.IO;
 using System.Threading;
 
 using Rig.Interop;
-using Rig.Interop.Hardware;
 
 using Renletec.Common.Prism.Interactivity;
 using Renletec.Services;

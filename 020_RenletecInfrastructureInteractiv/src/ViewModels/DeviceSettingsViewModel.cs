@@ -26,6 +26,7 @@ using Renletec.Common.UAC.Client;
 
 using Renletec.Infrastructure.Extensions;
 using Renletec.Infrastructure.Interactivity.Resources;
+using IInteractivityService = Renletec.Common.Prism.Services.IInteractivityService;
 #endregion
 
 ///////////////////////////////////////////////////////////////////////////////

@@ -5,6 +5,7 @@ using Prism.Commands;
 using Prism.Services.Dialogs;
 
 using Renletec.Common.Prism.Interactivity;
+using DialogResult = Prism.Services.Dialogs.DialogResult;
 
 namespace Renletec.Infrastructure.Interactivity.ViewModels
 {

@@ -4,6 +4,7 @@ using Prism.Commands;
 using Prism.Services.Dialogs;
 using System.Windows;
 using System.Windows.Input;
+using DialogResult = Prism.Services.Dialogs.DialogResult;
 
 namespace Renletec.Infrastructure.Interactivity.Views
 {
