@@ -54,7 +54,7 @@ namespace Renletec.Tests
 
     public class InfrastructureTests
     {
-        private sealed class Manager : SettingsManager
+        internal sealed class Manager : SettingsManager
         {
             public Manager(IApplicationService appService) : base(appService, null)
             {
