@@ -280,7 +280,7 @@ namespace Renletec.Tests
             public bool DeleteValue(string valueKey, string valueName) => false;
         }
 
-        internal sealed class QueueContext : SynchronizationContext
+        private sealed class QueueContext : SynchronizationContext
         {
             private readonly Queue<Action> m_queue = new Queue<Action>();
 
