@@ -1,13 +1,21 @@
+using System;
+using System.IO;
 using Prism.DryIoc;
 using Prism.Events;
 using Prism.Ioc;
+using Renletec.Common.Params;
 using Renletec.Common.Prism.Services;
+using Renletec.Infrastructure.Extensions;
+using Renletec.LibraryBrowser;
+using Renletec.Module.Viewer;
 using Renletec.Module.Viewer.Utility;
+using Renletec.Services;
 using Xunit;
 
 namespace Renletec.Tests
 {
-    // The views, the view model and the module class are WPF types; the viewer settings are not.
+    // The views and the view model are WPF types (and so the module's registration of them); the
+    // viewer settings and the block browser are not.
     public class ViewerTests
     {
         [Fact]
@@ -65,6 +73,29 @@ namespace Renletec.Tests
             {
                 SettingsHelper.Shutdown();
             }
+        }
+
+        [Fact]
+        public void BlockBrowserHoldsTheApplicationsTheWorkgroupsAndTheUsersBlockFolders()
+        {
+            var root = Path.Combine(Path.GetTempPath(), "RenletecBlocks", Guid.NewGuid().ToString("N"));
+            var personal = Path.Combine(root, "User Blocks");
+            Directory.CreateDirectory(Path.Combine(root, "Blocks"));
+            Directory.CreateDirectory(personal);
+            var app = new HiveAppService();
+            app.OverrideAppDataFolder(root);
+            var manager = new CommonPrismTests.TestSettingsManager(app, null);
+            manager.SetFolder(personal, AppFolder.BlocksPersonal);
+            manager.SetFolder(Path.Combine(root, "Group Blocks"), AppFolder.BlocksWorkgroup);
+            var librarian = new LibraryService(app);
+
+            ViewerModule.RegisterBlockBrowser(librarian, app, manager);
+
+            var browser = librarian[WellKnownBrowsers.BlockBrowser];
+            Assert.Equal("Application blocks", browser.FindLibrary(ViewerModule.kApplicationLibraryID).LibraryName);
+            Assert.Equal("Personal blocks", browser.FindLibrary(ViewerModule.kPersonalLibraryID).LibraryName);
+            Assert.Equal("Workgroup blocks", browser.FindLibrary(ViewerModule.kWorkgroupLibraryID).LibraryName);
+            Directory.Delete(root, true);
         }
     }
 }

@@ -77,5 +77,32 @@ namespace Renletec.Module.Viewer.Resources {
                 return ResourceManager.GetString("ID_TEXT_COMPAT_WARNING", resourceCulture);
             }
         }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Application blocks.
+        /// </summary>
+        public static string ID_LIBRARY_APPLICATION {
+            get {
+                return ResourceManager.GetString("ID_LIBRARY_APPLICATION", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Workgroup blocks.
+        /// </summary>
+        public static string ID_LIBRARY_WORKGROUP {
+            get {
+                return ResourceManager.GetString("ID_LIBRARY_WORKGROUP", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Personal blocks.
+        /// </summary>
+        public static string ID_LIBRARY_PERSONAL {
+            get {
+                return ResourceManager.GetString("ID_LIBRARY_PERSONAL", resourceCulture);
+            }
+        }
     }
 }
