@@ -160,7 +160,10 @@ namespace Microsoft.Xaml.Behaviors
         {
             m_event?.RemoveEventHandler(m_source, m_handler);
             m_event = null;
-            m_source = m_associatedObject == null ? null : SourceObject ?? m_associatedObject;
+            // A SourceObject that is set is the source even while its binding gives null; the
+            // associated object is the source only when none is set.
+            var isSourceSet = ReadLocalValue(SourceObjectProperty) != DependencyProperty.UnsetValue;
+            m_source = m_associatedObject == null ? null : isSourceSet ? SourceObject : m_associatedObject;
             if (m_source == null || string.IsNullOrEmpty(EventName))
             {
                 return;
