@@ -1,4 +1,5 @@
 namespace Rig.Module.VSpike.UI {
+    using Renletec.Common.Prism.Interactivity;
     using Renletec.Common.Prism.Services;
     using Prism.Ioc;
     using Rig.GeoExchange;

@@ -11,6 +11,15 @@ namespace Rig.Module.VSpike.UI {
 
     [Module(ModuleName = "VSpike", OnDemand = false)]
     public class VSpikeModule : RenletecInteractiveModule {
+        public override void RegisterTypes(IContainerRegistry containerRegistry) {
+            base.RegisterTypes(containerRegistry);
+
+            // One folder page serves the view and the settings manager's load and save.
+            containerRegistry.RegisterManySingleton<FolderSettingsViewModel>(typeof(ISettingsProvider), typeof(FolderSettingsViewModel));
+            containerRegistry.RegisterDialog<GeoImportDialog>();
+            containerRegistry.RegisterDialog<ImportParamsDialog>();
+        }
+
         protected override void InitializeApplication() {
             base.InitializeApplication();
 

@@ -49,6 +49,10 @@ namespace Prism.Ioc
 
         public static IContainerRegistry RegisterManySingleton<T>(this IContainerRegistry registry, params Type[] serviceTypes)
             => registry.RegisterManySingleton(typeof(T), serviceTypes);
+
+        /// <summary>Registers a dialog's view under its type name (or the name given), the name the dialog service shows it by.</summary>
+        public static void RegisterDialog<TView>(this IContainerRegistry registry, string name = null)
+            => registry.Register(typeof(object), typeof(TView), name ?? typeof(TView).Name);
     }
 
     /// <summary>The application's container, for code that is not handed one.</summary>

@@ -22,6 +22,7 @@ namespace Renletec.Tests
         {
             AdminSettings = new XmlSettingsHive(Root("admin"));
             UserSettings = new XmlSettingsHive(Root("user"));
+            UserDataFolder = Path.Combine(Path.GetTempPath(), "RenletecUser");
         }
 
         public override Guid ProductID => Products.Guids.TaltefenSE;
@@ -54,7 +55,7 @@ namespace Renletec.Tests
 
     public class InfrastructureTests
     {
-        private sealed class Manager : SettingsManager
+        internal sealed class Manager : SettingsManager
         {
             public Manager(IApplicationService appService) : base(appService, null)
             {

@@ -1,6 +1,7 @@
 using Renletec.Common.Prism.Interactivity;
 using Renletec.Common.Prism.Services;
 using Prism.Commands;
+using Prism.Services.Dialogs;
 using Rig.GeoExchange;
 using System;
 using System.Windows.Input;
