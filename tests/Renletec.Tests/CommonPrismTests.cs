@@ -228,7 +228,7 @@ namespace Renletec.Tests
             }
         }
 
-        private sealed class TestSettingsManager : SettingsManager
+        internal sealed class TestSettingsManager : SettingsManager
         {
             public TestSettingsManager(IApplicationService appService, IEventAggregator eventAggregator) : base(appService, eventAggregator)
             {

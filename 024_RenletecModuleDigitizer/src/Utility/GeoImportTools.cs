@@ -4,6 +4,7 @@ using Renletec.Common.Prism.Interactivity;
 using Renletec.Common.Prism.Services;
 using Renletec.Module.Digitizer.Resources;
 using Rig.Interop;
+using GeoFormatCaps = Rig.Interop.Com.ParserCaps;
 
 namespace Renletec.Module.Digitizer.Utility
 {

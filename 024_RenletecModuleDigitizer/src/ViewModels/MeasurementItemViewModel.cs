@@ -18,7 +18,9 @@ using Rig.Interop;
 using Rig.Interop.Core;
 using Rig.Interop.Core.Model;
 using Rig.RenderFarm;
-using Rig.Interop.Wpf.OfflineView;
+using static Rig.Interop.Wpf.OfflineView;
+using GeoFormatCaps = Rig.Interop.Com.ParserCaps;
+using ObservableObject = CommunityToolkit.Mvvm.ComponentModel.ObservableObject;
 
 namespace Renletec.Module.Digitizer.ViewModels
 {

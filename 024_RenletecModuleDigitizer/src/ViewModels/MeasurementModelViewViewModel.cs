@@ -11,6 +11,7 @@ using Renletec.Common.Prism;
 using Renletec.Common.Prism.Interactivity;
 using Renletec.Module.Digitizer.Converters;
 using Rig.Interop.Com;
+using DialogResult = Prism.Services.Dialogs.DialogResult;
 
 namespace Renletec.Module.Digitizer.ViewModels
 {

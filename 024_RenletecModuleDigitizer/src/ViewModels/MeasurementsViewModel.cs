@@ -9,6 +9,7 @@ using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Input;
 using System.Windows.Media;
+using Renletec.Common.Params;
 using Renletec.Common.Prism.Commands;
 using Renletec.Common.Prism.Interactivity;
 using Renletec.Common.Prism.Modularity;
@@ -17,13 +18,14 @@ using Renletec.Common.Utility;
 using Renletec.DAL;
 using Renletec.DAL.Models;
 using Renletec.DAL.Services;
+using Renletec.Infrastructure.Extensions;
 using Renletec.Module.Digitizer.Resources;
 using Renletec.Module.Digitizer.Utility;
 using Renletec.Services;
+using Prism.Commands;
 using Prism.Events;
 using Rig.Interop;
 using Rig.Interop.Core;
-using Rig.Interop.Hardware;
 
 namespace Renletec.Module.Digitizer.ViewModels
 {
@@ -88,6 +90,7 @@ namespace Renletec.Module.Digitizer.ViewModels
             _commandManager.RegisterCommand(kCmdNameToggleSide, new DelegateCommand<MeasurementItemViewModel>(OnToggleSideExecute));
             _commandManager.RegisterCommand(kCmdNameDelete, new DelegateCommand<MeasurementItemViewModel>(OnDeleteExecute, OnDeleteCanExecute));
             _commandManager.RegisterCommand(kCmdName3DView, new DelegateCommand<MeasurementItemViewModel>(OnView3D,OnView3DCanExecute));
+            _commandManager.RegisterCommand(kCmdName3DImport, new DelegateCommand(OnStart3DImportExecute, OnStart3DImportCanExecute));
             this.Measurements = new ReadOnlyObservableCollection<MeasurementItemViewModel>(_measurements);
             this.PreviewBackgroundColor = Colors.Transparent;
             this.Dpi = new DpiScale(1d, 1d);
@@ -519,6 +522,25 @@ namespace Renletec.Module.Digitizer.ViewModels
         private bool OnStart3DImportCanExecute()
         {
             return GeoImportTools.CanImport3D();        
+        }
+
+        /// <summary>
+        /// Each chosen file is added as a measurement in the format of the chosen filter, the way a
+        /// device hands in its data.
+        /// </summary>
+        private void OnStart3DImportExecute()
+        {
+            var selection = this.InteractionService.SelectImportFiles(_settingsManager.GetFolderEnsureLocation(AppFolder.MeshImport));
+            if (selection == null)
+                return;
+
+            foreach (var path in selection.Item2)
+            {
+                using (var data = File.OpenRead(path))
+                {
+                    AddMeasurement(selection.Item1.TypeName, data);
+                }
+            }
         }
 
         private static bool OnView3DCanExecute(MeasurementItemViewModel arg)

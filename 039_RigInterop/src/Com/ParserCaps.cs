@@ -13,5 +13,7 @@ public enum ParserCaps
 	kParserReducesGeo = 0x4,
 	kParserIsInteractive = 0x8,
 	kParserIsAutoImport = 0x10,
-	kParserIsSaveable = kParserCanWrite
+	kParserIsSaveable = kParserCanWrite,
+	Reader = kParserCanRead,
+	Stream = kParserReducesGeo
 }
