@@ -7,6 +7,9 @@ using Renletec.Module.Digitizer.ViewModels;
 
 namespace Renletec.Module.Digitizer.Converters
 {
+    // The WPF style, not the Renletec.Style namespace that comes with 020.
+    using Style = System.Windows.Style;
+
     internal class SourceTagToStyleConverter : IValueConverter
     {
         public Style SpikeStyle { get; set; }
