@@ -1,18 +1,20 @@
 // Stand-in for Microsoft.Xaml.Behaviors.Wpf (not served by any registry here), written from the
 // tree's behaviors and actions (008, 020, 041, 046): each is attached to one object of type T,
 // gets OnAttached and OnDetaching around that, and an action can be switched off with IsEnabled.
-// Triggers (EventTrigger) attached through Interaction.Triggers run trigger actions when an event
-// fires, e.g. an interaction request's Raised.
+// Views attach them in XAML through Interaction.Behaviors and Interaction.Triggers, where an
+// EventTrigger runs its actions with the arguments of an event of its source object (024, 046).
 using System;
+using System.Collections.ObjectModel;
 using System.Collections.Specialized;
+using System.Linq;
+using System.Reflection;
 using System.Windows;
-
-[assembly: System.Windows.Markup.XmlnsDefinition("http://schemas.microsoft.com/xaml/behaviors", "Microsoft.Xaml.Behaviors")]
+using System.Windows.Markup;
 
 namespace Microsoft.Xaml.Behaviors
 {
     /// <summary>Adds behavior to the object it is attached to.</summary>
-    public abstract class Behavior<T> : DependencyObject where T : DependencyObject
+    public abstract class Behavior<T> : DependencyObject, IAttachedObject where T : DependencyObject
     {
         public T AssociatedObject { get; private set; }
 
@@ -43,13 +45,13 @@ namespace Microsoft.Xaml.Behaviors
     }
 
     /// <summary>
-    /// An action run by a trigger on the object the trigger is attached to. Triggers and actions
-    /// are freezables in freezable collections, so their bindings see the owner's DataContext.
+    /// An action run by a trigger on the object it is attached to; it attaches and detaches the
+    /// way a behavior does.
     /// </summary>
-    public abstract class TriggerAction : Freezable
+    public abstract class TriggerAction<T> : Behavior<T>, ITriggerAction where T : DependencyObject
     {
         public static readonly DependencyProperty IsEnabledProperty = DependencyProperty.Register(
-            nameof(IsEnabled), typeof(bool), typeof(TriggerAction), new PropertyMetadata(true));
+            nameof(IsEnabled), typeof(bool), typeof(TriggerAction<T>), new PropertyMetadata(true));
 
         public bool IsEnabled
         {
@@ -57,111 +59,70 @@ namespace Microsoft.Xaml.Behaviors
             set => SetValue(IsEnabledProperty, value);
         }
 
-        protected DependencyObject AssociatedObject { get; private set; }
+        protected abstract void Invoke(object parameter);
 
-        public void Attach(DependencyObject dependencyObject)
-        {
-            AssociatedObject = dependencyObject;
-            OnAttached();
-        }
-
-        public void Detach()
-        {
-            OnDetaching();
-            AssociatedObject = null;
-        }
-
-        internal void CallInvoke(object parameter)
+        void ITriggerAction.CallInvoke(object parameter)
         {
             if (IsEnabled)
             {
                 Invoke(parameter);
             }
         }
-
-        protected virtual void OnAttached()
-        {
-        }
-
-        protected virtual void OnDetaching()
-        {
-        }
-
-        protected abstract void Invoke(object parameter);
-
-        protected override Freezable CreateInstanceCore() => (Freezable)Activator.CreateInstance(GetType());
     }
 
-    /// <summary>A trigger action for an object of type T.</summary>
-    public abstract class TriggerAction<T> : TriggerAction where T : DependencyObject
+    /// <summary>What a behavior, an action and a trigger share: they attach to one object.</summary>
+    public interface IAttachedObject
     {
-        protected new T AssociatedObject => (T)base.AssociatedObject;
+        void Attach(DependencyObject dependencyObject);
+
+        void Detach();
     }
 
-    /// <summary>Runs its actions, in order, when it fires.</summary>
-    public abstract class TriggerBase : Freezable
+    internal interface ITriggerAction : IAttachedObject
     {
-        protected TriggerBase()
+        void CallInvoke(object parameter);
+    }
+
+    /// <summary>Attached objects that follow their owner: each added one is attached to it.</summary>
+    public class AttachedCollection<T> : Collection<T> where T : IAttachedObject
+    {
+        private DependencyObject m_owner;
+
+        internal void Attach(DependencyObject owner)
         {
-            Actions = new TriggerActionCollection();
-        }
-
-        public TriggerActionCollection Actions { get; }
-
-        protected DependencyObject AssociatedObject { get; private set; }
-
-        public void Attach(DependencyObject dependencyObject)
-        {
-            AssociatedObject = dependencyObject;
-            foreach (var action in Actions)
+            m_owner = owner;
+            foreach (var item in this)
             {
-                action.Attach(dependencyObject);
-            }
-            OnAttached();
-        }
-
-        public void Detach()
-        {
-            OnDetaching();
-            foreach (var action in Actions)
-            {
-                action.Detach();
-            }
-            AssociatedObject = null;
-        }
-
-        protected void InvokeActions(object parameter)
-        {
-            foreach (var action in Actions)
-            {
-                action.CallInvoke(parameter);
+                item.Attach(owner);
             }
         }
 
-        protected virtual void OnAttached()
+        protected override void InsertItem(int index, T item)
         {
+            base.InsertItem(index, item);
+            if (m_owner != null)
+            {
+                item.Attach(m_owner);
+            }
         }
-
-        protected virtual void OnDetaching()
-        {
-        }
-
-        protected override Freezable CreateInstanceCore() => (Freezable)Activator.CreateInstance(GetType());
     }
 
     /// <summary>
-    /// Fires when the event EventName of SourceObject (the associated object when none is set) is
-    /// raised, handing the event's args to its actions.
+    /// Runs its actions with the arguments of the event named <see cref="EventName"/> of
+    /// <see cref="SourceObject"/> (of the object it is attached to when no source is set). A
+    /// Freezable, so its bindings see the DataContext of the element that holds it.
     /// </summary>
-    public class EventTrigger : TriggerBase
+    [ContentProperty(nameof(Actions))]
+    public class EventTrigger : Freezable, IAttachedObject
     {
         public static readonly DependencyProperty SourceObjectProperty = DependencyProperty.Register(
-            nameof(SourceObject), typeof(object), typeof(EventTrigger), new PropertyMetadata(null, (d, e) => ((EventTrigger)d).Resubscribe()));
+            nameof(SourceObject), typeof(object), typeof(EventTrigger), new PropertyMetadata(null, (d, e) => ((EventTrigger)d).Subscribe()));
 
+        private static readonly MethodInfo s_onEvent = typeof(EventTrigger).GetMethod(nameof(OnEvent), BindingFlags.Instance | BindingFlags.NonPublic);
+        private DependencyObject m_associatedObject;
         private object m_source;
+        private EventInfo m_event;
         private Delegate m_handler;
-
-        public string EventName { get; set; }
 
         public object SourceObject
         {
@@ -169,69 +130,115 @@ namespace Microsoft.Xaml.Behaviors
             set => SetValue(SourceObjectProperty, value);
         }
 
-        protected override void OnAttached() => Resubscribe();
+        public string EventName { get; set; }
 
-        protected override void OnDetaching() => Unsubscribe();
+        public AttachedCollection<IAttachedObject> Actions { get; } = new AttachedCollection<IAttachedObject>();
 
-        private void Resubscribe()
+        public void Attach(DependencyObject dependencyObject)
         {
-            Unsubscribe();
-            m_source = SourceObject ?? AssociatedObject;
-            var info = m_source?.GetType().GetEvent(EventName);
-            if (info == null)
+            m_associatedObject = dependencyObject;
+            Actions.Attach(dependencyObject);
+            Subscribe();
+        }
+
+        public void Detach()
+        {
+            m_associatedObject = null;
+            Subscribe();
+            foreach (var action in Actions)
             {
-                m_source = null;
+                action.Detach();
+            }
+        }
+
+        protected override Freezable CreateInstanceCore()
+        {
+            return new EventTrigger();
+        }
+
+        private void Subscribe()
+        {
+            m_event?.RemoveEventHandler(m_source, m_handler);
+            m_event = null;
+            m_source = m_associatedObject == null ? null : SourceObject ?? m_associatedObject;
+            if (m_source == null || string.IsNullOrEmpty(EventName))
+            {
                 return;
             }
 
-            var invoke = GetType().GetMethod(nameof(OnEvent), System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
-            m_handler = Delegate.CreateDelegate(info.EventHandlerType, this, invoke);
-            info.AddEventHandler(m_source, m_handler);
+            m_event = m_source.GetType().GetEvent(EventName)
+                ?? throw new ArgumentException($"{m_source.GetType()} has no event {EventName}.");
+            m_handler = Delegate.CreateDelegate(m_event.EventHandlerType, this, s_onEvent);
+            m_event.AddEventHandler(m_source, m_handler);
         }
 
-        private void Unsubscribe()
+        private void OnEvent(object sender, EventArgs e)
         {
-            if (m_source != null)
+            foreach (var action in Actions.OfType<ITriggerAction>().ToArray())
             {
-                m_source.GetType().GetEvent(EventName).RemoveEventHandler(m_source, m_handler);
-                m_source = null;
+                action.CallInvoke(e);
             }
         }
-
-        private void OnEvent(object sender, EventArgs e) => InvokeActions(e);
     }
 
-    public sealed class TriggerActionCollection : FreezableCollection<TriggerAction>
-    {
-    }
-
-    /// <summary>The triggers of one object; a trigger added here is attached to it.</summary>
-    public sealed class TriggerCollection : FreezableCollection<TriggerBase>
-    {
-    }
-
-    /// <summary>Holds the attached Triggers collection of an object.</summary>
+    /// <summary>The XAML attachment of behaviors and triggers to an element.</summary>
     public static class Interaction
     {
+        private static readonly DependencyProperty BehaviorsProperty = DependencyProperty.RegisterAttached(
+            "ShadowBehaviors", typeof(AttachedCollection<IAttachedObject>), typeof(Interaction), new PropertyMetadata(null));
+
         private static readonly DependencyProperty TriggersProperty = DependencyProperty.RegisterAttached(
             "ShadowTriggers", typeof(TriggerCollection), typeof(Interaction), new PropertyMetadata(null));
+
+        public static AttachedCollection<IAttachedObject> GetBehaviors(DependencyObject obj)
+        {
+            var behaviors = (AttachedCollection<IAttachedObject>)obj.GetValue(BehaviorsProperty);
+            if (behaviors == null)
+            {
+                behaviors = new AttachedCollection<IAttachedObject>();
+                behaviors.Attach(obj);
+                obj.SetValue(BehaviorsProperty, behaviors);
+            }
+            return behaviors;
+        }
 
         public static TriggerCollection GetTriggers(DependencyObject obj)
         {
             var triggers = (TriggerCollection)obj.GetValue(TriggersProperty);
             if (triggers == null)
             {
-                triggers = new TriggerCollection();
-                ((INotifyCollectionChanged)triggers).CollectionChanged += (s, e) =>
-                {
-                    foreach (TriggerBase trigger in e.NewItems ?? new TriggerBase[0])
-                    {
-                        trigger.Attach(obj);
-                    }
-                };
+                // Set as the element's value so the triggers inherit its DataContext.
+                triggers = new TriggerCollection(obj);
                 obj.SetValue(TriggersProperty, triggers);
             }
             return triggers;
+        }
+    }
+
+    /// <summary>An element's event triggers; each added one is attached to the element.</summary>
+    public sealed class TriggerCollection : FreezableCollection<EventTrigger>
+    {
+        private readonly DependencyObject m_owner;
+
+        public TriggerCollection()
+        {
+        }
+
+        internal TriggerCollection(DependencyObject owner)
+        {
+            m_owner = owner;
+            ((INotifyCollectionChanged)this).CollectionChanged += (s, e) =>
+            {
+                foreach (var trigger in e.NewItems?.Cast<EventTrigger>() ?? Enumerable.Empty<EventTrigger>())
+                {
+                    trigger.Attach(m_owner);
+                }
+            };
+        }
+
+        protected override Freezable CreateInstanceCore()
+        {
+            return new TriggerCollection();
         }
     }
 }
