@@ -22,6 +22,7 @@ namespace Renletec.Tests
         {
             AdminSettings = new XmlSettingsHive(Root("admin"));
             UserSettings = new XmlSettingsHive(Root("user"));
+            UserDataFolder = Path.Combine(Path.GetTempPath(), "RenletecUser");
         }
 
         public override Guid ProductID => Products.Guids.TaltefenSE;
