@@ -79,24 +79,31 @@ namespace Prism.Regions.Behaviors
             }
         }
 
-        private bool TryRegister()
+        /// <summary>The manager set on the element or the nearest element above it, if any.</summary>
+        internal static IRegionManager FindRegionManager(DependencyObject element)
         {
-            for (var element = HostControl; element != null; element = GetParent(element))
+            for (; element != null; element = GetParent(element))
             {
                 var manager = RegionManager.GetRegionManager(element);
                 if (manager != null)
                 {
-                    // A second control naming the same region leaves the first one registered.
-                    if (!manager.Regions.ContainsRegionWithName(Region.Name))
-                    {
-                        manager.Regions.Add(Region);
-                    }
-
-                    return true;
+                    return manager;
                 }
             }
 
-            return false;
+            return null;
+        }
+
+        private bool TryRegister()
+        {
+            var manager = FindRegionManager(HostControl);
+            // A second control naming the same region leaves the first one registered.
+            if (manager != null && !manager.Regions.ContainsRegionWithName(Region.Name))
+            {
+                manager.Regions.Add(Region);
+            }
+
+            return manager != null;
         }
 
         private static DependencyObject GetParent(DependencyObject element)

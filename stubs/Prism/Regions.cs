@@ -1,7 +1,7 @@
 // Stand-in for Prism's regions (Prism.Wpf, not served by any registry here), written from the
 // tree's callers: 004's ZoneRegion, adapters and behaviors, 020's zone navigation and 028's views.
-// A region is made when a control gets a region name, its views are kept sorted by their
-// [ViewSortHint], and it joins the region manager found on the control or an element above it.
+// A region is made when a control with a region name finds a region manager on itself or an
+// element above it, joins that manager, and keeps its views sorted by their [ViewSortHint].
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -482,12 +482,35 @@ namespace Prism.Regions
 
         public static void SetRegionManager(DependencyObject element, IRegionManager value) => element.SetValue(RegionManagerProperty, value);
 
-        /// <summary>The control's adapter makes its region; its behaviors then join it to a manager.</summary>
+        /// <summary>
+        /// The control's adapter makes its region once a region manager is set on the control or
+        /// an element above it (Prism's delayed region creation), so the region joins that manager
+        /// before its other behaviors attach; until then the control waits, for its Loaded event or
+        /// for a manager to be set.
+        /// </summary>
         private static void OnRegionNameChanged(DependencyObject element, DependencyPropertyChangedEventArgs e)
         {
             if (e.NewValue is string name && ContainerLocator.Container != null && !DesignerProperties.GetIsInDesignMode(element))
             {
-                ContainerLocator.Container.Resolve<RegionAdapterMappings>().GetMapping(element.GetType()).Initialize(element, name);
+                s_waiting.Add(new KeyValuePair<DependencyObject, string>(element, name));
+                if (element is FrameworkElement control)
+                {
+                    control.Loaded += (s, a) => CreateWaitingRegions();
+                }
+
+                CreateWaitingRegions();
+            }
+        }
+
+        private static void CreateWaitingRegions()
+        {
+            foreach (var waiting in s_waiting.Where(w => RegionManagerRegistrationBehavior.FindRegionManager(w.Key) != null).ToList())
+            {
+                // A region made here can bring views whose regions are made in the meantime.
+                if (s_waiting.Remove(waiting))
+                {
+                    ContainerLocator.Container.Resolve<RegionAdapterMappings>().GetMapping(waiting.Key.GetType()).Initialize(waiting.Key, waiting.Value);
+                }
             }
         }
 
@@ -496,9 +519,12 @@ namespace Prism.Regions
         {
             if (e.NewValue != null)
             {
+                CreateWaitingRegions();
                 RegionManagerRegistrationBehavior.RegisterPending();
             }
         }
+
+        private static readonly List<KeyValuePair<DependencyObject, string>> s_waiting = new List<KeyValuePair<DependencyObject, string>>();
     }
 
     public interface IRegionBehavior
