@@ -35,6 +35,8 @@ namespace Renletec.DAL.SingleFile
             containerRegistry.RegisterSingleton<IProductionDAService, ProductionDAService>();
             containerRegistry.RegisterManySingleton<WorkflowDAService>(typeof(IWorkflowDAService), typeof(IWorkflowDAService2));
             containerRegistry.RegisterManySingleton<SearchService>(typeof(ISearchService), typeof(ISearchService2));
+            // The SE edition's data files name this extension; they are imported into this store.
+            containerRegistry.RegisterSingleton<IExchangeImportExtension, RalmeLorImportExtension>();
 
             // Every service deriving from DAServiceBase gets Initialize after construction, so one
             // created while the dataset is already running reports itself started.

@@ -27,6 +27,11 @@ namespace Renletec.DAL.Ioc
 				DryIoc.Reuse.Singleton,
 				made: DryIoc.Parameters.Of.Type<IAttachmentDAService>(ifUnresolved: DryIoc.IfUnresolved.ReturnDefault));
 
+			// The program's own exchange file: the one writer, and among the format modules'
+			// readers the one resolved by its URI.
+			containerRegistry.GetContainer().Register(typeof(IExchangeFormatWriter), typeof(NativeExchangeFormat), DryIoc.Reuse.Singleton);
+			containerRegistry.GetContainer().Register(typeof(IExchangeFormatReader), typeof(NativeExchangeFormat), DryIoc.Reuse.Singleton, serviceKey: NativeExchangeFormat.kUri);
+
 			var productID = containerRegistry.GetProductID();
 			// The location manager exists only for this one product, so other products must not
 			// depend on it.

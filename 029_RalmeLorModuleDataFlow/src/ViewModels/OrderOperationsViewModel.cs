@@ -3,6 +3,7 @@ using System.ComponentModel;
 using System.Windows;
 using System.Windows.Input;
 using BLToolkit.EditableObjects;
+using Renletec.Common.Prism.Interactivity;
 using Renletec.Common.Prism.Services;
 using Renletec.DAL;
 using Renletec.DAL.Models;
@@ -122,7 +123,7 @@ namespace RalmeLor.Module.DataFlow.ViewModels {
                 // state is re-evaluated.
                 RefreshCommandsCanExecute();
                 InteractionService.SafeShowPopup(Renletec.Common.Resources.Messages.ID_S_RECORD_COPIED);
-            } catch (Renletec.DAL.EntityNotFoundException) {
+            } catch (Renletec.DAL.EntityNotFoundException<OrderEntity>) {
                 InteractionService.SafeShowMessage(Renletec.Common.Resources.Messages.ID_E_RECORD_NOTFOUND, MessageBoxButton.OK, MessageBoxImage.Error);
             } catch (Renletec.DAL.EntityException) {
                 InteractionService.SafeShowMessage(Renletec.Common.Resources.Messages.ID_E_COPY_FAILED, MessageBoxButton.OK, MessageBoxImage.Error);
