@@ -24,7 +24,7 @@ namespace Renletec.Module.CompactView
     /// <summary>
     /// Represents module with compact views.
     /// </summary>
-    [Module(ModuleName = "Compact view module")]
+    [global::Prism.Modularity.Module(ModuleName = "Compact view module")]
     [Renletec.Common.Prism.Modularity.ModuleResourceAttribute("/Renletec.Module.CompactView;Component/Views/OrderCompactView.xaml")]
     public class CompactViewModule : RenletecInteractiveModule
     {

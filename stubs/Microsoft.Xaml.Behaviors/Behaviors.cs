@@ -99,6 +99,7 @@ namespace Microsoft.Xaml.Behaviors
     }
 
     /// <summary>Runs its actions, in order, when it fires.</summary>
+    [System.Windows.Markup.ContentProperty(nameof(Actions))]
     public abstract class TriggerBase : Freezable
     {
         protected TriggerBase()

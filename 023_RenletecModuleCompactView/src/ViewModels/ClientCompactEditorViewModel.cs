@@ -101,14 +101,14 @@ namespace Renletec.Module.CompactView.ViewModels
         {
             // A new capture model is made on each click, with its own ImageCaptured subscription
             // to this view model.
-            CameraCaptureViewModel vm = new CameraCaptureViewModel(HardwareManager, allowAnnotation: false, autoHideVideoSignal: false);
+            CameraCaptureViewModel vm = new CameraCaptureViewModel(HardwareManager, enablePresets: false, enableSideSelection: false);
             vm.ImageCaptured += OnCameraImageCaptured;
 
             m_reqOpenCameraCapture.ShowDialog(vm);
         }
         private void OnAddPhotoFromScannerExecute()
         {
-            ScannerCaptureViewModel vm = new ScannerCaptureViewModel(HardwareManager, allowAnnotation: false);
+            ScannerCaptureViewModel vm = new ScannerCaptureViewModel(HardwareManager, enableLRSplit: false);
             // The scanner reuses the camera handler; both are CaptureViewModel senders, and that
             // handler reads the image from the sender.
             vm.ImageCaptured += OnCameraImageCaptured;
