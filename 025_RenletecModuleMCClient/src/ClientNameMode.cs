@@ -8,5 +8,7 @@ namespace Renletec.Module.MC.Client
         NoName,
         Scrambled,
         Full,
+        // The name the production-start listener (WorkflowListener) uses.
+        None = NoName,
     }
 }

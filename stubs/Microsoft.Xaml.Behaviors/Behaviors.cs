@@ -98,7 +98,8 @@ namespace Microsoft.Xaml.Behaviors
         protected new T AssociatedObject => (T)base.AssociatedObject;
     }
 
-    /// <summary>Runs its actions, in order, when it fires.</summary>
+    /// <summary>Runs its actions, in order, when it fires; in XAML they are its content.</summary>
+    [System.Windows.Markup.ContentProperty(nameof(Actions))]
     public abstract class TriggerBase : Freezable
     {
         protected TriggerBase()

@@ -60,7 +60,7 @@ namespace Renletec.Module.MC.Client.Orchestration
         protected override bool ConfirmContinueOnNoModel()
         {
             InteractivityServiceExtensions.SafeShowMessage(viewModel.InteractionService,
-                Resources.Messages.ID_E_NO_MODEL, System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Hand);
+                Module.MC.Client.Resources.Messages.ID_E_NO_MODEL, System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Hand);
             return false;
         }
 

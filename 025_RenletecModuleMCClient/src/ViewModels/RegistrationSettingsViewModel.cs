@@ -6,8 +6,6 @@ using Renletec.Common.Prism.Services;
 using Renletec.Common.Utility;
 using Renletec.Common.Utility.Mapi;
 using Renletec.DAL;
-using Renletec.DAL.Localization;
-using Renletec.DAL.Maintenance;
 using Renletec.DAL.Models;
 using Renletec.Infrastructure;
 using Renletec.Infrastructure.Extensions;
