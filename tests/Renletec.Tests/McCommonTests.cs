@@ -16,7 +16,7 @@ namespace Renletec.Tests
             XsdPathResolver.Create(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Schema"));
         }
 
-        private static MemoryStream Registration()
+        internal static MemoryStream Registration()
         {
             var subscriber = InstanceOf<ClientEntity>.Create();
             subscriber.InitNew();
