@@ -6,19 +6,16 @@ namespace Renletec.Common.Prism.Commands
     public static class DelegateCommandExtensions
     {
         /// <summary>
-        /// Posts the refresh to the given context, usually the UI thread's; without one it runs
-        /// here.
+        /// Posts the command's CanExecuteChanged to the context (the UI thread's), for state changes
+        /// reported on other threads.
         /// </summary>
-        public static void RaiseCanExecuteChangedAsync(this DelegateCommandBase command, SynchronizationContext syncContext)
+        public static void RaiseCanExecuteChanged(this DelegateCommandBase command, SynchronizationContext context)
         {
-            if (syncContext != null)
-            {
-                syncContext.Post(_ => command.RaiseCanExecuteChanged(), null);
-            }
-            else
-            {
-                command.RaiseCanExecuteChanged();
-            }
+            context.Post(_ => command.RaiseCanExecuteChanged(), null);
         }
+
+        /// <summary>The name 025 calls the same refresh by.</summary>
+        public static void RaiseCanExecuteChangedAsync(this DelegateCommandBase command, SynchronizationContext context)
+            => command.RaiseCanExecuteChanged(context);
     }
 }
