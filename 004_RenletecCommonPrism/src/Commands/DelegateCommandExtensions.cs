@@ -13,5 +13,9 @@ namespace Renletec.Common.Prism.Commands
         {
             context.Post(_ => command.RaiseCanExecuteChanged(), null);
         }
+
+        /// <summary>The name 025 calls the same refresh by.</summary>
+        public static void RaiseCanExecuteChangedAsync(this DelegateCommandBase command, SynchronizationContext context)
+            => command.RaiseCanExecuteChanged(context);
     }
 }
