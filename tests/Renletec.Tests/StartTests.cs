@@ -81,39 +81,31 @@ namespace Renletec.Tests
         }
 
         /// <summary>
-        /// The program's folder as the build leaves it, in a domain of its own whose base is that
-        /// folder, as the program's is: its module catalog finds every module part there.
+        /// The program's folder as the build leaves it: the module catalog the App builds over its
+        /// module folders finds every module part there.
         /// </summary>
         [Fact]
         public void TheModuleCatalogFindsEveryModulePartInTheProgramsModuleFolders()
         {
             var tests = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory.TrimEnd(Path.DirectorySeparatorChar));
             var program = Path.Combine(tests.Parent.Parent.Parent.Parent.Parent.FullName, "001_Renletec", "bin", tests.Parent.Name, tests.Name);
-            var domain = AppDomain.CreateDomain("Renletec", null, new AppDomainSetup { ApplicationBase = program });
-            try
-            {
-                var scan = (CatalogScan)domain.CreateInstanceFromAndUnwrap(typeof(CatalogScan).Assembly.Location, typeof(CatalogScan).FullName);
-                Assert.Equal(
-                    new[] { "Standalone DAL", "Hardware manager", "Library browser", "Digitizer", "Engine settings", "Print", "Viewer", "VSpike" },
-                    scan.Modules(Path.Combine(program, "Modules2")));
-                Assert.Equal(
-                    new[] { "Brarivan DX format", "COSINOS ORTHOCalc DX format", "mmOrthosoft DX format", "Renrotor DX format" },
-                    scan.Modules(Path.Combine(program, "Exchange")));
-            }
-            finally
-            {
-                AppDomain.Unload(domain);
-            }
+            Assert.Equal(
+                new[]
+                {
+                    "Data flow", "Standalone DAL", "Hardware manager", "Library browser", "Compact view module", "Digitizer",
+                    "Engine settings", "MillCenter client", "Print", "Viewer", "VSpike",
+                },
+                Modules(Path.Combine(program, "Modules2")));
+            Assert.Equal(
+                new[] { "Brarivan DX format", "COSINOS ORTHOCalc DX format", "mmOrthosoft DX format", "Renrotor DX format" },
+                Modules(Path.Combine(program, "Exchange")));
         }
 
-        public sealed class CatalogScan : MarshalByRefObject
+        private static string[] Modules(string folder)
         {
-            public string[] Modules(string folder)
-            {
-                var catalog = new DirectoryModuleCatalog { ModulePath = folder };
-                catalog.Initialize();
-                return catalog.Modules.Select(m => m.ModuleName).ToArray();
-            }
+            var catalog = new DirectoryModuleCatalog { ModulePath = folder };
+            catalog.Initialize();
+            return catalog.Modules.Select(m => m.ModuleName).ToArray();
         }
     }
 }
