@@ -7,7 +7,6 @@ using Prism.Ioc;
 using Prism.Modularity;
 using Renletec.Common.Params;
 using Renletec.Common.Prism.Services;
-using Renletec.Infrastructure;
 using Renletec.Infrastructure.Extensions;
 using Renletec.Module.Digitizer;
 using Renletec.Module.Digitizer.ViewModels;
