@@ -25,13 +25,13 @@ namespace Renletec.Infrastructure.Interactivity.Extensions
       containerRegistry.Register( typeof( IDialogWindow ), typeof( DialogWindow ), DialogWindow.kWindowName );
 
       // Dialog contents are resolved by their type's name (RenletecInteractivityService.ShowDialog).
-      RegisterDialog<MessageBoxView>( containerRegistry );
-      RegisterDialog<AboutDialog>( containerRegistry );
-      RegisterDialog<CameraCaptureDialog>( containerRegistry );
-      RegisterDialog<ScannerCaptureDialog>( containerRegistry );
-      RegisterDialog<ConfirmNavigationDialog>( containerRegistry );
-      RegisterDialog<ConfirmOverwriteDialog>( containerRegistry );
-      RegisterDialog<SelectWorkflowDialog>( containerRegistry );
+      containerRegistry.RegisterDialog<MessageBoxView>();
+      containerRegistry.RegisterDialog<AboutDialog>();
+      containerRegistry.RegisterDialog<CameraCaptureDialog>();
+      containerRegistry.RegisterDialog<ScannerCaptureDialog>();
+      containerRegistry.RegisterDialog<ConfirmNavigationDialog>();
+      containerRegistry.RegisterDialog<ConfirmOverwriteDialog>();
+      containerRegistry.RegisterDialog<SelectWorkflowDialog>();
 
       containerRegistry.RegisterManySingleton<RenletecInteractivityService>( typeof( IInteractivityService ), typeof( Rig.Interop.Com.IInteractivityService ) );
       containerRegistry.RegisterManySingleton<RenletecKeyBindingService>( typeof( IKeyBindingService ), typeof( ISettingsProvider ) );
@@ -40,11 +40,6 @@ namespace Renletec.Infrastructure.Interactivity.Extensions
       // Named, so that the hardware manager resolves both factories.
       containerRegistry.Register( typeof( IDeviceViewModelFactory ), typeof( CameraDeviceViewModelFactory ), nameof( CameraDeviceViewModelFactory ) );
       containerRegistry.Register( typeof( IDeviceViewModelFactory ), typeof( ScannerDeviceViewModelFactory ), nameof( ScannerDeviceViewModelFactory ) );
-    }
-
-    private static void RegisterDialog<TView>( IContainerRegistry containerRegistry )
-    {
-      containerRegistry.Register( typeof( object ), typeof( TView ), typeof( TView ).Name );
     }
   }
 }
