@@ -33,35 +33,19 @@ namespace Renletec.Common.Utility.Windows
 
         public static bool GetCanUserHideColumns(DataGrid grid) => (bool)grid.GetValue(CanUserHideColumnsProperty);
 
-        public static void SetCanUserHideColumns(DataGrid grid, bool value) => grid.SetValue(CanUserHideColumnsProperty, value);
-
         public static ContextMenu GetHeaderContextMenu(DataGrid grid) => (ContextMenu)grid.GetValue(HeaderContextMenuProperty);
-
-        public static void SetHeaderContextMenu(DataGrid grid, ContextMenu value) => grid.SetValue(HeaderContextMenuProperty, value);
 
         public static object GetColumnVisibilityHeader(DataGrid grid) => grid.GetValue(ColumnVisibilityHeaderProperty);
 
-        public static void SetColumnVisibilityHeader(DataGrid grid, object value) => grid.SetValue(ColumnVisibilityHeaderProperty, value);
-
         public static object GetColumnVisibilityIcon(DataGrid grid) => grid.GetValue(ColumnVisibilityIconProperty);
-
-        public static void SetColumnVisibilityIcon(DataGrid grid, object value) => grid.SetValue(ColumnVisibilityIconProperty, value);
 
         public static bool GetEnableShowAll(DataGrid grid) => (bool)grid.GetValue(EnableShowAllProperty);
 
-        public static void SetEnableShowAll(DataGrid grid, bool value) => grid.SetValue(EnableShowAllProperty, value);
-
         public static bool GetEnableResizeToFit(DataGrid grid) => (bool)grid.GetValue(EnableResizeToFitProperty);
-
-        public static void SetEnableResizeToFit(DataGrid grid, bool value) => grid.SetValue(EnableResizeToFitProperty, value);
 
         public static object GetShowAllHeader(DataGrid grid) => grid.GetValue(ShowAllHeaderProperty);
 
-        public static void SetShowAllHeader(DataGrid grid, object value) => grid.SetValue(ShowAllHeaderProperty, value);
-
         public static object GetResizeToFitHeader(DataGrid grid) => grid.GetValue(ResizeToFitHeaderProperty);
-
-        public static void SetResizeToFitHeader(DataGrid grid, object value) => grid.SetValue(ResizeToFitHeaderProperty, value);
 
         #endregion
 
@@ -79,19 +63,11 @@ namespace Renletec.Common.Utility.Windows
 
         public static bool GetCanUserHideColumn(DataGridColumn column) => (bool)column.GetValue(CanUserHideColumnProperty);
 
-        public static void SetCanUserHideColumn(DataGridColumn column, bool value) => column.SetValue(CanUserHideColumnProperty, value);
-
         public static DataGridLength GetDefaultWidth(this DataGridColumn column) => (DataGridLength)column.GetValue(DefaultWidthProperty);
-
-        public static void SetDefaultWidth(DataGridColumn column, DataGridLength value) => column.SetValue(DefaultWidthProperty, value);
 
         public static Visibility GetDefaultVisibility(this DataGridColumn column) => (Visibility)column.GetValue(DefaultVisibilityProperty);
 
-        public static void SetDefaultVisibility(DataGridColumn column, Visibility value) => column.SetValue(DefaultVisibilityProperty, value);
-
         public static ListSortDirection? GetDefaultSortDirection(this DataGridColumn column) => (ListSortDirection?)column.GetValue(DefaultSortDirectionProperty);
-
-        public static void SetDefaultSortDirection(DataGridColumn column, ListSortDirection? value) => column.SetValue(DefaultSortDirectionProperty, value);
 
         #endregion
 

@@ -22,11 +22,6 @@ namespace Renletec.Common.Utility.Windows
             return element != null && (bool)element.GetValue(MoveToLastOnFocusProperty);
         }
 
-        public static void SetMoveToLastOnFocus(DependencyObject element, bool value)
-        {
-            element.SetValue(MoveToLastOnFocusProperty, value);
-        }
-
         /// <summary>
         /// The first descendant of type <typeparamref name="T"/> in the visual tree, depth first,
         /// or null.
