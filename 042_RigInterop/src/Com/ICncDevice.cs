@@ -39,13 +39,13 @@ namespace Rig.Interop.Com
 	public enum CncDriveOptions
 	{
 		/// <summary>
-		/// Z-axis drive skiping.
-		/// </summary>
-		/// <summary>
 		/// Plain drive, no option set.
 		/// </summary>
 		kCncDriveNormal = 0x0,
 
+		/// <summary>
+		/// Z-axis drive skiping.
+		/// </summary>
 		kCncIgnoreZ = 0x1,
 	}
 
