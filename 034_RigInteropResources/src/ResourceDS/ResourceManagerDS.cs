@@ -77,7 +77,6 @@ namespace Rig.Interop.Resources.ResourceDS
 
 			public Guid LibraryID => (Guid) this["LibraryID"];
 			public string LibraryName => (string) this["LibraryName"];
-			public bool IsReadOnly => (bool) this["IsReadOnly"];
 			public object ResourceAccessor => this["ResourceAccessor"];
 			public bool IsVisible => (bool) this["IsVisible"];
 		}
@@ -88,7 +87,6 @@ namespace Rig.Interop.Resources.ResourceDS
 
 			public Guid ResourceID => (Guid) this["ResourceID"];
 			public Guid LibraryID => (Guid) this["LibraryID"];
-			public string ResourceName => (string) this["ResourceName"];
 			public int ResourceVersion => (int) this["ResourceVersion"];
 			public object ResourceObject => this["ResourceObject"];
 		}
