@@ -9,8 +9,6 @@ namespace Renletec.DAL.SingleFile.Resources {
         
         private static global::System.Resources.ResourceManager resourceMan;
         
-        private static global::System.Globalization.CultureInfo resourceCulture;
-
         [global::System.Diagnostics.CodeAnalysis.SuppressMessageAttribute("Microsoft.Performance", "CA1811:AvoidUncalledPrivateCode")]
         internal Salutation() {
         }
@@ -26,38 +24,6 @@ namespace Renletec.DAL.SingleFile.Resources {
                     resourceMan = temp;
                 }
                 return resourceMan;
-            }
-        }
-        
-        /// <summary>
-        ///   Overrides the current thread's CurrentUICulture property for all
-        ///   resource lookups using this strongly typed resource class.
-        /// </summary>
-        [global::System.ComponentModel.EditorBrowsableAttribute(global::System.ComponentModel.EditorBrowsableState.Advanced)]
-        internal static global::System.Globalization.CultureInfo Culture {
-            get {
-                return resourceCulture;
-            }
-            set {
-                resourceCulture = value;
-            }
-        }
-        
-        /// <summary>
-        ///   Looks up a localized string similar to Herr.
-        /// </summary>
-        internal static string SALUTATION_MR {
-            get {
-                return ResourceManager.GetString("SALUTATION_MR", resourceCulture);
-            }
-        }
-        
-        /// <summary>
-        ///   Looks up a localized string similar to Frau.
-        /// </summary>
-        internal static string SALUTATION_MRS {
-            get {
-                return ResourceManager.GetString("SALUTATION_MRS", resourceCulture);
             }
         }
     }

@@ -9,8 +9,6 @@ namespace Renletec.DAL.SingleFile.Resources {
         
         private static global::System.Resources.ResourceManager resourceMan;
         
-        private static global::System.Globalization.CultureInfo resourceCulture;
-
         [global::System.Diagnostics.CodeAnalysis.SuppressMessageAttribute("Microsoft.Performance", "CA1811:AvoidUncalledPrivateCode")]
         internal ShoeType() {
         }
@@ -26,56 +24,6 @@ namespace Renletec.DAL.SingleFile.Resources {
                     resourceMan = temp;
                 }
                 return resourceMan;
-            }
-        }
-        
-        /// <summary>
-        ///   Overrides the current thread's CurrentUICulture property for all
-        ///   resource lookups using this strongly typed resource class.
-        /// </summary>
-        [global::System.ComponentModel.EditorBrowsableAttribute(global::System.ComponentModel.EditorBrowsableState.Advanced)]
-        internal static global::System.Globalization.CultureInfo Culture {
-            get {
-                return resourceCulture;
-            }
-            set {
-                resourceCulture = value;
-            }
-        }
-        
-        /// <summary>
-        ///   Looks up a localized string similar to Business.
-        /// </summary>
-        internal static string SHOE_TYPE_BUSINESS {
-            get {
-                return ResourceManager.GetString("SHOE_TYPE_BUSINESS", resourceCulture);
-            }
-        }
-        
-        /// <summary>
-        ///   Looks up a localized string similar to Casual.
-        /// </summary>
-        internal static string SHOE_TYPE_CASUAL {
-            get {
-                return ResourceManager.GetString("SHOE_TYPE_CASUAL", resourceCulture);
-            }
-        }
-        
-        /// <summary>
-        ///   Looks up a localized string similar to Safety.
-        /// </summary>
-        internal static string SHOE_TYPE_SAFETY {
-            get {
-                return ResourceManager.GetString("SHOE_TYPE_SAFETY", resourceCulture);
-            }
-        }
-        
-        /// <summary>
-        ///   Looks up a localized string similar to Sport.
-        /// </summary>
-        internal static string SHOE_TYPE_SPORT {
-            get {
-                return ResourceManager.GetString("SHOE_TYPE_SPORT", resourceCulture);
             }
         }
     }
