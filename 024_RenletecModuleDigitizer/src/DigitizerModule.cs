@@ -25,9 +25,8 @@ namespace Renletec.Module.Digitizer
         {
             base.RegisterTypes(containerRegistry);
 
-            // One measurement list serves the zone's views, the digitizers and the modules that
-            // bring in measurements of their own.
-            containerRegistry.RegisterManySingleton<MeasurementsViewModel>(typeof(MeasurementsViewModel), typeof(IMeasurementPoolExtensibility));
+            // One measurement list serves the zone's views and the digitizers.
+            containerRegistry.RegisterSingleton<MeasurementsViewModel>();
             containerRegistry.RegisterManySingleton<DigitizerViewModelFactory>(typeof(IDeviceViewModelFactory));
             containerRegistry.RegisterManySingleton<DigitizerSettingsViewModel>(typeof(ISettingsProvider), typeof(DigitizerSettingsViewModel));
 

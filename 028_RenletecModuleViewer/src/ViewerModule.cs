@@ -34,10 +34,10 @@ namespace Renletec.Module.Viewer
         {
             base.RegisterTypes(containerRegistry);
 
-            // The main view hands its two 3D views to the one instance other modules read them from.
-            containerRegistry.RegisterManySingleton<ModellerViewExtensibility>(typeof(ModellerViewExtensibility), typeof(IModellerViewExtensibility));
+            // The main view hands its two 3D views to this one instance.
+            containerRegistry.RegisterSingleton<ModellerViewExtensibility>();
             // The main view, the toolbars of both sides and the warning share one view model.
-            containerRegistry.RegisterManySingleton<ViewerViewModel>(typeof(ViewerViewModel), typeof(IModellerExtensibility));
+            containerRegistry.RegisterSingleton<ViewerViewModel>();
             // Saved with the other settings, so the zoom the views were left at is kept.
             containerRegistry.GetContainer().RegisterDelegate<ISettingsProvider>(_ => SettingsHelper.Settings);
 

@@ -16,9 +16,6 @@ namespace Renletec.Services
         /// <summary>Shortcuts by ID; an unknown ID throws KeyNotFoundException.</summary>
         IDictionary<string, ShortcutKeyBinding> Shortcut { get; }
 
-        /// <summary>Groups by ID.</summary>
-        IDictionary<string, ShortcutGroupDescriptor> Group { get; }
-
         /// <summary>Returns the group of that ID, registering it first when it is new.</summary>
         ShortcutGroupDescriptor RegisterGroup(string groupID);
 

@@ -13,8 +13,6 @@ namespace Renletec.Services
         /// <summary>Registers the browser under the name and loads the libraries of its scan locations.</summary>
         void RegisterLibraryBrowser(string browserName, LibraryBrowserRegistration regInfo);
 
-        void UnregisterLibraryBrowser(string browserName);
-
         bool ContainsBrowser(string browserName);
     }
 }

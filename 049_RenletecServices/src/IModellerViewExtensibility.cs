@@ -8,9 +8,5 @@ namespace Renletec.Services
     public interface IModellerViewExtensibility
     {
         void SetView(D3DView leftView, D3DView rightView);
-
-        D3DView LeftView { get; }
-
-        D3DView RightView { get; }
     }
 }
