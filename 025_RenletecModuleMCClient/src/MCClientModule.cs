@@ -43,8 +43,8 @@ namespace Renletec.Module.MC.Client
 
             // The interactivity service shows a dialog by its view's type name (020 registers the
             // workflow selector's).
-            containerRegistry.Register(typeof(object), typeof(ExportDialog), nameof(ExportDialog));
-            containerRegistry.Register(typeof(object), typeof(ExportSEDialog), nameof(ExportSEDialog));
+            containerRegistry.RegisterDialog<ExportDialog>();
+            containerRegistry.RegisterDialog<ExportSEDialog>();
 
             // The settings manager loads and saves the pages' view models, the ones their views show.
             containerRegistry.RegisterManySingleton<RegistrationSettingsViewModel>(typeof(RegistrationSettingsViewModel), typeof(ISettingsProvider));
