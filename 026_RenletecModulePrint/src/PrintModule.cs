@@ -8,7 +8,9 @@ using Renletec.Common.Prism.Services;
 using Renletec.Infrastructure;
 using Renletec.Module.Print.Services;
 using Renletec.Module.Print.ViewModels;
+using Renletec.Module.Print.ViewModels.Settings;
 using Renletec.Module.Print.Views;
+using Renletec.Module.Print.Views.Settings;
 using Renletec.Services;
 
 namespace Renletec.Module.Print
@@ -18,18 +20,26 @@ namespace Renletec.Module.Print
     /// folders in the settings and the report browser over those folders.
     /// </summary>
     [Module(ModuleName = "Print", OnDemand = false)]
-    public partial class PrintModule : RenletecInteractiveModule
+    public class PrintModule : RenletecInteractiveModule
     {
         public override void RegisterTypes(IContainerRegistry containerRegistry)
         {
             base.RegisterTypes(containerRegistry);
 
             // The interactivity service shows a dialog by its view's type name.
-            containerRegistry.Register(typeof(object), typeof(PrintView), nameof(PrintView));
+            containerRegistry.RegisterDialog<PrintView>();
             containerRegistry.RegisterView<PrintOperationsView>();
             containerRegistry.RegisterView<PrintOperationsSEView>();
             ViewModelLocationProvider.Register<PrintOperationsSEView, PrintOperationsViewModel>();
-            RegisterSettings(containerRegistry, containerRegistry.GetProductID() == Products.Guids.TaltefenSE);
+            // The settings manager loads and saves the folder page's view model, the one its view shows.
+            if (containerRegistry.GetProductID() == Products.Guids.TaltefenSE)
+            {
+                containerRegistry.RegisterManySingleton<PrintFolderSettingsSEViewModel>(typeof(PrintFolderSettingsSEViewModel), typeof(ISettingsProvider));
+            }
+            else
+            {
+                containerRegistry.RegisterManySingleton<PrintFolderSettingsViewModel>(typeof(PrintFolderSettingsViewModel), typeof(ISettingsProvider));
+            }
         }
 
         /// <summary>
@@ -46,7 +56,7 @@ namespace Renletec.Module.Print
                 NavigationService[zone]?[NavigationRegions.WorkspaceCommandbar].RegisterView(operations);
             }
 
-            RegisterSettingsViews(isSE);
+            NavigationService.RegionManager.RegisterViewWithRegion(NavigationRegions.SettingsFolders, isSE ? typeof(PrintFolderSettingsSE) : typeof(PrintFolderSettings));
         }
 
         /// <summary>
@@ -61,10 +71,5 @@ namespace Renletec.Module.Print
                 ReportLibraryBrowser.Register(librarian, Container.TryResolve<ISettingsManager>());
             }
         }
-
-        /// <summary>The report folders' settings page and its view model (PrintModule.Settings.cs).</summary>
-        partial void RegisterSettings(IContainerRegistry containerRegistry, bool isSE);
-
-        partial void RegisterSettingsViews(bool isSE);
     }
 }
