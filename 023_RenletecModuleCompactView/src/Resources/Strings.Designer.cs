@@ -9,7 +9,7 @@ namespace Renletec.Module.CompactView.Resources {
     [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Resources.Tools.StronglyTypedResourceBuilder", "17.0.0.0")]
     [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
     [global::System.Runtime.CompilerServices.CompilerGeneratedAttribute()]
-    public class Strings {
+    internal class Strings {
         
         private static global::System.Resources.ResourceManager resourceMan;
         
@@ -23,7 +23,7 @@ namespace Renletec.Module.CompactView.Resources {
         ///   Returns the cached ResourceManager instance used by this class.
         /// </summary>
         [global::System.ComponentModel.EditorBrowsableAttribute(global::System.ComponentModel.EditorBrowsableState.Advanced)]
-        public static global::System.Resources.ResourceManager ResourceManager {
+        internal static global::System.Resources.ResourceManager ResourceManager {
             get {
                 if (object.ReferenceEquals(resourceMan, null)) {
                     global::System.Resources.ResourceManager temp = new global::System.Resources.ResourceManager("Renletec.Module.CompactView.Resources.Strings", typeof(Strings).Assembly);
@@ -38,7 +38,7 @@ namespace Renletec.Module.CompactView.Resources {
         ///   resource lookups using this strongly typed resource class.
         /// </summary>
         [global::System.ComponentModel.EditorBrowsableAttribute(global::System.ComponentModel.EditorBrowsableState.Advanced)]
-        public static global::System.Globalization.CultureInfo Culture {
+        internal static global::System.Globalization.CultureInfo Culture {
             get {
                 return resourceCulture;
             }
@@ -50,7 +50,7 @@ namespace Renletec.Module.CompactView.Resources {
         /// <summary>
         ///   Looks up a localized string similar to Client tools.
         /// </summary>
-        public static string ID_CAPTION_CLIENT_TOOLS {
+        internal static string ID_CAPTION_CLIENT_TOOLS {
             get {
                 return ResourceManager.GetString("ID_CAPTION_CLIENT_TOOLS", resourceCulture);
             }
@@ -59,7 +59,7 @@ namespace Renletec.Module.CompactView.Resources {
         /// <summary>
         ///   Looks up a localized string similar to Client.
         /// </summary>
-        public static string ID_EXPANDER_CLIENT {
+        internal static string ID_EXPANDER_CLIENT {
             get {
                 return ResourceManager.GetString("ID_EXPANDER_CLIENT", resourceCulture);
             }
@@ -68,7 +68,7 @@ namespace Renletec.Module.CompactView.Resources {
         /// <summary>
         ///   Looks up a localized string similar to Order.
         /// </summary>
-        public static string ID_EXPANDER_ORDER {
+        internal static string ID_EXPANDER_ORDER {
             get {
                 return ResourceManager.GetString("ID_EXPANDER_ORDER", resourceCulture);
             }
@@ -77,7 +77,7 @@ namespace Renletec.Module.CompactView.Resources {
         /// <summary>
         ///   Looks up a localized string similar to Orders.
         /// </summary>
-        public static string ID_EXPANDER_ORDERS {
+        internal static string ID_EXPANDER_ORDERS {
             get {
                 return ResourceManager.GetString("ID_EXPANDER_ORDERS", resourceCulture);
             }
@@ -86,7 +86,7 @@ namespace Renletec.Module.CompactView.Resources {
         /// <summary>
         ///   Looks up a localized string similar to Productions.
         /// </summary>
-        public static string ID_EXPANDER_PRODUCTIONS {
+        internal static string ID_EXPANDER_PRODUCTIONS {
             get {
                 return ResourceManager.GetString("ID_EXPANDER_PRODUCTIONS", resourceCulture);
             }
@@ -95,7 +95,7 @@ namespace Renletec.Module.CompactView.Resources {
         /// <summary>
         ///   Looks up a localized string similar to New client.
         /// </summary>
-        public static string ID_SHORTCUT_QUICKCLIENT {
+        internal static string ID_SHORTCUT_QUICKCLIENT {
             get {
                 return ResourceManager.GetString("ID_SHORTCUT_QUICKCLIENT", resourceCulture);
             }
@@ -104,7 +104,7 @@ namespace Renletec.Module.CompactView.Resources {
         /// <summary>
         ///   Looks up a localized string similar to Copy Order.
         /// </summary>
-        public static string ID_SHORTCUT_QUICKCOPY_ORDER {
+        internal static string ID_SHORTCUT_QUICKCOPY_ORDER {
             get {
                 return ResourceManager.GetString("ID_SHORTCUT_QUICKCOPY_ORDER", resourceCulture);
             }
@@ -113,7 +113,7 @@ namespace Renletec.Module.CompactView.Resources {
         /// <summary>
         ///   Looks up a localized string similar to New order.
         /// </summary>
-        public static string ID_SHORTCUT_QUICKORDER {
+        internal static string ID_SHORTCUT_QUICKORDER {
             get {
                 return ResourceManager.GetString("ID_SHORTCUT_QUICKORDER", resourceCulture);
             }
@@ -122,7 +122,7 @@ namespace Renletec.Module.CompactView.Resources {
         /// <summary>
         ///   Looks up a localized string similar to Copies the selected Order.
         /// </summary>
-        public static string ID_TIP_COPY_ORDER {
+        internal static string ID_TIP_COPY_ORDER {
             get {
                 return ResourceManager.GetString("ID_TIP_COPY_ORDER", resourceCulture);
             }
@@ -131,7 +131,7 @@ namespace Renletec.Module.CompactView.Resources {
         /// <summary>
         ///   Looks up a localized string similar to Goes to the client panel on the right and prepares to add a new Client.
         /// </summary>
-        public static string ID_TIP_NEW_CLIENT {
+        internal static string ID_TIP_NEW_CLIENT {
             get {
                 return ResourceManager.GetString("ID_TIP_NEW_CLIENT", resourceCulture);
             }
@@ -140,7 +140,7 @@ namespace Renletec.Module.CompactView.Resources {
         /// <summary>
         ///   Looks up a localized string similar to Moves to the order panel and prepares a new order for the client that is selected in the Search Client tab.
         /// </summary>
-        public static string ID_TIP_NEW_ORDER {
+        internal static string ID_TIP_NEW_ORDER {
             get {
                 return ResourceManager.GetString("ID_TIP_NEW_ORDER", resourceCulture);
             }
@@ -149,7 +149,7 @@ namespace Renletec.Module.CompactView.Resources {
         /// <summary>
         ///   Looks up a localized string similar to Decreases the priority of the selected Order.
         /// </summary>
-        public static string ID_TIP_PRIORITY_DOWN {
+        internal static string ID_TIP_PRIORITY_DOWN {
             get {
                 return ResourceManager.GetString("ID_TIP_PRIORITY_DOWN", resourceCulture);
             }
@@ -158,7 +158,7 @@ namespace Renletec.Module.CompactView.Resources {
         /// <summary>
         ///   Looks up a localized string similar to Increases the priority of the selected Order.
         /// </summary>
-        public static string ID_TIP_PRIORITY_UP {
+        internal static string ID_TIP_PRIORITY_UP {
             get {
                 return ResourceManager.GetString("ID_TIP_PRIORITY_UP", resourceCulture);
             }
@@ -167,7 +167,7 @@ namespace Renletec.Module.CompactView.Resources {
         /// <summary>
         ///   Looks up a localized string similar to Updates the client list with their current data.
         /// </summary>
-        public static string ID_TIP_REFRESH_CLIENT {
+        internal static string ID_TIP_REFRESH_CLIENT {
             get {
                 return ResourceManager.GetString("ID_TIP_REFRESH_CLIENT", resourceCulture);
             }
@@ -176,7 +176,7 @@ namespace Renletec.Module.CompactView.Resources {
         /// <summary>
         ///   Looks up a localized string similar to (Blocktype).
         /// </summary>
-        public static string ID_WMARK_BLOCKTYPE {
+        internal static string ID_WMARK_BLOCKTYPE {
             get {
                 return ResourceManager.GetString("ID_WMARK_BLOCKTYPE", resourceCulture);
             }
@@ -185,7 +185,7 @@ namespace Renletec.Module.CompactView.Resources {
         /// <summary>
         ///   Looks up a localized string similar to (Covermaterial).
         /// </summary>
-        public static string ID_WMARK_COVERMATERIAL {
+        internal static string ID_WMARK_COVERMATERIAL {
             get {
                 return ResourceManager.GetString("ID_WMARK_COVERMATERIAL", resourceCulture);
             }
@@ -194,7 +194,7 @@ namespace Renletec.Module.CompactView.Resources {
         /// <summary>
         ///   Looks up a localized string similar to (E-Mail).
         /// </summary>
-        public static string ID_WMARK_EMAIL {
+        internal static string ID_WMARK_EMAIL {
             get {
                 return ResourceManager.GetString("ID_WMARK_EMAIL", resourceCulture);
             }
@@ -203,7 +203,7 @@ namespace Renletec.Module.CompactView.Resources {
         /// <summary>
         ///   Looks up a localized string similar to (Extra information).
         /// </summary>
-        public static string ID_WMARK_EXTRAINFO {
+        internal static string ID_WMARK_EXTRAINFO {
             get {
                 return ResourceManager.GetString("ID_WMARK_EXTRAINFO", resourceCulture);
             }
@@ -212,7 +212,7 @@ namespace Renletec.Module.CompactView.Resources {
         /// <summary>
         ///   Looks up a localized string similar to (First name).
         /// </summary>
-        public static string ID_WMARK_FIRST_NAME {
+        internal static string ID_WMARK_FIRST_NAME {
             get {
                 return ResourceManager.GetString("ID_WMARK_FIRST_NAME", resourceCulture);
             }
@@ -221,7 +221,7 @@ namespace Renletec.Module.CompactView.Resources {
         /// <summary>
         ///   Looks up a localized string similar to (Kind).
         /// </summary>
-        public static string ID_WMARK_KIND {
+        internal static string ID_WMARK_KIND {
             get {
                 return ResourceManager.GetString("ID_WMARK_KIND", resourceCulture);
             }
@@ -230,7 +230,7 @@ namespace Renletec.Module.CompactView.Resources {
         /// <summary>
         ///   Looks up a localized string similar to (Last name).
         /// </summary>
-        public static string ID_WMARK_LAST_NAME {
+        internal static string ID_WMARK_LAST_NAME {
             get {
                 return ResourceManager.GetString("ID_WMARK_LAST_NAME", resourceCulture);
             }
@@ -239,7 +239,7 @@ namespace Renletec.Module.CompactView.Resources {
         /// <summary>
         ///   Looks up a localized string similar to (Name).
         /// </summary>
-        public static string ID_WMARK_NAME {
+        internal static string ID_WMARK_NAME {
             get {
                 return ResourceManager.GetString("ID_WMARK_NAME", resourceCulture);
             }
@@ -248,7 +248,7 @@ namespace Renletec.Module.CompactView.Resources {
         /// <summary>
         ///   Looks up a localized string similar to (Notes).
         /// </summary>
-        public static string ID_WMARK_NOTES {
+        internal static string ID_WMARK_NOTES {
             get {
                 return ResourceManager.GetString("ID_WMARK_NOTES", resourceCulture);
             }
@@ -257,7 +257,7 @@ namespace Renletec.Module.CompactView.Resources {
         /// <summary>
         ///   Looks up a localized string similar to (Phone mobile).
         /// </summary>
-        public static string ID_WMARK_PHONE_MOBILE {
+        internal static string ID_WMARK_PHONE_MOBILE {
             get {
                 return ResourceManager.GetString("ID_WMARK_PHONE_MOBILE", resourceCulture);
             }
@@ -266,7 +266,7 @@ namespace Renletec.Module.CompactView.Resources {
         /// <summary>
         ///   Looks up a localized string similar to (Phone private).
         /// </summary>
-        public static string ID_WMARK_PHONE_PRIVATE {
+        internal static string ID_WMARK_PHONE_PRIVATE {
             get {
                 return ResourceManager.GetString("ID_WMARK_PHONE_PRIVATE", resourceCulture);
             }
@@ -275,7 +275,7 @@ namespace Renletec.Module.CompactView.Resources {
         /// <summary>
         ///   Looks up a localized string similar to (Phone work).
         /// </summary>
-        public static string ID_WMARK_PHONE_WORK {
+        internal static string ID_WMARK_PHONE_WORK {
             get {
                 return ResourceManager.GetString("ID_WMARK_PHONE_WORK", resourceCulture);
             }
@@ -284,7 +284,7 @@ namespace Renletec.Module.CompactView.Resources {
         /// <summary>
         ///   Looks up a localized string similar to (Salutation).
         /// </summary>
-        public static string ID_WMARK_SALUTATION {
+        internal static string ID_WMARK_SALUTATION {
             get {
                 return ResourceManager.GetString("ID_WMARK_SALUTATION", resourceCulture);
             }
@@ -293,7 +293,7 @@ namespace Renletec.Module.CompactView.Resources {
         /// <summary>
         ///   Looks up a localized string similar to (Shoesize).
         /// </summary>
-        public static string ID_WMARK_SHOESIZE {
+        internal static string ID_WMARK_SHOESIZE {
             get {
                 return ResourceManager.GetString("ID_WMARK_SHOESIZE", resourceCulture);
             }
@@ -302,7 +302,7 @@ namespace Renletec.Module.CompactView.Resources {
         /// <summary>
         ///   Looks up a localized string similar to (Shoetype).
         /// </summary>
-        public static string ID_WMARK_SHOETYPE {
+        internal static string ID_WMARK_SHOETYPE {
             get {
                 return ResourceManager.GetString("ID_WMARK_SHOETYPE", resourceCulture);
             }
@@ -311,7 +311,7 @@ namespace Renletec.Module.CompactView.Resources {
         /// <summary>
         ///   Looks up a localized string similar to (Weight).
         /// </summary>
-        public static string ID_WMARK_WEIGHT {
+        internal static string ID_WMARK_WEIGHT {
             get {
                 return ResourceManager.GetString("ID_WMARK_WEIGHT", resourceCulture);
             }
