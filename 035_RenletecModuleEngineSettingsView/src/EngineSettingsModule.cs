@@ -2,6 +2,7 @@ namespace Renletec.Module.EngineSettings
 {
     using global::Prism.Modularity;
     using Renletec.Common.Prism;
+    using Renletec.Infrastructure;
     using Renletec.Module.EngineSettings.Views;
 
     [Module(ModuleName = "Engine settings", OnDemand = false)]
@@ -10,7 +11,7 @@ namespace Renletec.Module.EngineSettings
         protected override void InitializeNavigation()
         {
             // Adds the engine page to the shell settings area.
-            NavigationService.RegionManager.RegisterViewWithRegion("renletec://shell/settings/engine", typeof(ViewerSettingsView));
+            NavigationService.RegionManager.RegisterViewWithRegion(NavigationRegions.SettingsEngine, typeof(ViewerSettingsView));
         }
     }
 }
