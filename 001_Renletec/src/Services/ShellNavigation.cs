@@ -15,7 +15,7 @@ namespace Renletec
     public sealed class ShellNavigation : RenletecZoneNavigationServiceImpl
     {
         /// <summary>The shell's zone regions, each with its navigation group.</summary>
-        internal static readonly KeyValuePair<string, int>[] kZoneRegions =
+        private static readonly KeyValuePair<string, int>[] kZoneRegions =
         {
             new KeyValuePair<string, int>(NavigationRegions.Workspace, NavigationRegionGroup.Workspace),
             new KeyValuePair<string, int>(NavigationRegions.WorkspaceInfobar, NavigationRegionGroup.Workspace),
