@@ -46,7 +46,7 @@ namespace Renletec.Tests
         [Fact]
         public void AVetoedShutdownRequestLeavesTheApplicationRunning()
         {
-            var app = new TestAppService();
+            var app = new HiveAppService();
             bool unsavedWork = true;
             app.ShutdownRequest += (s, e) => e.Cancel = unsavedWork;
             Assert.False(app.RequestShutdown());
@@ -174,7 +174,8 @@ namespace Renletec.Tests
         {
             var container = new DryIocContainerExtension();
             ContainerLocator.SetContainerExtension(container);
-            container.RegisterSingleton<IApplicationService, TestAppService>();
+            var app = new HiveAppService(userSettings: new CountingHive());
+            container.GetContainer().RegisterDelegate<IApplicationService>(_ => app);
             return container;
         }
 
@@ -212,20 +213,6 @@ namespace Renletec.Tests
             protected override void OnApplicationStartup() => Container.Resolve<HookLog>().Lines.Add("Mill start");
 
             protected override void OnApplicationShutdown() => Container.Resolve<HookLog>().Lines.Add("Mill stop");
-        }
-
-        public sealed class TestAppService : ApplicationService
-        {
-            public TestAppService()
-            {
-                UserSettings = new CountingHive();
-            }
-
-            public override Guid ProductID => Guid.Empty;
-
-            protected override void InitializeSettings()
-            {
-            }
         }
 
         internal sealed class TestSettingsManager : SettingsManager

@@ -271,7 +271,7 @@ namespace Renletec.Tests
         /// </summary>
         internal Store Start(Guid? productID = null)
         {
-            var app = new TempApplication(Path.Combine(Path.GetTempPath(), "sf-" + Guid.NewGuid().ToString("N")), productID ?? Products.Guids.TaltefenSE);
+            var app = new HiveAppService(productID, Path.Combine(Path.GetTempPath(), "sf-" + Guid.NewGuid().ToString("N")));
             var container = new DryIocContainerExtension();
             ContainerLocator.SetContainerExtension(container);
             container.Instance.RegisterDelegate(typeof(IApplicationService), _ => app);
@@ -288,7 +288,7 @@ namespace Renletec.Tests
 
         internal sealed class Store
         {
-            public Store(DryIocContainerExtension container, TempApplication app)
+            public Store(DryIocContainerExtension container, HiveAppService app)
             {
                 Container = container;
                 App = app;
@@ -296,7 +296,7 @@ namespace Renletec.Tests
 
             public DryIocContainerExtension Container { get; }
 
-            public TempApplication App { get; }
+            public HiveAppService App { get; }
 
             public IClientDAService Clients => Resolve<IClientDAService>();
 
@@ -333,26 +333,6 @@ namespace Renletec.Tests
                 measurement.Data.Write(data, 0, data.Length);
                 measurement.Save(Resolve<IMeasurementDAService>());
                 return measurement;
-            }
-        }
-
-        /// <summary>
-        /// The smallest application service: the product and a temporary folder.
-        /// </summary>
-        internal sealed class TempApplication : ApplicationService
-        {
-            private readonly Guid m_productID;
-
-            public TempApplication(string tempFolder, Guid productID)
-            {
-                TempFolder = tempFolder;
-                m_productID = productID;
-            }
-
-            public override Guid ProductID => m_productID;
-
-            protected override void InitializeSettings()
-            {
             }
         }
     }

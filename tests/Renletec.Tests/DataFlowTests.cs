@@ -133,7 +133,7 @@ namespace Renletec.Tests
         [Fact]
         public void TheSettingsPagesSetTheStationAndFolderTheDataFlowReads()
         {
-            var manager = new InfrastructureTests.Manager(new HiveAppService());
+            var manager = new CommonPrismTests.TestSettingsManager(new HiveAppService(), null);
             var general = new GeneralSettingsViewModel(manager, null);
             var folders = new FolderSettingsViewModel(manager, null);
             general.Load(manager);

@@ -6,7 +6,6 @@ using Prism.DryIoc;
 using Prism.Events;
 using Prism.Ioc;
 using Prism.Modularity;
-using Renletec.Common.Params;
 using Renletec.Common.Prism.Modularity;
 using Renletec.Common.Prism.Services;
 using Renletec.Common.Xml;
@@ -25,8 +24,7 @@ namespace Renletec.Tests
     public class DxFormatTests : IDisposable
     {
         private readonly DryIocContainerExtension m_container = new DryIocContainerExtension();
-        private readonly DalSingleFileTests.TempApplication m_app = new DalSingleFileTests.TempApplication(
-            Path.Combine(Path.GetTempPath(), "dx-" + Guid.NewGuid().ToString("N")), Products.Guids.TaltefenSE);
+        private readonly HiveAppService m_app = new HiveAppService(tempFolder: Path.Combine(Path.GetTempPath(), "dx-" + Guid.NewGuid().ToString("N")));
 
         public DxFormatTests()
         {

@@ -6,6 +6,7 @@ using Prism.Ioc;
 using Prism.Modularity;
 using Renletec.Common.Params;
 using Renletec.Common.Prism.Services;
+using Renletec.Common.Services;
 using Renletec.Common.Services.Implementation;
 using Renletec.Infrastructure.Extensions;
 using Xunit;
@@ -13,19 +14,24 @@ using Xunit;
 namespace Renletec.Tests
 {
     /// <summary>
-    /// The application service with its user and admin settings in XML hives, and the program's
-    /// module start: a catalog over a module folder, then the startup command.
+    /// The tests' application service: the product (the SE edition unless another is named), a
+    /// temporary folder, the user and admin settings in XML hives (or the user hive a test hands
+    /// in); and the program's module start: a catalog over a module folder, then the startup command.
     /// </summary>
     public sealed class HiveAppService : ApplicationService
     {
-        public HiveAppService()
+        private readonly Guid m_productID;
+
+        public HiveAppService(Guid? productID = null, string tempFolder = null, ISettingsHive userSettings = null)
         {
+            m_productID = productID ?? Products.Guids.TaltefenSE;
+            TempFolder = tempFolder;
             AdminSettings = new XmlSettingsHive(Root("admin"));
-            UserSettings = new XmlSettingsHive(Root("user"));
+            UserSettings = userSettings ?? new XmlSettingsHive(Root("user"));
             UserDataFolder = Path.Combine(Path.GetTempPath(), "RenletecUser");
         }
 
-        public override Guid ProductID => Products.Guids.TaltefenSE;
+        public override Guid ProductID => m_productID;
 
         protected override void InitializeSettings()
         {
@@ -44,29 +50,23 @@ namespace Renletec.Tests
             File.Copy(module.Assembly.Location, Path.Combine(folder, Path.GetFileName(module.Assembly.Location)));
             var container = new DryIocContainerExtension();
             ContainerLocator.SetContainerExtension(container);
-            container.RegisterSingleton<IApplicationService, HiveAppService>();
+            var app = new HiveAppService();
+            container.GetContainer().RegisterDelegate<IApplicationService>(_ => app);
 
             new ModuleManager(new DirectoryModuleCatalog { ModulePath = folder }, container).Run();
             Directory.Delete(folder, true);
-            container.Resolve<IApplicationService>().StartupCommand.Execute(null);
+            app.StartupCommand.Execute(null);
             return container;
         }
     }
 
     public class InfrastructureTests
     {
-        internal sealed class Manager : SettingsManager
-        {
-            public Manager(IApplicationService appService) : base(appService, null)
-            {
-            }
-        }
-
         [Fact]
         public void WorkgroupFoldersAreSharedThroughTheAdminHiveAndTheOthersKeptPerUser()
         {
             var app = new HiveAppService();
-            ISettingsManager manager = new Manager(app);
+            ISettingsManager manager = new CommonPrismTests.TestSettingsManager(app, null);
             manager.SetFolder(@"\\server\reports", AppFolder.ReportsWorkgroup);
             manager.SetFolder(@"D:\export", AppFolder.Export);
 
@@ -88,7 +88,7 @@ namespace Renletec.Tests
         {
             var root = Path.Combine(Path.GetTempPath(), "RenletecFolders", Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(root);
-            ISettingsManager manager = new Manager(new HiveAppService());
+            ISettingsManager manager = new CommonPrismTests.TestSettingsManager(new HiveAppService(), null);
             var mill = Path.Combine(root, "exports", "mill");
             manager.SetFolder(mill, AppFolder.MillImports);
             File.WriteAllText(Path.Combine(root, "file"), "");

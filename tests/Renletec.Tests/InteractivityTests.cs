@@ -83,7 +83,7 @@ namespace Renletec.Tests
         public void FolderSettingsSaveOnlyTheFoldersTheUserChanged()
         {
             var app = new HiveAppService();
-            var manager = new InfrastructureTests.Manager(app);
+            var manager = new CommonPrismTests.TestSettingsManager(app, null);
             manager.SetFolder(@"D:\mill", AppFolder.MillImports);
             var folders = new Folders(manager);
             folders.Load(manager);
@@ -173,7 +173,7 @@ namespace Renletec.Tests
                 Renletec.DAL.Ioc.IocExtensions.RegisterTypes(container);
                 var aggregator = new EventAggregator();
                 var context = new ContextManager(null, null, null, null, null, app, null, aggregator);
-                container.Instance.RegisterDelegate(typeof(Editor), _ => new Editor(context, aggregator, app, new InfrastructureTests.Manager(app)));
+                container.Instance.RegisterDelegate(typeof(Editor), _ => new Editor(context, aggregator, app, new CommonPrismTests.TestSettingsManager(app, null)));
 
                 var editor = container.Resolve<Editor>();
                 editor.ConfirmNavigateRequest.Raised += (s, e) =>

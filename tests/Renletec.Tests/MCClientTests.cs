@@ -90,7 +90,7 @@ namespace Renletec.Tests
         public void TheRegistrationAndTheExportOptionsAreKeptInTheUserSettings()
         {
             var app = new HiveAppService();
-            var manager = new InfrastructureTests.Manager(app);
+            var manager = new CommonPrismTests.TestSettingsManager(app, null);
             var settings = InstanceOf<MCClientSettings>.Create();
             settings.Load(manager);
             Assert.Null(settings.RegistrationInfo);

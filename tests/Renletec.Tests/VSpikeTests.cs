@@ -17,7 +17,7 @@ namespace Renletec.Tests
         public void ImportSettingsAreEditedByTheDialogAndSavedWithoutTheFolder()
         {
             var app = new HiveAppService();
-            var manager = new InfrastructureTests.Manager(app);
+            var manager = new CommonPrismTests.TestSettingsManager(app, null);
             app.UserSettings.Write("Folders", "VSpike", "/scans");
             var dialog = new ImportParamsViewModel(manager);
             dialog.Load();
@@ -56,7 +56,7 @@ namespace Renletec.Tests
             var container = new DryIocContainerExtension();
             ContainerLocator.SetContainerExtension(container);
             var app = new HiveAppService();
-            var manager = new InfrastructureTests.Manager(app);
+            var manager = new CommonPrismTests.TestSettingsManager(app, null);
             container.GetContainer().RegisterDelegate<IApplicationService>(_ => app);
             container.GetContainer().RegisterDelegate<ISettingsManager>(_ => manager);
             container.GetContainer().RegisterDelegate<IInteractivityService>(_ => null);
