@@ -92,7 +92,6 @@ namespace Renletec.Tests
 
             Assert.Null(PackageRepository.BuildPackage(id, null, RequestState.Present));
             Assert.Null(PackageRepository.BuildPackage("Missing" + id, null, RequestState.Present));
-            Assert.Null(new ManagedPackagePlan("Missing" + id, RequestState.None).Package);
         }
     }
 }

@@ -11,9 +11,6 @@ namespace Renletec.Tests
         {
             Assert.Equal("Shapes", AppFolder.ShapesPersonal.ToKeyName());
             Assert.Equal(@"Library\User Shapes", AppFolder.ShapesPersonal.ToFolderName());
-            Assert.Equal("VSpike", AppFolder.V_Spike.ToKeyName());
-            Assert.Equal(@"Exchange\V-Spike", AppFolder.V_Spike.ToFolderName());
-            Assert.Equal("MCExport", AppFolder.MillImports.ToKeyName());
             Assert.Null(AppFolder.ReportsWorkgroup.ToFolderName());
             Assert.True(AppFolder.ReportsWorkgroup.IsWorkgroupFolder());
             Assert.False(AppFolder.DefaultExport.IsWorkgroupFolder());

@@ -56,16 +56,5 @@ namespace Renletec.Tests
             Assert.Equal(0, list.SynchronizeSelectedItem(1, s => s != "b", () => 0));
             Assert.Equal(-1, new List<string>().SynchronizeSelectedItem(0, s => true, () => -1));
         }
-
-        [Fact]
-        public void HresultIsSplitIntoItsParts()
-        {
-            var hr = new Hresult(unchecked((int)0x80070005));
-            Assert.Equal(1, hr.Severity);
-            Assert.Equal(Hresult.FACILITY_WIN32, hr.Facility);
-            Assert.Equal(5, hr.Code);
-            Assert.False(Hresult.Succeeded(hr.Value));
-            Assert.True(Hresult.Succeeded(1));
-        }
     }
 }

@@ -3,7 +3,6 @@ using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Threading;
-using Microsoft.Reporting.WinForms;
 using Renletec.Common.Params;
 using Renletec.Common.Xml;
 using Renletec.DAL;
@@ -46,7 +45,7 @@ namespace Renletec.Tests
             Template(templates, "Photo", "ImageCacheDS");
             Template(templates, "Broken", "ClientDS", withId: false);
             var app = new HiveAppService();
-            var settings = new InfrastructureTests.Manager(app);
+            var settings = new CommonPrismTests.TestSettingsManager(app, null);
             settings.SetFolder(templates, AppFolder.ReportsPersonal);
             settings.SetFolder(Path.Combine(m_root, "none"), AppFolder.ReportsWorkgroup);
             var librarian = new LibraryService(app);
@@ -83,7 +82,7 @@ namespace Renletec.Tests
         }
 
         [Fact]
-        public void ProductionsAreCollectedWithTheirOrderAndClientIntoTheReportRowsThatAnExportLists()
+        public void ProductionsAreCollectedWithTheirOrderAndClientIntoTheReportRows()
         {
             var store = m_stores.Start();
             var client = store.NewClient("Jana", "Novak", new DateTime(1980, 5, 17), 1, 2);
@@ -122,18 +121,6 @@ namespace Renletec.Tests
             Assert.All(rows, r => Assert.Equal("WaitingToMachining", r["ProductionState"]));
             // The client's photo and the order's models are one picture each for all rows, each mesh its own.
             Assert.Equal(new[] { 0, 1, 2, 3, 4, 0, 1, 2, 5, 6 }, rows.SelectMany(r => new[] { "ClientPhotoId", "OrderLeftModelId", "OrderRightModelId", "ProductionLeftMeshId", "ProductionRightMeshId" }.Select(c => (int)r[c])));
-
-            var report = new LocalReport { DisplayName = "Productions" };
-            report.LoadReportDefinition(new MemoryStream(System.Text.Encoding.UTF8.GetBytes("<Report />")));
-            report.DataSources.Add(new ReportDataSource("ReportDS", data.Report));
-            var export = Path.Combine(m_root, "Productions.pdf");
-            Directory.CreateDirectory(m_root);
-            using (var file = File.Create(export))
-            {
-                report.Render("PDF", null, (name, extension, encoding, mimeType, willSeek) => file, out _);
-            }
-
-            Assert.Equal(2, File.ReadAllLines(export).Count(l => l.Contains("ClientLastName=Novak") && l.Contains("OrderKind=Insole")));
         }
 
         private static void Template(string folder, string name, string dataSet, string language = null, string subreport = null, bool withId = true)

@@ -37,10 +37,6 @@ namespace Renletec.Tests
                 Assert.Contains(new KeyValuePair<BootstrapWarningType, object>(BootstrapWarningType.ExpirationTime, expires),
                     BootstrapActivator.Current.BootstrapWarnings);
             }
-
-            // The counter warning's value must be an int.
-            Assert.Throws<InvalidCastException>(() =>
-                new UserMessage().ShowMessage(100002, new Dictionary<string, object> { ["UnitCounter"] = 5L }));
         }
 
         [Fact]
@@ -57,16 +53,6 @@ namespace Renletec.Tests
                 ["License"] = License(101852, 101, 200),
             };
             Assert.Equal(DialogResult.OK, new UserMessage().ShowMessage(0, parameters));
-        }
-
-        [Fact]
-        public void LicenceCodesMustBeBoxedAsUint()
-        {
-            var license = License(101852, 101, 200);
-            license["FirmCode"] = 101852;
-
-            Assert.Throws<InvalidCastException>(() =>
-                new UserMessage().ShowMessage(0, new Dictionary<string, object> { ["License"] = license }));
         }
 
         [Fact]

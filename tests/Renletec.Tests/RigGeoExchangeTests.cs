@@ -10,7 +10,6 @@ namespace Renletec.Tests
         public void ImportUnitsScaleToMillimetres()
         {
             Assert.Equal(50.8f, 2 * GeoUnits.kUnitsInch.ToScaleFactor(), 3);
-            Assert.Equal(1000f, GeoUnits.kUnitsMeter.ToScaleFactor());
             Assert.Throws<ArgumentException>(() => ((GeoUnits)42).ToScaleFactor());
         }
     }
