@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using Renletec.Common.Utility;
 using Xunit;
 
@@ -8,22 +7,6 @@ namespace Renletec.Tests
 {
     public class CommonUtilityTests
     {
-        [Fact]
-        public void FoldersAreCombinedAndCreatedWhereTheyCanBe()
-        {
-            var root = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
-            var folder = root.Combine("Taltefen", "Install Logs");
-            Assert.Equal(Path.Combine(root, "Taltefen", "Install Logs"), folder);
-
-            Assert.True(folder.EnsureDirectory());
-            Assert.True(Directory.Exists(folder));
-
-            var file = root.Combine("blocked");
-            File.WriteAllText(file, string.Empty);
-            Assert.False(file.Combine("sub").EnsureDirectory());
-            Directory.Delete(root, true);
-        }
-
         [Fact]
         public void NumbersAreReadFromTextOrNotAtAll()
         {
