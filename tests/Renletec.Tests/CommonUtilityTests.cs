@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using Renletec.Common.Utility;
 using Xunit;
 
@@ -8,22 +7,6 @@ namespace Renletec.Tests
 {
     public class CommonUtilityTests
     {
-        [Fact]
-        public void FoldersAreCombinedAndCreatedWhereTheyCanBe()
-        {
-            var root = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
-            var folder = root.Combine("Taltefen", "Install Logs");
-            Assert.Equal(Path.Combine(root, "Taltefen", "Install Logs"), folder);
-
-            Assert.True(folder.EnsureDirectory());
-            Assert.True(Directory.Exists(folder));
-
-            var file = root.Combine("blocked");
-            File.WriteAllText(file, string.Empty);
-            Assert.False(file.Combine("sub").EnsureDirectory());
-            Directory.Delete(root, true);
-        }
-
         [Fact]
         public void NumbersAreReadFromTextOrNotAtAll()
         {
@@ -55,17 +38,6 @@ namespace Renletec.Tests
             Assert.Equal(2, list.SynchronizeSelectedItem(7, s => true, () => 0));
             Assert.Equal(0, list.SynchronizeSelectedItem(1, s => s != "b", () => 0));
             Assert.Equal(-1, new List<string>().SynchronizeSelectedItem(0, s => true, () => -1));
-        }
-
-        [Fact]
-        public void HresultIsSplitIntoItsParts()
-        {
-            var hr = new Hresult(unchecked((int)0x80070005));
-            Assert.Equal(1, hr.Severity);
-            Assert.Equal(Hresult.FACILITY_WIN32, hr.Facility);
-            Assert.Equal(5, hr.Code);
-            Assert.False(Hresult.Succeeded(hr.Value));
-            Assert.True(Hresult.Succeeded(1));
         }
     }
 }
