@@ -33,6 +33,37 @@ namespace Renletec.Tests
         }
 
         [Fact]
+        public void NewEntitiesComeWithTheirNestedObjects()
+        {
+            var client = NewClient();
+            Assert.True(client.IsNew);
+            Assert.True(client.Mailing);
+            Assert.Equal(0, client.Photo.Length);
+            Assert.Null(client.CreationInfo.CreationDate);
+            Assert.Equal(string.Empty, client.Address.City);
+            Assert.False(client.IsDirty);
+
+            var uidClient = Guid.NewGuid();
+            var order = InstanceOf<OrderEntity>.Create();
+            order.InitNew(uidClient);
+            Assert.Equal(uidClient, order.UidClient);
+            Assert.Equal(1, order.Pairs);
+            Assert.False(order.LeftGeometry.HasData);
+            Assert.Equal(string.Empty, order.DeliveryAddress.CompanyName);
+            Assert.False(order.IsDirty);
+
+            var production = InstanceOf<ProductionEntity>.Create();
+            production.InitNew();
+            Assert.Equal(-1, production.State);
+            Assert.False(production.RightMesh.HasData);
+
+            var measurement = InstanceOf<MeasurementEntity>.Create();
+            measurement.InitNew();
+            Assert.Equal(0, measurement.Data.Length);
+            Assert.False(measurement.IsDirty);
+        }
+
+        [Fact]
         public void ChangesMarkTheOwnerDirtyUntilAcceptedOrRejected()
         {
             var client = NewClient();
@@ -55,6 +86,24 @@ namespace Renletec.Tests
             client.RejectChanges();
             Assert.Equal("Brno", client.Address.City);
             Assert.Equal("Novak", client.LastName);
+            Assert.False(client.IsDirty);
+        }
+
+        [Fact]
+        public void MemberChangesAreAcceptedAndRejectedOneByOne()
+        {
+            var client = NewClient();
+            client.FirstName = "Jan";
+            client.LastName = "Novak";
+
+            client.AcceptMemberChanges("FirstName");
+            Assert.False(client.IsDirtyMember("FirstName"));
+            Assert.True(client.IsDirtyMember("LastName"));
+            Assert.True(client.IsDirty);
+
+            client.RejectMemberChanges("LastName");
+            Assert.Equal(string.Empty, client.LastName);
+            Assert.Equal("Jan", client.FirstName);
             Assert.False(client.IsDirty);
         }
 
