@@ -1,6 +1,7 @@
 // Stand-in for Microsoft.Xaml.Behaviors.Wpf (not served by any registry here), written from the
-// tree's behaviors and actions (008, 020, 041, 046): each is attached to one object of type T,
-// gets OnAttached and OnDetaching around that, and an action can be switched off with IsEnabled.
+// tree's behaviors and actions (008, 020, 041, 046): each is attached to one object of type T and
+// gets OnAttached (nothing detaches them, so their OnDetaching overrides are not called), and an
+// action can be switched off with IsEnabled.
 // Views attach them in XAML through Interaction.Behaviors and Interaction.Triggers, where an
 // EventTrigger runs its actions with the arguments of an event of its source object (024, 046).
 using System;
@@ -20,19 +21,8 @@ namespace Microsoft.Xaml.Behaviors
 
         public void Attach(DependencyObject dependencyObject)
         {
-            if (AssociatedObject != null)
-            {
-                throw new InvalidOperationException("The behavior is already attached.");
-            }
-
             AssociatedObject = (T)dependencyObject;
             OnAttached();
-        }
-
-        public void Detach()
-        {
-            OnDetaching();
-            AssociatedObject = null;
         }
 
         protected virtual void OnAttached()
@@ -45,8 +35,8 @@ namespace Microsoft.Xaml.Behaviors
     }
 
     /// <summary>
-    /// An action run by a trigger on the object it is attached to; it attaches and detaches the
-    /// way a behavior does.
+    /// An action run by a trigger on the object it is attached to, while it is enabled; it attaches
+    /// the way a behavior does.
     /// </summary>
     public abstract class TriggerAction<T> : Behavior<T>, ITriggerAction where T : DependencyObject
     {
@@ -74,8 +64,6 @@ namespace Microsoft.Xaml.Behaviors
     public interface IAttachedObject
     {
         void Attach(DependencyObject dependencyObject);
-
-        void Detach();
     }
 
     internal interface ITriggerAction : IAttachedObject
@@ -139,16 +127,6 @@ namespace Microsoft.Xaml.Behaviors
             m_associatedObject = dependencyObject;
             Actions.Attach(dependencyObject);
             Subscribe();
-        }
-
-        public void Detach()
-        {
-            m_associatedObject = null;
-            Subscribe();
-            foreach (var action in Actions)
-            {
-                action.Detach();
-            }
         }
 
         protected override Freezable CreateInstanceCore()
