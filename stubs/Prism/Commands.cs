@@ -57,8 +57,8 @@ namespace Prism.Commands
 
         public DelegateCommand(Action executeMethod, Func<bool> canExecuteMethod)
         {
-            m_execute = executeMethod ?? throw new ArgumentNullException(nameof(executeMethod));
-            m_canExecute = canExecuteMethod ?? throw new ArgumentNullException(nameof(canExecuteMethod));
+            m_execute = executeMethod;
+            m_canExecute = canExecuteMethod;
         }
 
         protected override bool CanExecute(object parameter) => m_canExecute();
@@ -81,8 +81,8 @@ namespace Prism.Commands
 
         public DelegateCommand(Action<T> executeMethod, Func<T, bool> canExecuteMethod)
         {
-            m_execute = executeMethod ?? throw new ArgumentNullException(nameof(executeMethod));
-            m_canExecute = canExecuteMethod ?? throw new ArgumentNullException(nameof(canExecuteMethod));
+            m_execute = executeMethod;
+            m_canExecute = canExecuteMethod;
         }
 
         public bool CanExecute(T parameter) => m_canExecute(parameter);
@@ -106,16 +106,6 @@ namespace Prism.Commands
 
         public void RegisterCommand(ICommand command)
         {
-            if (command == null)
-            {
-                throw new ArgumentNullException(nameof(command));
-            }
-
-            if (command == this)
-            {
-                throw new ArgumentException("A composite command cannot hold itself.", nameof(command));
-            }
-
             lock (m_commands)
             {
                 m_commands.Add(command);

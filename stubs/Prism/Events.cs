@@ -82,11 +82,6 @@ namespace Prism.Events
         /// </summary>
         public virtual SubscriptionToken Subscribe(Action<TPayload> action, ThreadOption threadOption, bool keepSubscriberReferenceAlive, Predicate<TPayload> filter)
         {
-            if (action == null)
-            {
-                throw new ArgumentNullException(nameof(action));
-            }
-
             var subscription = new Subscription
             {
                 Token = new SubscriptionToken(),
