@@ -9,7 +9,6 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Data;
 using Prism.Ioc;
-using Prism.Mvvm;
 
 namespace Prism.Services.Dialogs
 {
@@ -134,11 +133,12 @@ namespace Prism.Services.Dialogs
         void ShowDialog(string name, IDialogParameters parameters, Action<IDialogResult> callback, string windowName);
     }
 
-    public class DialogService : IDialogService
+    /// <summary>Shows dialogs; the application's service (020's RenletecDialogService) fills in their content.</summary>
+    public abstract class DialogService : IDialogService
     {
         private readonly IContainerExtension m_container;
 
-        public DialogService(IContainerExtension containerExtension)
+        protected DialogService(IContainerExtension containerExtension)
         {
             m_container = containerExtension;
         }
@@ -153,24 +153,8 @@ namespace Prism.Services.Dialogs
             ShowDialogWindow(name, parameters, callback, windowName, true);
         }
 
-        /// <summary>
-        /// Puts the view registered under <paramref name="dialogName"/> into the window, with its
-        /// view model (wired by the locator when the view has none), and opens the view model.
-        /// </summary>
-        protected virtual void ConfigureDialogWindowContent(string dialogName, IDialogWindow window, IDialogParameters parameters)
-        {
-            var content = m_container.Resolve<object>(dialogName) as FrameworkElement
-                ?? throw new InvalidOperationException("A dialog's content must be a FrameworkElement.");
-            if (content.DataContext == null)
-            {
-                ViewModelLocator.SetAutoWireViewModel(content, true);
-            }
-
-            var viewModel = content.DataContext as IDialogAware
-                ?? throw new InvalidOperationException("A dialog's view model must implement IDialogAware.");
-            ConfigureDialogWindowProperties(window, content, viewModel);
-            viewModel.OnDialogOpened(parameters);
-        }
+        /// <summary>Puts the dialog's view, with its view model, into the window and opens the view model.</summary>
+        protected abstract void ConfigureDialogWindowContent(string dialogName, IDialogWindow window, IDialogParameters parameters);
 
         /// <summary>Sets the window's content, view model, title binding and owner.</summary>
         protected virtual void ConfigureDialogWindowProperties(IDialogWindow window, FrameworkElement dialogContent, IDialogAware viewModel)

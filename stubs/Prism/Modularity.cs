@@ -51,8 +51,6 @@ namespace Prism.Modularity
         public string Ref { get; set; }
 
         public bool OnDemand { get; set; }
-
-        public override string ToString() => ModuleName;
     }
 
     public interface IModuleCatalog

@@ -7,8 +7,6 @@ using Prism.Events;
 using Prism.Ioc;
 using Prism.Modularity;
 using Prism.Regions;
-using Prism.Regions.Behaviors;
-using Prism.Services.Dialogs;
 
 namespace Prism.DryIoc
 {
@@ -53,24 +51,14 @@ namespace Prism.DryIoc
         /// <summary>Registers the application's own services.</summary>
         protected abstract void RegisterTypes(IContainerRegistry containerRegistry);
 
-        protected virtual IModuleCatalog CreateModuleCatalog() => new ModuleCatalog();
+        // The application (004's TaltefenApplication) gives its own catalog, adapters and behaviors.
+        protected abstract IModuleCatalog CreateModuleCatalog();
 
-        protected virtual void ConfigureModuleCatalog(IModuleCatalog moduleCatalog)
-        {
-        }
+        protected abstract void ConfigureModuleCatalog(IModuleCatalog moduleCatalog);
 
-        protected virtual void ConfigureRegionAdapterMappings(RegionAdapterMappings regionAdapterMappings)
-        {
-            regionAdapterMappings.RegisterMapping<System.Windows.Controls.Primitives.Selector, SelectorRegionAdapter>();
-            regionAdapterMappings.RegisterMapping<System.Windows.Controls.ItemsControl, ItemsControlRegionAdapter>();
-            regionAdapterMappings.RegisterMapping<System.Windows.Controls.ContentControl, ContentControlRegionAdapter>();
-        }
+        protected abstract void ConfigureRegionAdapterMappings(RegionAdapterMappings regionAdapterMappings);
 
-        protected virtual void ConfigureDefaultRegionBehaviors(IRegionBehaviorFactory regionBehaviors)
-        {
-            regionBehaviors.AddIfMissing<RegionManagerRegistrationBehavior>(RegionManagerRegistrationBehavior.BehaviorKey);
-            regionBehaviors.AddIfMissing<AutoPopulateRegionBehavior>(AutoPopulateRegionBehavior.BehaviorKey);
-        }
+        protected abstract void ConfigureDefaultRegionBehaviors(IRegionBehaviorFactory regionBehaviors);
 
         protected virtual void InitializeModules()
         {
@@ -87,7 +75,6 @@ namespace Prism.DryIoc
             m_container.RegisterSingleton(typeof(IRegionManager), typeof(RegionManager));
             m_container.RegisterSingleton(typeof(RegionAdapterMappings), typeof(RegionAdapterMappings));
             m_container.RegisterSingleton(typeof(IRegionBehaviorFactory), typeof(RegionBehaviorFactory));
-            m_container.RegisterSingleton(typeof(IDialogService), typeof(DialogService));
         }
     }
 }
