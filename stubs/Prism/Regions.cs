@@ -36,7 +36,6 @@ namespace Prism.Regions
 
     public interface IViewsCollection : IEnumerable<object>, INotifyCollectionChanged
     {
-        bool Contains(object value);
     }
 
     public interface INavigateAsync
@@ -59,33 +58,21 @@ namespace Prism.Regions
     {
     }
 
-    public interface IRegion : INavigateAsync, INotifyPropertyChanged
+    public interface IRegion
     {
         IViewsCollection Views { get; }
 
         IViewsCollection ActiveViews { get; }
 
-        object Context { get; set; }
-
         string Name { get; set; }
-
-        Comparison<object> SortComparison { get; set; }
 
         IRegionManager RegionManager { get; set; }
 
         IRegionBehaviorCollection Behaviors { get; }
 
-        IRegionNavigationService NavigationService { get; set; }
-
         IRegionManager Add(object view);
 
         IRegionManager Add(object view, string viewName);
-
-        IRegionManager Add(object view, string viewName, bool createRegionManagerScope);
-
-        void Remove(object view);
-
-        void RemoveAll();
 
         void Activate(object view);
 
@@ -112,16 +99,11 @@ namespace Prism.Regions
         private readonly ViewsCollection m_views = new ViewsCollection();
         private readonly ViewsCollection m_activeViews = new ViewsCollection();
         private readonly Dictionary<string, object> m_names = new Dictionary<string, object>();
-        private object m_context;
-        private string m_name;
-        private IRegionManager m_regionManager;
 
         public Region()
         {
             Behaviors = new RegionBehaviorCollection(this);
         }
-
-        public event PropertyChangedEventHandler PropertyChanged;
 
         public IViewsCollection Views => m_views;
 
@@ -129,53 +111,9 @@ namespace Prism.Regions
 
         public IRegionBehaviorCollection Behaviors { get; }
 
-        public IRegionNavigationService NavigationService { get; set; }
+        public string Name { get; set; }
 
-        public object Context
-        {
-            get => m_context;
-            set
-            {
-                m_context = value;
-                OnPropertyChanged(nameof(Context));
-            }
-        }
-
-        /// <summary>Set once.</summary>
-        public string Name
-        {
-            get => m_name;
-            set
-            {
-                if (m_name != null && m_name != value)
-                {
-                    throw new InvalidOperationException($"The region is already named {m_name}.");
-                }
-
-                m_name = value;
-                OnPropertyChanged(nameof(Name));
-            }
-        }
-
-        public IRegionManager RegionManager
-        {
-            get => m_regionManager;
-            set
-            {
-                m_regionManager = value;
-                OnPropertyChanged(nameof(RegionManager));
-            }
-        }
-
-        public Comparison<object> SortComparison
-        {
-            get => m_views.SortComparison;
-            set
-            {
-                m_views.SortComparison = value;
-                m_activeViews.SortComparison = value;
-            }
-        }
+        public IRegionManager RegionManager { get; set; }
 
         /// <summary>Orders views by their [ViewSortHint], ordinal; views without one go last.</summary>
         public static int DefaultSortComparison(object x, object y)
@@ -190,29 +128,11 @@ namespace Prism.Regions
             return hintY == null ? -1 : string.CompareOrdinal(hintX, hintY);
         }
 
-        public IRegionManager Add(object view) => Add(view, null, false);
+        public IRegionManager Add(object view) => Add(view, null);
 
+        /// <summary>Adds the view, under the name when one is given; a view that is a DependencyObject gets the region's manager.</summary>
         public IRegionManager Add(object view, string viewName)
         {
-            if (string.IsNullOrEmpty(viewName))
-            {
-                throw new ArgumentException("A view name is required.", nameof(viewName));
-            }
-
-            return Add(view, viewName, false);
-        }
-
-        /// <summary>
-        /// Adds the view; a view that is a DependencyObject gets the region's manager, or a new one
-        /// made from it when <paramref name="createRegionManagerScope"/> is set.
-        /// </summary>
-        public IRegionManager Add(object view, string viewName, bool createRegionManagerScope)
-        {
-            if (view == null)
-            {
-                throw new ArgumentNullException(nameof(view));
-            }
-
             if (m_views.Contains(view))
             {
                 throw new InvalidOperationException("The view is already in the region.");
@@ -220,50 +140,16 @@ namespace Prism.Regions
 
             if (!string.IsNullOrEmpty(viewName))
             {
-                if (m_names.ContainsKey(viewName))
-                {
-                    throw new InvalidOperationException($"A view named {viewName} is already in the region.");
-                }
-
                 m_names.Add(viewName, view);
             }
 
-            var manager = createRegionManagerScope ? RegionManager.CreateRegionManager() : RegionManager;
             if (view is DependencyObject dependencyObject)
             {
-                Regions.RegionManager.SetRegionManager(dependencyObject, manager);
+                Regions.RegionManager.SetRegionManager(dependencyObject, RegionManager);
             }
 
             m_views.Add(view);
-            return manager;
-        }
-
-        public void Remove(object view)
-        {
-            if (!m_views.Contains(view))
-            {
-                throw new ArgumentException("The view is not in the region.", nameof(view));
-            }
-
-            m_activeViews.Remove(view);
-            foreach (var name in m_names.Where(n => n.Value == view).Select(n => n.Key).ToList())
-            {
-                m_names.Remove(name);
-            }
-
-            m_views.Remove(view);
-            if (view is DependencyObject dependencyObject && Regions.RegionManager.GetRegionManager(dependencyObject) == RegionManager)
-            {
-                dependencyObject.ClearValue(Regions.RegionManager.RegionManagerProperty);
-            }
-        }
-
-        public void RemoveAll()
-        {
-            foreach (var view in m_views.ToList())
-            {
-                Remove(view);
-            }
+            return RegionManager;
         }
 
         public virtual void Activate(object view)
@@ -286,22 +172,7 @@ namespace Prism.Regions
 
         public object GetView(string viewName)
         {
-            if (string.IsNullOrEmpty(viewName))
-            {
-                throw new ArgumentException("A view name is required.", nameof(viewName));
-            }
-
-            return m_names.TryGetValue(viewName, out var view) ? view : null;
-        }
-
-        public void RequestNavigate(Uri target, Action<NavigationResult> navigationCallback, NavigationParameters navigationParameters)
-        {
-            NavigationService.RequestNavigate(target, navigationCallback, navigationParameters);
-        }
-
-        private void OnPropertyChanged(string propertyName)
-        {
-            PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
+            return viewName != null && m_names.TryGetValue(viewName, out var view) ? view : null;
         }
     }
 
@@ -310,12 +181,9 @@ namespace Prism.Regions
     {
         public override IViewsCollection ActiveViews => Views;
 
+        /// <summary>Every view of the region is active already.</summary>
         public override void Activate(object view)
         {
-            if (!Views.Contains(view))
-            {
-                throw new ArgumentException("The view is not in the region.", nameof(view));
-            }
         }
 
         public override void Deactivate(object view)
@@ -342,27 +210,15 @@ namespace Prism.Regions
     /// <summary>Views kept in sort order; among equals, in the order they came.</summary>
     internal sealed class ViewsCollection : IViewsCollection
     {
-        private List<object> m_items = new List<object>();
-        private Comparison<object> m_sort = Region.DefaultSortComparison;
+        private readonly List<object> m_items = new List<object>();
 
         public event NotifyCollectionChangedEventHandler CollectionChanged;
-
-        public Comparison<object> SortComparison
-        {
-            get => m_sort;
-            set
-            {
-                m_sort = value;
-                m_items = m_items.OrderBy(v => v, Comparer<object>.Create(value)).ToList();
-                CollectionChanged?.Invoke(this, new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Reset));
-            }
-        }
 
         public bool Contains(object value) => m_items.Contains(value);
 
         public void Add(object view)
         {
-            int index = m_items.FindIndex(v => m_sort(view, v) < 0);
+            int index = m_items.FindIndex(v => Region.DefaultSortComparison(view, v) < 0);
             if (index < 0)
             {
                 index = m_items.Count;
@@ -408,11 +264,6 @@ namespace Prism.Regions
 
         public void Add(IRegion region)
         {
-            if (ContainsRegionWithName(region.Name))
-            {
-                throw new ArgumentException($"A region named {region.Name} is already registered.", nameof(region));
-            }
-
             region.RegionManager = m_owner;
             m_regions.Add(region);
             CollectionChanged?.Invoke(this, new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Add, region, m_regions.Count - 1));
