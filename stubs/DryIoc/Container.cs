@@ -101,21 +101,10 @@ namespace DryIoc
         public static implicit operator Made(ParameterSelector parameters) => new Made(parameters);
     }
 
-    /// <summary>Thrown when a service cannot be registered or resolved.</summary>
-    public class ContainerException : InvalidOperationException
-    {
-        public ContainerException(string message) : base(message)
-        {
-        }
-    }
-
     /// <summary>What a factory delegate receives to resolve other services.</summary>
     public interface IResolverContext
     {
         object Resolve(Type serviceType, object serviceKey = null, IfUnresolved ifUnresolved = IfUnresolved.Throw);
-
-        /// <summary>Every registration of the service, keyed ones and mappings included, in registration order.</summary>
-        IEnumerable<object> ResolveMany(Type serviceType);
     }
 
     public interface IContainer : IResolverContext
@@ -124,7 +113,7 @@ namespace DryIoc
 
         void Register<TService>(IReuse reuse = null, Made made = null);
 
-        void RegisterDelegate(Type serviceType, Func<IResolverContext, object> factory, IReuse reuse = null, object serviceKey = null);
+        void RegisterDelegate(Type serviceType, Func<IResolverContext, object> factory, object serviceKey = null);
 
         void RegisterDelegate<TService>(Func<IResolverContext, TService> factory);
 
@@ -136,7 +125,7 @@ namespace DryIoc
         /// <summary>Runs <paramref name="initialize"/> on every created instance of <typeparamref name="TTarget"/> or a type derived from it.</summary>
         void RegisterInitializer<TTarget>(Action<TTarget, IResolverContext> initialize);
 
-        bool IsRegistered(Type serviceType, object serviceKey = null);
+        bool IsRegistered(Type serviceType);
     }
 
     public sealed class Container : IContainer
@@ -148,11 +137,6 @@ namespace DryIoc
 
         public void Register(Type serviceType, Type implementationType, IReuse reuse = null, Made made = null, object serviceKey = null)
         {
-            if (implementationType.IsAbstract || !serviceType.IsAssignableFrom(implementationType))
-            {
-                throw new ContainerException($"{implementationType} is not a concrete implementation of {serviceType}.");
-            }
-
             Add(serviceType, serviceKey, new Factory { ImplementationType = implementationType, IsSingleton = reuse != null, Parameters = made?.Parameters });
         }
 
@@ -161,9 +145,9 @@ namespace DryIoc
             Register(typeof(TService), typeof(TService), reuse, made);
         }
 
-        public void RegisterDelegate(Type serviceType, Func<IResolverContext, object> factory, IReuse reuse = null, object serviceKey = null)
+        public void RegisterDelegate(Type serviceType, Func<IResolverContext, object> factory, object serviceKey = null)
         {
-            Add(serviceType, serviceKey, new Factory { Delegate = factory, IsSingleton = reuse != null });
+            Add(serviceType, serviceKey, new Factory { Delegate = factory });
         }
 
         public void RegisterDelegate<TService>(Func<IResolverContext, TService> factory)
@@ -176,7 +160,7 @@ namespace DryIoc
             lock (m_sync)
             {
                 var factory = Find(registeredServiceType, null)
-                    ?? throw new ContainerException($"{registeredServiceType} is not registered, so {serviceType} cannot be mapped to it.");
+                    ?? throw new InvalidOperationException($"{registeredServiceType} is not registered, so {serviceType} cannot be mapped to it.");
                 Add(serviceType, null, factory);
             }
         }
@@ -194,11 +178,11 @@ namespace DryIoc
             }
         }
 
-        public bool IsRegistered(Type serviceType, object serviceKey = null)
+        public bool IsRegistered(Type serviceType)
         {
             lock (m_sync)
             {
-                return Find(serviceType, serviceKey) != null;
+                return Find(serviceType, null) != null;
             }
         }
 
@@ -235,11 +219,12 @@ namespace DryIoc
                     return serviceType.IsValueType ? Activator.CreateInstance(serviceType) : null;
                 }
 
-                throw new ContainerException($"Unable to resolve {serviceType}" + (serviceKey == null ? "." : $" with key \"{serviceKey}\"."));
+                throw new InvalidOperationException($"Unable to resolve {serviceType}" + (serviceKey == null ? "." : $" with key \"{serviceKey}\"."));
             }
         }
 
-        public IEnumerable<object> ResolveMany(Type serviceType)
+        /// <summary>Every registration of the service, keyed ones and mappings included, in registration order.</summary>
+        private IEnumerable<object> ResolveMany(Type serviceType)
         {
             lock (m_sync)
             {
@@ -299,7 +284,7 @@ namespace DryIoc
         {
             if (!m_constructing.Add(type))
             {
-                throw new ContainerException($"Recursive dependency on {type}.");
+                throw new InvalidOperationException($"Recursive dependency on {type}.");
             }
 
             try
@@ -309,7 +294,7 @@ namespace DryIoc
                 var constructors = type.GetConstructors().OrderByDescending(c => c.GetParameters().Length).ToList();
                 var constructor = constructors.FirstOrDefault(c => c.GetParameters().All(p => CanResolve(p, parameters, new HashSet<Type> { type })))
                     ?? constructors.FirstOrDefault()
-                    ?? throw new ContainerException($"{type} has no public constructor.");
+                    ?? throw new InvalidOperationException($"{type} has no public constructor.");
 
                 var arguments = constructor.GetParameters().Select(p => ResolveParameter(p, parameters)).ToArray();
                 try
