@@ -1,0 +1,33 @@
+// Stand-in for the native engine (see Rig.Native.csproj): rignative.c calls Host.Call for each of the
+// native libraries' entry points and hands the object it returns to the caller as a native COM object.
+using System;
+using System.Runtime.InteropServices;
+
+namespace Rig.Native
+{
+    static class Host
+    {
+        static IntPtr Call(string entry, IntPtr argument)
+        {
+            switch (entry)
+            {
+                case "rigCreatePluginManager": return Wrap(PluginHost.Current = new PluginHost());
+                case "rigDestroyPluginManager": PluginHost.Current = null; break;
+                case "rigCreateModelEngine": return Wrap(ModelEngine.Current = new ModelEngine());
+                case "rigDestroyModelEngine": ModelEngine.Current = null; break;
+                case "rigCreateDeviceManager": return Wrap(DeviceHost.Current = new DeviceHost());
+                case "rigDestroyDeviceManager": DeviceHost.Current = null; break;
+            }
+            return IntPtr.Zero;
+        }
+
+        /// <summary>The native COM object for a managed one, so the program's casts and releases work on it.</summary>
+        public static IntPtr Wrap(object value)
+        {
+            return value == null ? IntPtr.Zero : rigWrap(Marshal.GetIUnknownForObject(value));
+        }
+
+        [DllImport("RigNative")]
+        static extern IntPtr rigWrap(IntPtr inner);
+    }
+}
