@@ -4,6 +4,7 @@
 // raises these events.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace WixToolset.BootstrapperApplicationApi
 {
@@ -44,6 +45,15 @@ namespace WixToolset.BootstrapperApplicationApi
         private readonly Dictionary<Type, Delegate> m_handlers = new Dictionary<Type, Delegate>();
 
         protected internal abstract void Run();
+
+        /// <summary>
+        /// The start of a bootstrapper application's executable: runs it on the plain engine over the
+        /// bundle data beside this assembly and the process's command line, and ends with the code it quit with.
+        /// </summary>
+        public static void Run(BootstrapperApplication application)
+        {
+            Environment.ExitCode = new Engine(new BootstrapperApplicationData(), Environment.GetCommandLineArgs().Skip(1).ToArray()).Run(application);
+        }
 
         protected internal virtual void OnCreate(CreateEventArgs args)
         {
