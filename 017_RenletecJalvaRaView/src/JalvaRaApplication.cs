@@ -1,6 +1,7 @@
 using System.Windows;
 using Renletec.BA.Common;
 using Renletec.BA.Common.ViewModels;
+using WixToolset.BootstrapperApplicationApi;
 
 namespace Renletec.JalvaRa.View
 {
@@ -9,7 +10,7 @@ namespace Renletec.JalvaRa.View
     /// </summary>
     public class JalvaRaApplication : BAApplication
     {
-        public static void Main() => Run(new JalvaRaApplication());
+        public static void Main() => ManagedBootstrapperApplication.Run(new JalvaRaApplication());
 
         /// <summary>
         /// The product adds no conditions to the bundle's own and the pending-restart check.

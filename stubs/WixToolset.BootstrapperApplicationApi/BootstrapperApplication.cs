@@ -46,15 +46,6 @@ namespace WixToolset.BootstrapperApplicationApi
 
         protected internal abstract void Run();
 
-        /// <summary>
-        /// The start of a bootstrapper application's executable: runs it on the plain engine over the
-        /// bundle data beside this assembly and the process's command line, and ends with the code it quit with.
-        /// </summary>
-        public static void Run(BootstrapperApplication application)
-        {
-            Environment.ExitCode = new Engine(new BootstrapperApplicationData(), Environment.GetCommandLineArgs().Skip(1).ToArray()).Run(application);
-        }
-
         protected internal virtual void OnCreate(CreateEventArgs args)
         {
             engine = args.Engine;
@@ -110,6 +101,18 @@ namespace WixToolset.BootstrapperApplicationApi
             lock (m_handlers)
                 if (m_handlers.TryGetValue(typeof(T), out var h))
                     m_handlers[typeof(T)] = Delegate.Remove(h, handler);
+        }
+    }
+
+    public static class ManagedBootstrapperApplication
+    {
+        /// <summary>
+        /// The start of a bootstrapper application's executable: runs it on the plain engine over the
+        /// bundle data beside this assembly and the process's command line, and ends with the code it quit with.
+        /// </summary>
+        public static void Run(BootstrapperApplication application)
+        {
+            Environment.ExitCode = new Engine(new BootstrapperApplicationData(), Environment.GetCommandLineArgs().Skip(1).ToArray()).Run(application);
         }
     }
 }
