@@ -92,7 +92,8 @@ namespace Renletec.Tests
                 new[]
                 {
                     "Data flow", "Standalone DAL", "Hardware manager", "Library browser", "Compact view module", "Digitizer",
-                    "Engine settings", "MillCenter client", "Print", "Viewer", "VSpike",
+                    "Engine settings", "MillCenter client", "Print", "Remote control", "Viewer", "Kobra", "PedCAD", "RSscan",
+                    "VSpike",
                 },
                 Modules(Path.Combine(program, "Modules2")));
             Assert.Equal(
