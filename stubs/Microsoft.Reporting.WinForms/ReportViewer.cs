@@ -46,7 +46,7 @@ namespace Microsoft.Reporting.WinForms
 
     public class ReportViewer : Control
     {
-        private readonly TextBox m_page = new TextBox { Multiline = true, ReadOnly = true, ScrollBars = ScrollBars.Both, Dock = DockStyle.Fill };
+        private readonly RichTextBox m_page = new RichTextBox { ReadOnly = true, Dock = DockStyle.Fill };
         private int m_totalPages;
 
         public ReportViewer()
