@@ -56,6 +56,10 @@ void *rigWrap(void *inner)
     return w;
 }
 
+/* Raises an event for the managed stand-in: calls a callback the program attached with the object that raises
+ * it and, for callbacks that take one, a value (a state, or a flag in its low byte). */
+void rigCallback(void (*callback)(void *, int), void *sender, int value) { callback(sender, value); }
+
 static void *call(const char *entry, void *arg)
 {
     Dl_info info;

@@ -1,9 +1,12 @@
 using System;
+using System.IO;
+using System.Threading;
 using Prism.Ioc;
 using Renletec.Common.Params;
 using Renletec.Common.Prism.Services;
 using Renletec.HardwareManager;
 using Renletec.Services;
+using Rig.Interop;
 using Xunit;
 
 namespace Renletec.Tests
@@ -26,6 +29,50 @@ namespace Renletec.Tests
             Assert.Throws<ArgumentNullException>(() => manager.RegisterScope(""));
 
             container.Resolve<IApplicationService>().Shutdown();
+        }
+
+        /// <summary>In place of 024's digitizer factory, whose view models need WPF's PresentationCore.</summary>
+        private sealed class DigitizerScopeFactory : IDeviceViewModelFactory
+        {
+#pragma warning disable 612
+            public IDeviceViewModel CreateViewModel(Device device, string scope)
+                => device is DigiDevice && scope == HardwareScopes.kRTDigitizers ? new DeviceViewModel(device) : null;
+#pragma warning restore 612
+        }
+
+        [Fact]
+        public void TheDigitizerScopeHoldsTheDigitizerOfTheDeviceListWhileItIsThere()
+        {
+            // The native device manager's stand-in finds the digitizer its settings file names while the file is there.
+            var settings = Path.Combine(Path.GetDirectoryName(typeof(DeviceManager).Assembly.Location), "Rig.Native.Devices.xml");
+            var unplugged = settings + ".unplugged";
+            File.Move(settings, unplugged);
+            var plugins = PluginManager.CreateInstance();
+            var devices = DeviceManager.CreateInstance(plugins);
+            try
+            {
+                var container = HiveAppService.Start(typeof(HardwareManagerModule));
+                container.RegisterSingleton<IDeviceViewModelFactory, DigitizerScopeFactory>();
+                var manager = container.Resolve<IHardwareManager>();
+                manager.RegisterScope(HardwareScopes.kRTDigitizers);
+                var digitizers = manager.Pool[HardwareScopes.kRTDigitizers];
+
+                File.Move(unplugged, settings);
+                Assert.True(SpinWait.SpinUntil(() => digitizers.Count == 1, 10000));
+                var digitizer = Assert.IsType<DigiDevice>(digitizers[0].HardwareDevice);
+                Assert.Equal("usb://digitizer/1", digitizer.DisplayName);
+
+                File.Move(settings, unplugged);
+                Assert.True(SpinWait.SpinUntil(() => digitizers.Count == 0, 10000));
+
+                container.Resolve<IApplicationService>().Shutdown();
+            }
+            finally
+            {
+                devices.Dispose();
+                plugins.Dispose();
+                if (File.Exists(unplugged)) { File.Move(unplugged, settings); }
+            }
         }
     }
 }
