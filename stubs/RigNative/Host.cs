@@ -27,6 +27,20 @@ namespace Rig.Native
             return value == null ? IntPtr.Zero : rigWrap(Marshal.GetIUnknownForObject(value));
         }
 
+        /// <summary>A runtime callable wrapper of an object the program handed in, to call it through the interface copies here.</summary>
+        public static T Rcw<T>(object value)
+        {
+            var native = Wrap(value);
+            try
+            {
+                return (T)Marshal.GetObjectForIUnknown(native);
+            }
+            finally
+            {
+                Marshal.Release(native);
+            }
+        }
+
         [DllImport("RigNative")]
         static extern IntPtr rigWrap(IntPtr inner);
     }
