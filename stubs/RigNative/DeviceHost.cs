@@ -82,12 +82,9 @@ namespace Rig.Native
         {
             if (callback == IntPtr.Zero) { return; }
             var self = Host.Wrap(sender);
-            try { rigCallback(callback, self, value); }
+            try { unsafe { ((delegate* unmanaged[Stdcall]<IntPtr, int, void>)callback)(self, value); } }
             finally { Marshal.Release(self); }
         }
-
-        [DllImport("RigNative")]
-        static extern void rigCallback(IntPtr callback, IntPtr sender, int value);
     }
 
     [ComVisible(true), ClassInterface(ClassInterfaceType.None)]
