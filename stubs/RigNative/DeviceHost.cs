@@ -36,7 +36,6 @@ namespace Rig.Native
     [ComVisible(true), ClassInterface(ClassInterfaceType.None)]
     public class DeviceHost : IDeviceManager, IDeviceManagerInteropEvents
     {
-        internal static DeviceHost Current;
         internal static readonly string Folder = Path.GetDirectoryName(typeof(DeviceHost).Assembly.Location);
         static readonly string Settings = Path.Combine(Folder, "Rig.Native.Devices.xml");
 

@@ -11,12 +11,9 @@ namespace Rig.Native
         {
             switch (entry)
             {
-                case "rigCreatePluginManager": return Wrap(PluginHost.Current = new PluginHost());
-                case "rigDestroyPluginManager": PluginHost.Current = null; break;
-                case "rigCreateModelEngine": return Wrap(ModelEngine.Current = new ModelEngine());
-                case "rigDestroyModelEngine": ModelEngine.Current = null; break;
-                case "rigCreateDeviceManager": return Wrap(DeviceHost.Current = new DeviceHost());
-                case "rigDestroyDeviceManager": DeviceHost.Current = null; break;
+                case "rigCreatePluginManager": return Wrap(new PluginHost());
+                case "rigCreateModelEngine": return Wrap(new ModelEngine());
+                case "rigCreateDeviceManager": return Wrap(new DeviceHost());
             }
             return IntPtr.Zero;
         }

@@ -94,13 +94,8 @@ namespace Rig.Native
     [ComVisible(true), ClassInterface(ClassInterfaceType.None)]
     public class ModelEngine : IModelEngine, IExtensible, IPropertyManager
     {
-        internal static ModelEngine Current;
-
         const string kSchemaFolder = "common/folder/schema";
         readonly StringProperty m_schemaFolder = new StringProperty(kSchemaFolder);
-
-        /// <summary>The plug-in host whose extensions the program registered.</summary>
-        internal object Extensions { get; private set; }
 
         public IntPtr createModel(ref ModelCreateParams createParams) { return Host.Wrap(new Model()); }
         public IntPtr createMillingBlock(object resourceCollection, string entryPoint, ref Guid libraryId) { throw new NotImplementedException(); }
@@ -113,7 +108,7 @@ namespace Rig.Native
             ((I3DFormatWriter)writer).write(geometry);
         }
 
-        public void regsiterExtensions(object provider) { Extensions = provider; }
+        public void regsiterExtensions(object provider) { }
 
         public IntPtr findProperty(string name) { return name == kSchemaFolder ? Host.Wrap(m_schemaFolder) : IntPtr.Zero; }
     }

@@ -47,7 +47,6 @@ namespace Rig.Native
     [ComImport, Guid("a62bb621-96d4-4518-a605-309819fd9924"), InterfaceType(ComInterfaceType.InterfaceIsIUnknown)]
     public interface IExtensionProvider
     {
-        Guid getProviderId();
     }
 
     [ComImport, Guid("e76d54a3-4072-49cb-b1a3-f4ad8309ae6d"), InterfaceType(ComInterfaceType.InterfaceIsIUnknown)]
@@ -83,11 +82,8 @@ namespace Rig.Native
     [ComVisible(true), ClassInterface(ClassInterfaceType.None)]
     public class PluginHost : IPluginManager, IPluginManagerEvents, IFactoryManager, IExtensionProvider
     {
-        internal static PluginHost Current;
-
         const int kPluginLoaded = 0, kPluginStarted = 1, kPluginUnloaded = 2;
 
-        readonly Guid m_id = Guid.NewGuid();
         readonly List<Plugin> m_plugins = new List<Plugin> { new Plugin("Formats", Format.All) };
         readonly List<Tuple<int, string, object>> m_factories = new List<Tuple<int, string, object>>();
         readonly List<IntPtr> m_listeners = new List<IntPtr>();
@@ -145,8 +141,6 @@ namespace Rig.Native
         {
             return Host.Wrap(new Iterator(m_factories.Where(f => f.Item1 == factoryClass).Select(f => f.Item2)));
         }
-
-        public Guid getProviderId() { return m_id; }
 
         void SetState(Plugin plugin, int state)
         {
