@@ -163,6 +163,8 @@ namespace Renletec.BA.Common
       {
         if (SafeNativeMethods.IsRebootRequired())
         {
+          // A pending reboot is treated as a failed bundle condition.
+          Status = 1633;
           MessageBox.Show(Messages.ID_E_REBOOT_REQUIRED,
               BundleName, MessageBoxButton.OK, MessageBoxImage.Hand);
           return (false);
