@@ -47,6 +47,7 @@ namespace Renletec.BA.Common.ViewModels
             set
             {
                 m_layoutDir = value;
+                NotifyPropertyChanged(kLayoutDirectoryArgs);
 
                 // Download is enabled only for a non-blank path, so every change to the folder has
                 // to re-query CanExecute.
