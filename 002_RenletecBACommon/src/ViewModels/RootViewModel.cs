@@ -571,6 +571,7 @@ namespace Renletec.BA.Common.ViewModels
                 // exits with the failure status.
                 if (this.Application.Command.Display != Display.Full)
                 {
+                    this.Application.Status = e.Status;
                     this.CloseInstaller();
                 }
                 else
@@ -692,13 +693,12 @@ namespace Renletec.BA.Common.ViewModels
                 }
                 else
                 {
-                    // The layout is planned and applied from the dispatcher queue, after this
-                    // detection callback has returned.
+                    // The layout is planned from the dispatcher queue, after this detection
+                    // callback has returned, and applied once planning completes.
                     this.Application.Dispatcher.BeginInvoke(
                         (Action)(() =>
                         {
                             this.PlanLayoutAction(Application.Command.LayoutDirectory);
-                            this.Apply();
                         }));
                 }
             }
@@ -837,10 +837,12 @@ namespace Renletec.BA.Common.ViewModels
                 // to the page the user came from.
                 this.m_preApplyState = this.State;
 
-                // Silent, passive and reboot-resumed runs apply immediately, while the full UI
-                // waits for the user to start Apply.
+                // Silent, passive, reboot-resumed and command-line layout runs apply immediately,
+                // while the full UI otherwise waits for the user to start Apply.
                 if (this.Application.Command.Display != Display.Full
-                    || this.Application.Command.Resume == ResumeType.RebootPending)
+                    || this.Application.Command.Resume == ResumeType.RebootPending
+                    || (this.m_plannedAction == LaunchAction.Layout
+                        && !string.IsNullOrEmpty(this.Application.Command.LayoutDirectory)))
                 {
                     this.Apply();
                 }
@@ -848,7 +850,15 @@ namespace Renletec.BA.Common.ViewModels
             else
             {
                 this.OnError(e.Status);
-                this.State = InstallationState.Failed;
+                if (this.Application.Command.Display != Display.Full)
+                {
+                    this.Application.Status = e.Status;
+                    this.CloseInstaller();
+                }
+                else
+                {
+                    this.State = InstallationState.Failed;
+                }
             }
         }
 
