@@ -194,9 +194,9 @@ namespace Renletec.Common.Prism.Regions {
             public int Compare(object x, object y) {
                 var result = m_sort(x, y);
                 if (result == 0 && x != y) {
-                    if (x is IComparable || y is IComparable)
+                    if (x is IComparable && y != null && x.GetType() == y.GetType())
                         result = Comparer.Default.Compare(x, y);
-                    else
+                    if (result == 0)
                         result = Comparer<int>.Default.Compare(m_metadata.GetItemSequenceNumber(x), m_metadata.GetItemSequenceNumber(y));
                 }
 
