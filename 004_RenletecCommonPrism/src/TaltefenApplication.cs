@@ -91,7 +91,8 @@ public abstract class TaltefenApplication : global::Prism.DryIoc.PrismApplicatio
         }
         catch (Exception ex)
         {
-            // Any failure during startup ends the app. The exception is not recorded.
+            // Any failure during startup ends the app. The exception is passed to the unhandled-exception hook first.
+            OnAppUnhandledException(this, new UnhandledExceptionEventArgs(ex, true));
             Shutdown();
         }
     }
