@@ -74,6 +74,13 @@ namespace Renletec.Common.Utility.Windows.Behaviors
             }
         }
 
+        /// <inheritdoc/>
+        protected override void OnDetaching()
+        {
+            AssociatedObject.Loaded -= m_loadedHandler;
+            base.OnDetaching();
+        }
+
         #endregion Protected Methods
 
         #region Private Methods
@@ -144,9 +151,9 @@ namespace Renletec.Common.Utility.Windows.Behaviors
                 container = columnsItem;
             }
             int visibilityItemsCount = 0;
-            // Columns are listed sorted by header with the default comparer, so headers must be
-            // mutually comparable, for example all strings. Mixed header types make OrderBy throw.
-            foreach (DataGridColumn column in AssociatedObject.Columns.OrderBy(col => col.Header))
+            // Columns are listed sorted by the string form of each header, so headers of any type,
+            // including non-comparable objects, can be ordered.
+            foreach (DataGridColumn column in AssociatedObject.Columns.OrderBy(col => col.Header?.ToString()))
             {
                 // Only columns with CanUserHideColumn get an item. Tag holds the column for the
                 // check handlers, and IsChecked reflects visibility at setup time.
