@@ -30,6 +30,7 @@ namespace Renletec.Common.Utility.Windows.Behaviors
         /// <inheritdoc cref="OnDetaching" />
         protected override void OnDetaching()
         {
+            AssociatedObject.Loaded -= AssociatedObject_Loaded;
             base.OnDetaching();
         }
 
