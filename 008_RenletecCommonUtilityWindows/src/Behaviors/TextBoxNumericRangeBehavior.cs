@@ -194,16 +194,17 @@ namespace Renletec.Common.Utility.Windows.Behaviors
             value = UpdateValue(value.Value, increment, smallChange);
 
             // Update text
+            CultureInfo culture = (expression != null ? expression.ParentBinding.ConverterCulture : null) ?? AssociatedObject.Language.GetSpecificCulture();
             if (expression != null && !string.IsNullOrEmpty(expression.ParentBindingBase.StringFormat))
             {
                 // The binding's StringFormat is reused so the text matches the binding's own
-                // output. CurrentUICulture decides separators, for example 1.5 shows as "1,5" in
+                // output. The binding's culture decides separators, for example 1.5 shows as "1,5" in
                 // de-DE.
-                AssociatedObject.Text = string.Format(CultureInfo.CurrentUICulture, expression.ParentBindingBase.StringFormat, value.Value);
+                AssociatedObject.Text = string.Format(culture, expression.ParentBindingBase.StringFormat, value.Value);
             }
             else
             {
-                AssociatedObject.Text = string.Format(CultureInfo.CurrentUICulture, "{0}", value.Value);
+                AssociatedObject.Text = string.Format(culture, "{0}", value.Value);
             }
 
             // Returning true marks the wheel event handled whenever the text was read, even if
