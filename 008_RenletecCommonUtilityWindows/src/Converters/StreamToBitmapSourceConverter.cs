@@ -29,14 +29,14 @@ namespace Renletec.Common.Utility.Windows.Converters
         {
             // Null, non-stream values and empty streams yield UnsetValue, so the binding falls
             // back to its FallbackValue.
-            if (!(value is Stream stream) || stream.Length == 0)
+            if (!(value is Stream stream) || (stream.CanSeek && stream.Length == 0))
             {
                 return System.Windows.DependencyProperty.UnsetValue;
             }
 
             // The caller's position is saved so the stream is left where it was found after
             // decoding reads it from the start.
-            long streamPosition = stream.Position;
+            long streamPosition = stream.CanSeek ? stream.Position : 0;
 
             if (stream.CanSeek)
             {
