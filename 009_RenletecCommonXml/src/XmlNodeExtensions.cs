@@ -40,7 +40,7 @@ namespace Renletec.Common.Xml
       if (null == node) throw new ArgumentNullException("node");
       // The child inherits the parent's namespace URI, so children of a namespaced root stay in
       // that namespace without a prefix.
-      var element = node.OwnerDocument.CreateElement(elementName, node.NamespaceURI);
+      var element = (node as XmlDocument ?? node.OwnerDocument).CreateElement(elementName, node.NamespaceURI);
       // Null or empty text leaves the element without a text node, so it is written as an empty
       // element.
       if (!string.IsNullOrEmpty(textValue)) { element.InnerText = textValue; }
@@ -56,7 +56,7 @@ namespace Renletec.Common.Xml
     public static XmlElement AddElement(this XmlNode node, string prefix, string elementName, string namespaceUri, string textValue)
     {
       if (null == node) throw new ArgumentNullException("node");
-      var element = node.OwnerDocument.CreateElement(prefix, elementName, namespaceUri);
+      var element = (node as XmlDocument ?? node.OwnerDocument).CreateElement(prefix, elementName, namespaceUri);
       if (!string.IsNullOrEmpty(textValue)) { element.InnerText = textValue; }
       node.AppendChild(element);
       return element;
