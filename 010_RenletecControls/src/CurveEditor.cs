@@ -114,6 +114,9 @@ namespace Renletec.Controls
             // The context is set on the inner root and not on the control itself, so bindings
             // placed on the control by its user still resolve against the user's own DataContext.
             this.layoutRoot.DataContext = this;
+
+            // The default value raises no change callback, so the adaptor is attached here.
+            this.m_elementAdaptor.Attach(this.Curve);
         }
 
         /// <summary>
@@ -239,6 +242,10 @@ namespace Renletec.Controls
             if(value is Point)
             {
                 Point val = (Point)value;
+
+                // The shared default list is copied before its first edit so other editors keep it.
+                if (this.Curve == kDefaultCurve)
+                    this.SetCurrentValue(CurveProperty, new List<Point>(kDefaultCurve));
 
                 // A node moves only vertically and keeps its current X. For example, node (0.25,
                 // 0.25) dragged to a converted position of (0.4, 0.6) becomes (0.25, 0.6) before
