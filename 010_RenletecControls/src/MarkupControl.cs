@@ -444,8 +444,8 @@ namespace Renletec.Controls
 		}
 
 		/// <summary>
-		/// The binding is OneWayToSource, so the editor pushes converted values to the source but
-		/// never reads from it. StringFormat is read when the binding is built, so later changes to
+		/// The binding is TwoWay, so the editor shows converted source values and pushes edits back
+		/// to the source. StringFormat is read when the binding is built, so later changes to
 		/// it only affect editors bound after the change.
 		/// </summary>
 		protected void SetupBindingForControl(DependencyObject	target, 
@@ -455,7 +455,7 @@ namespace Renletec.Controls
 											  UpdateSourceTrigger sourceTrigger)
 		{
 			var binding = new Binding(bindingPath);
-			binding.Mode				  = BindingMode.OneWayToSource;
+			binding.Mode				  = BindingMode.TwoWay;
 			binding.Converter			  = m_converter;
 			binding.StringFormat		  = StringFormat;
 			binding.UpdateSourceTrigger   = sourceTrigger;
