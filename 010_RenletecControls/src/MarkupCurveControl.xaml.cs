@@ -266,6 +266,7 @@ namespace Renletec.Controls
       else
       {
         HasData = false;
+        UpdateBinding();
       }
     }
 
@@ -447,7 +448,7 @@ namespace Renletec.Controls
 
     private void OnDataPointValueChanged(object sender, EventArgs args)
     {
-      if (!HasData && m_allowUpdateFromDataPoint)
+      if (!HasData || !m_allowUpdateFromDataPoint)
         return;
       MarkupDataPoint dataPoint = (MarkupDataPoint)sender;
       int index = kProfileCvMap[dataPoint.MarkupID];
