@@ -18,9 +18,11 @@ namespace Renletec.DAL
                 using (var fw = GeoFormatManager.Current[kMillMeshFormat].CreateWriter(buffer))
                 {
                     model.ExportMillMesh(fw);
-                    // Rewind so the part gets the mesh bytes from their start, not from the end.
-                    buffer.Position = 0;
-                    writer.Write(part, kMillMeshFormat, buffer);
+                }
+                // Take the mesh bytes once the format writer is closed; a new stream starts at position 0.
+                using (var mesh = new MemoryStream(buffer.ToArray()))
+                {
+                    writer.Write(part, kMillMeshFormat, mesh);
                     return true;
                 }
             }
