@@ -56,7 +56,7 @@ namespace Renletec.DAL.EditableObjects
 			}
 		}
 
-		private bool IsModelCreated => m_lazyModel.IsValueCreated;
+		private bool IsModelCreated => m_lazyModel.IsValueCreated && m_lazyModel.Value != null;
 
 		///----------------------------------------------------------------------
 		public void AcceptChanges()
