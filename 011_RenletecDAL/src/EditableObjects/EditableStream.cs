@@ -46,7 +46,7 @@ namespace Renletec.DAL.EditableObjects
 			{
 				// Assigning replaces the content. SetLength marks the stream dirty even when the
 				// value is null and the stream ends up empty.
-				m_stream.SetLength(0);
+				SetLength(0);
 				if (value == null) return;
 
 				// Copies the source from its start and restores its position afterwards. Only the
