@@ -115,6 +115,10 @@ namespace Renletec.DAL.IO
                             return false;
                         }
                     }
+                    else
+                    {
+                        return false;
+                    }
                 }
             }
 
