@@ -34,7 +34,7 @@ namespace Renletec.DAL.Models
             m_sysContries = new List<Country>();
             foreach (CultureInfo c in CultureInfo.GetCultures(CultureTypes.SpecificCultures))
             {
-                var r = new Country(new RegionInfo(c.LCID));
+                var r = new Country(new RegionInfo(c.Name));
                 if (!m_sysContries.Contains(r))
                 {
                     m_sysContries.Add(r);
