@@ -26,7 +26,7 @@ namespace Renletec.DAL
   public abstract class ProductionEntity : LobEntityBase, IXmlExchange
   {
     /// <summary>
-    /// Set only by LoadMillMesh and cleared by InitNew and ReadXml; it is guarded by SyncRoot.
+    /// Set only by LoadMillMesh and cleared by InitNew, ReadXml and DisposeLargeObjects; it is guarded by SyncRoot.
     /// </summary>
     Boolean m_meshLoaded;
 
@@ -252,7 +252,7 @@ namespace Renletec.DAL
     {
       lock (SyncRoot)
       {
-        // Once loaded, the meshes are not fetched again until InitNew or ReadXml clears the flag.
+        // Once loaded, the meshes are not fetched again until InitNew, ReadXml or DisposeLargeObjects clears the flag.
         if (m_meshLoaded) return;
 
         using (new ScopedNotifyLock(this))
@@ -344,6 +344,7 @@ namespace Renletec.DAL
       {
         this.LeftMesh.InitNew();
         this.RightMesh.InitNew();
+        m_meshLoaded = false;
       }
 
       // The base cleanup runs outside the lock.
