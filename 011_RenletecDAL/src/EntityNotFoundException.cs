@@ -1,4 +1,5 @@
 using System;
+using System.Runtime.Serialization;
 
 namespace Renletec.DAL
 {
@@ -13,6 +14,11 @@ namespace Renletec.DAL
         }
 
         public EntityNotFoundException(EntityBase entity, EntityAction action) : base(entity, action)
+        {
+        }
+
+        protected EntityNotFoundException(SerializationInfo info, StreamingContext context)
+            : base(info, context)
         {
         }
 

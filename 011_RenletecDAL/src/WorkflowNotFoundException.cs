@@ -16,6 +16,11 @@ namespace Renletec.DAL
             Workflow = workflow;
         }
 
+        protected WorkflowNotFoundException(SerializationInfo info, StreamingContext context)
+            : base(info, context)
+        {
+        }
+
         public Workflow Workflow { get; private set; }
 
         /// <summary>
