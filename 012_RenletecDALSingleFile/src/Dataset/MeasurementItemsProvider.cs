@@ -117,7 +117,7 @@ namespace Renletec.DAL.SingleFile.Dataset
             {
                 FileModel.MeasurementTableRow row = dataset.MeasurementTable.FindByuidMeasurement(item);
 
-                return (row != null) ? dataset.MeasurementTable.Rows.IndexOf(row) : -1;
+                return (row != null) ? dataset.MeasurementTable.Where( r => r.uidClient == m_uidClient ).ToList().IndexOf(row) : -1;
             }
         }
 
