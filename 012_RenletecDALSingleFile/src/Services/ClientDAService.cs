@@ -114,6 +114,7 @@ namespace Renletec.DAL.SingleFile.Services
                 throw new ArgumentNullException("photo");
             }
 
+            long length = 0L;
             lock (GetDatasetModel().ClientTable)
             {
                 FileModel.ClientTableRow row = FindClientRow(uidClient);
@@ -131,6 +132,7 @@ namespace Renletec.DAL.SingleFile.Services
                 }
                 using (FileStream file = new FileStream(row.strPhotoPath, FileMode.Open, FileAccess.Read, FileShare.Read))
                 {
+                    length = file.Length;
                     file.CopyTo(photo);
                 }
                 photo.Flush();
@@ -140,7 +142,7 @@ namespace Renletec.DAL.SingleFile.Services
                 }
             }
             // Returns false for an empty photo file even though the row exists.
-            return photo.Length != 0L;
+            return length != 0L;
         }
 
         public void Save(ClientEntity client)
