@@ -51,9 +51,11 @@ namespace Renletec.DAL.SingleFile.Services
         {
             FileModel model = GetDatasetModel();
 
-            // Only the client table is locked here, while order and measurement rows are also read
-            // under it.
+            // Client, order, measurement: the lock order StartProduction and the client delete use,
+            // so every table read here is read under its own lock.
             lock (model.ClientTable)
+            lock (model.OrderTable)
+            lock (model.MeasurementTable)
             {
                 FileModel.ClientTableRow client = model.ClientTable.FindByuidClient(uidClient);
                 if (client == null)
@@ -305,7 +307,7 @@ namespace Renletec.DAL.SingleFile.Services
             if (!string.IsNullOrEmpty(row.strBlobPath) && File.Exists(row.strBlobPath))
             {
                 FileInfo info = new FileInfo(row.strBlobPath);
-                locator.BlobSize += (ulong)info.Length;
+                locator.BlobSize = (ulong)info.Length;
             }
             return locator;
         }
