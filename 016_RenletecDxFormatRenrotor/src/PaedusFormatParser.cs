@@ -139,7 +139,8 @@ namespace Renletec.DxFormat.Renrotor {
         entity.Address.City = data[4].Trim();
       }
 
-      entity.Birthdate = DateTime.Parse(data[5].Trim(), CultureInfo.GetCultureInfo("de"));
+      if (!string.IsNullOrWhiteSpace(data[5]))
+        entity.Birthdate = DateTime.Parse(data[5].Trim(), CultureInfo.GetCultureInfo("de"));
       entity.PhonePrivate = data[6].Trim();
       entity.Salutation = data[8].Trim();
       entity.InsuranceCompany = data[11].Trim();
