@@ -379,7 +379,7 @@ namespace Renletec.DxFormat.Renrotor
 
         public virtual String DisplayName => FormatName;
 
-        public virtual ResolutionFlags DisableActions => ResolutionFlags.ClientAction | ResolutionFlags.OrderAction | ResolutionFlags.AttachmentAction | ResolutionFlags.ProductionAction;
+        public virtual ResolutionFlags DisableActions => ResolutionFlags.OrderAction | ResolutionFlags.AttachmentAction | ResolutionFlags.ProductionAction;
 
         public virtual ExchangeOptions DisableOptions => ExchangeOptions.ImportProductions;
 
