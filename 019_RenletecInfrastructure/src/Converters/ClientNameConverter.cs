@@ -61,16 +61,15 @@ namespace Renletec.Infrastructure.Converters
                     break;
 
                 case ClientNameFormat.Long:
-                    // Long format puts salutation and title before the first and last name; these
-                    // fields are trimmed without a null check.
-                    m_builder.AppendString(client.Salutation.Trim()); // otherwise the space creates an empty title
-                    m_builder.AppendString(client.Title.Trim());
+                    // Long format puts salutation and title before the first and last name.
+                    m_builder.AppendString((client.Salutation ?? String.Empty).Trim()); // otherwise the space creates an empty title
+                    m_builder.AppendString((client.Title ?? String.Empty).Trim());
                     goto default;
 
                 case ClientNameFormat.Short:
                 default:
-                    m_builder.AppendString(client.FirstName.Trim());
-                    m_builder.AppendString(client.LastName.Trim());
+                    m_builder.AppendString((client.FirstName ?? String.Empty).Trim());
+                    m_builder.AppendString((client.LastName ?? String.Empty).Trim());
                     break;
             }
 
