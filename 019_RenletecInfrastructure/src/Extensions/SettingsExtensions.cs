@@ -89,10 +89,9 @@ namespace Renletec.Infrastructure.Extensions
                     grid.Columns[i].Visibility = grid.Columns[i].GetDefaultVisibility();
                 }
 
-                // -1 means no stored index; the stored value is applied unchecked, so it must
-                // still be below the column count.
+                // -1 means no stored index; a stored value at or above the column count is ignored.
                 int displayIndex = settings.Read(columnKey, "DisplayIndex", -1);
-                if (displayIndex >= 0)
+                if (displayIndex >= 0 && displayIndex < grid.Columns.Count)
                 {
                     grid.Columns[i].DisplayIndex = displayIndex;
                 }
