@@ -48,7 +48,11 @@ namespace Renletec.Infrastructure.Interactivity.Services
 
       // An explicit view model from the parameters takes precedence; auto-wiring below only runs
       // when none was supplied.
-      dialogContent.DataContext = parameters.GetViewModel();
+      var explicitViewModel = parameters.GetViewModel();
+      if ( explicitViewModel != null )
+      {
+        dialogContent.DataContext = explicitViewModel;
+      }
 
       if ( dialogContent.DataContext == null )
       {
