@@ -64,8 +64,8 @@ namespace Renletec.Infrastructure.Interactivity.Services
     {
       MessageBoxResult result;
 
-      // A null window here would throw on TryFindResource below, so a message box needs a UI
-      // window.
+      // A null window here yields no style lookup and no owner, so a message box may be shown
+      // without a UI window.
       var activeWindow = GetActiveWindow();
 
       var viewModel = new MessageBoxViewModel( message, buttons, image, defaultResult, errorInfo );
@@ -78,7 +78,7 @@ namespace Renletec.Infrastructure.Interactivity.Services
       dlgParams.Add( "OwnerWindow", activeWindow );
       // A missing style resource yields null, and the dialog service then keeps the window's own
       // style.
-      dlgParams.Add( "WindowStyle", activeWindow.TryFindResource( kDialogStyleName ) );
+      dlgParams.Add( "WindowStyle", activeWindow?.TryFindResource( kDialogStyleName ) );
 
       // Begin and End are paired in try/finally so the owner's effect and cursor are restored even
       // if the dialog throws.
@@ -131,7 +131,7 @@ namespace Renletec.Infrastructure.Interactivity.Services
       // The style is chosen by flag and looked up from the owner's resources so themed overrides
       // apply.
       var style = (flags & ShowDialogFlags.UseBorderlessDialog) != 0 ? kBorderlessDialogStyleName : kDialogStyleName;
-      dlgParams.Add( "WindowStyle", activeWindow.TryFindResource(style) );
+      dlgParams.Add( "WindowStyle", activeWindow?.TryFindResource(style) );
 
       dlgParams.Add( "ShowMaximized", (flags & ShowDialogFlags.ShowMaximized) != 0 );
 
