@@ -50,7 +50,7 @@ namespace Renletec.Infrastructure.Interactivity.Services
             // setting.
             foreach (IRegion zoneRegion in zoneRegionNames.Select((name) => mapping[name]))
             {
-                foreach (UIElement view in zoneRegion.Views.OfType<UIElement>())
+                foreach (UIElement view in zoneRegion.Views.OfType<UIElement>().Where((v) => !zoneRegion.ActiveViews.Contains(v)))
                 {
                     view.Visibility = Visibility.Collapsed;
                 }
