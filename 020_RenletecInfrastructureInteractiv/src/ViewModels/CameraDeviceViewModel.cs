@@ -172,7 +172,10 @@ namespace Renletec.Infrastructure.Interactivity.ViewModels
 
     public void Dispose()
     {
-      Shutdown();
+      if (null != m_cameraDevice)
+      {
+        Shutdown();
+      }
       GC.SuppressFinalize(this);
     }
 
