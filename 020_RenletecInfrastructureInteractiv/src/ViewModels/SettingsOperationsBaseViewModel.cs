@@ -123,7 +123,7 @@ namespace Renletec.Infrastructure.Interactivity.ViewModels
         }
 
         /// <summary>
-        /// Returns false only when the user cancels; 6 saves without waiting for the result, any
+        /// Returns false only when the user cancels; 6 saves and waits for the save to finish, any
         /// other choice discards and continues.
         /// </summary>
         protected virtual bool CommitChanges() {
@@ -135,7 +135,9 @@ namespace Renletec.Infrastructure.Interactivity.ViewModels
                 return false;
             }
             if (result == 6) {
-                this.SaveImpl().Forget();
+                var frame = new System.Windows.Threading.DispatcherFrame();
+                this.SaveImpl().ContinueWith(t => frame.Continue = false, TaskScheduler.Default);
+                System.Windows.Threading.Dispatcher.PushFrame(frame);
             }
 
             return true;
