@@ -119,6 +119,7 @@ namespace Renletec.Module.CompactView.ViewModels
 
         private void OnOrderAction(ContextManagerEventArgs obj)
         {
+            NotifyPropertyChanged("IsEditable");
             NotifyPropertyChanged("Order");
 
             _cmdOpenOrder.RaiseCanExecuteChanged();
