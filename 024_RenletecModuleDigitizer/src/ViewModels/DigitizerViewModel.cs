@@ -112,7 +112,7 @@ namespace Renletec.Module.Digitizer.ViewModels
 
                 if (m_rootModel.SyncContext != null)
 						{
-                            m_rootModel.SyncContext.Post(mi => m_rootModel.AddMeasurement(mi as MeasurementItemViewModel), miModel);
+                            m_rootModel.SyncContext.Post(mi => m_rootModel?.AddMeasurement(mi as MeasurementItemViewModel), miModel);
 						}
 						else
 						{
