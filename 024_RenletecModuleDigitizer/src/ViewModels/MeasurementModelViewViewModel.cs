@@ -121,6 +121,7 @@ namespace Renletec.Module.Digitizer.ViewModels
 
                 if (_view != null)
                 {
+                    _view.EnableRenderGroup(RenderGroup.Model, RenderGroup.Model, enable: true);
                     _view.Update();
                     _view.SetViewDirection(ViewDirection.Top);
                     _view.ZoomToFit();
