@@ -450,7 +450,7 @@ namespace Renletec.Module.Digitizer.ViewModels
 
         private bool OnApplyCanExecute()
         {
-            return !this.IsReadOnly && this.Context.IsOrderReady && (ContainsItemForSide(ShapeDesign.Left) || ContainsItemForSide(ShapeDesign.Right) || !HasBusyItems());
+            return !this.IsReadOnly && this.Context.IsOrderReady && (ContainsItemForSide(ShapeDesign.Left) || ContainsItemForSide(ShapeDesign.Right)) && !HasBusyItems();
         }
 
         /// <summary>
