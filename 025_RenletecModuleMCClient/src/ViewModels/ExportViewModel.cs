@@ -548,7 +548,7 @@ namespace Renletec.Module.MC.Client.ViewModels
 
         private bool OnBackCanExecute()
         {
-            return m_selectedPage != kSelectModePage;
+            return m_selectedPage != kSelectModePage && m_selectedPage != kProgressPage;
         }
 
         private void OnBackExecute()
