@@ -110,7 +110,7 @@ namespace Renletec.Module.MC.Client.ViewModels
 
             // Assigns a shortcut command.
             (keyService?.Shortcut["QuickAction.MCExport"]?.Command as Infrastructure.Interactivity.Accessibility.ShortcutZoneAwareCommand)
-                .SetTargetCommand(ExportCommand);
+                ?.SetTargetCommand(ExportCommand);
         }
 
         #endregion
