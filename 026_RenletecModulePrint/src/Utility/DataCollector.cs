@@ -659,11 +659,11 @@ namespace Renletec.Module.Print.Utility
                             {
                                 var opposite = m_imageCache[oppositeIndex];
 
-                                // The other side may already be mapped but not yet rendered; since
+                                // The other side may already be mapped but not yet rendered; when
                                 // its data sits in the open container, it is rendered now so it
                                 // never has to be loaded again, and SetIfNotResolved keeps any
                                 // result that got there first.
-                                if (!opposite.IsResolved(imageType))
+                                if (!opposite.IsResolved(imageType) && reader.ContainsModelPart(GetOppositePartTo(partType.Value)))
                                 {
                                     using (var task = CreateRenderTask(reader, GetOppositePartTo(partType.Value), imageType))
                                     {
