@@ -144,6 +144,8 @@ namespace Renletec.Module.Print.ViewModels
 
         private ReportViewer m_reportViewer;
         private readonly object m_syncRoot = new object();
+        private readonly object m_loadLock = new object();
+        private ReportContext m_currentCtx;
         private System.Globalization.CultureInfo m_currentLang = System.Globalization.CultureInfo.InvariantCulture;
         private System.Globalization.CultureInfo m_currentNeutralLang;
         /// <summary>
@@ -542,9 +544,10 @@ namespace Renletec.Module.Print.ViewModels
                 return;
 
             var ctx = new ReportContext(resource, m_reportViewer.LocalReport);
+            m_currentCtx = ctx;
             // Not awaited. UpdateReportImpl catches its own exceptions and reports them through
-            // the posted result.
-            System.Threading.Tasks.Task.Run(() => UpdateReportImpl(ctx));
+            // the posted result. Loads run one at a time.
+            System.Threading.Tasks.Task.Run(() => { lock (m_loadLock) { UpdateReportImpl(ctx); } });
         }
 
         private void UpdateReportImpl(ReportContext ctx)
@@ -620,7 +623,19 @@ namespace Renletec.Module.Print.ViewModels
             // Hands the result back to the context captured in m_syncCtx, so viewer refresh and
             // message boxes run there and not on the worker thread. Because that context is taken
             // from the constructing thread, the view model must be created on the UI thread.
-            m_syncCtx.Post(ReportProcessingComplete, result);
+            m_syncCtx.Post(delegate(object state)
+            {
+                // A newer selection replaced this load, so its result is dropped.
+                if (!ReferenceEquals(ctx, m_currentCtx))
+                {
+                    if (result.Data != null)
+                    {
+                        result.Data.Dispose();
+                    }
+                    return;
+                }
+                ReportProcessingComplete(state);
+            }, result);
         }
 
         private void ReportProcessingComplete(object state)
