@@ -76,12 +76,12 @@ namespace RalmeLor.Module.DataFlow.ViewModels {
         #endregion
 
         /// <summary>
-        /// A dirty order is saved outside the try block, so a failure there is not caught here and
+        /// A dirty order is saved first; if that save fails, the error is shown and
         /// no new order is created.
         /// </summary>
         private void OnNewOrderExecute() {
-            if (Context.Order.IsDirty) {
-                Context.SaveOrder();
+            if (!CommitChanges()) {
+                return;
             }
             try {
                 Context.NewOrder();
