@@ -75,7 +75,7 @@ namespace Rig.Interop.Resources
 			using( FileStream fstream = this.OpenFileResource(resourcePath, true) )
 			{
 				// save original position and read from start
-				long originalPos = stream.Position;
+				long originalPos = stream.CanSeek ? stream.Position : 0;
 				fstream.CopyTo(stream);
 				// restore old position
 				if(stream.CanSeek)
