@@ -24,7 +24,7 @@ namespace Rig.Interop.Resources
 			do
 			{
 				stringBuilder.Clear();
-				stringBuilder.AppendFormat("{0}({1})", fileName, count++);
+				stringBuilder.AppendFormat("{0}({1})", Path.ChangeExtension(fileName, null), count++);
 				newFilePath = Path.ChangeExtension(stringBuilder.ToString(), fileExtension);
 			} while (accessor.ContainsResource(newFilePath) == true);
 			return newFilePath;
