@@ -146,20 +146,20 @@ namespace Rig.Interop.Resources
                     }
                     // The stored value is the library found by ID in this browser, not the
                     // caller's instance.
-                    m_storageLibrary = FindLibrary(value.LibraryID);
-                    if (m_storageLibrary == null)
+                    var library = FindLibrary(value.LibraryID);
+                    if (library == null)
                     {
                         throw new System.Collections.Generic.KeyNotFoundException("Library not found");
                     }
+                    if (library.ResourceAccessor.IsReadOnly)
+                    {
+                        throw new System.InvalidOperationException("Library is read-only");
+                    }
+                    m_storageLibrary = library;
                 }
                 else
                 {
                     m_storageLibrary = null;
-                }
-
-                if ((m_storageLibrary != null) && (m_storageLibrary.ResourceAccessor.IsReadOnly))
-                {
-                    throw new System.InvalidOperationException("Library is read-only");
                 }
 
                 // Raised on clearing as well, which includes clearing caused by removing the
