@@ -89,6 +89,9 @@ namespace Rig.Interop.Resources
 		/// </summary>
 		public override bool Equals( object obj )
 		{
+			ResourceLibraryDescriptor descriptor = obj as ResourceLibraryDescriptor;
+			if( descriptor != null )
+				return LibraryID == descriptor.LibraryID;
 			return Equals( obj as IResourceLibrary );
 		}
 
@@ -97,7 +100,7 @@ namespace Rig.Interop.Resources
 		/// </summary>
 		public override int GetHashCode()
 		{
-			return base.GetHashCode();
+			return m_libraryID.GetHashCode();
 		}
 	}
 }
