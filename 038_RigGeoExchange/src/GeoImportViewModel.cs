@@ -254,6 +254,7 @@ namespace Rig.GeoExchange
         {
             m_model.SelectTool((int)toolId.Value);
             NotifyPropertyChanged(kIsManualArgs);
+            m_cmdManager.RaiseCanExecuteChanged();
         }
 
         protected virtual bool OnCancelToolCanExecute()
