@@ -153,9 +153,8 @@ namespace Rig.Interop
             {
                 for( var idx = 0; idx < Count; idx++ )
                 {
-                    // Throws NullReferenceException when item is null and T is a reference type
-                    // that doesn't implement IEquatable<T>.
-                    if( item.Equals( this[idx] ) )
+                    // object.Equals handles a null item or a null element without throwing.
+                    if( object.Equals( item, this[idx] ) )
                     {
                         return idx;
                     }
@@ -244,10 +243,11 @@ namespace Rig.Interop
 
             lock( SyncRoot )
             {
-                // Clearing is done by setting the native count to zero, and no Reset is raised
-                // here.
+                // Clearing is done by setting the native count to zero; a Reset is raised
+                // afterwards outside the lock.
                 m_typedWrapper.Count = 0;
             }
+            RaiseCollectionChanged( kNotifyResetArgs );
         }
 
         public bool Contains( T item )
