@@ -61,8 +61,8 @@ namespace Rig.Interop
         public StringListAdaptor(IEnumerable<string> source)
         {
             m_source = source;
-            // The enumerator is created once and reused; reset() relies on IEnumerator.Reset,
-            // which iterator-block and many LINQ enumerators do not support and throw on.
+            // reset() replaces this enumerator with a fresh one from the source, so sequences
+            // whose enumerators do not support IEnumerator.Reset work as well.
             m_iterator = m_source.GetEnumerator();
 
             // Positions on the first element so native code can call isDone()/get() immediately
@@ -94,7 +94,8 @@ namespace Rig.Interop
 
         public void reset()
         {
-            m_iterator.Reset();
+            m_iterator.Dispose();
+            m_iterator = m_source.GetEnumerator();
             m_isDone = !m_iterator.MoveNext();
             StringPtrFromCurrent();
         }
@@ -573,8 +574,7 @@ namespace Rig.Interop
             public NativeVersion(System.Version version)
             {
                 // Unset Build or Revision in System.Version are -1 and become 4294967295 as uint;
-                // converting back then casts to -1, which the four-argument Version constructor
-                // rejects with an exception.
+                // converting back then casts to -1, and ToVersion leaves those components unset.
                 major = (uint)version.Major;
                 minor = (uint)version.Minor;
                 build = (uint)version.Build;
@@ -584,6 +584,14 @@ namespace Rig.Interop
             [TypeConverter(typeof(System.Version))]
             public System.Version ToVersion()
             {
+                if ((int)build < 0)
+                {
+                    return new System.Version((int)major, (int)minor);
+                }
+                if ((int)revision < 0)
+                {
+                    return new System.Version((int)major, (int)minor, (int)build);
+                }
                 return new System.Version((int)major, (int)minor, (int)build, (int)revision);
             }
 
