@@ -61,6 +61,7 @@ namespace Rig.Interop
         /// </summary>
         protected override void Dispose(bool disposing)
         {
+            PluginManager.ManagerStateChanged -= OnPluginManagerStateChanged;
             ComContentSelectorPointer = null;
             m_comObject = null;
         }
