@@ -20,8 +20,7 @@ namespace Rig.Interop
         public ObjectListAdaptor(IEnumerable<RigObject> list)
         {
             m_source   = list;
-            // The enumerator is taken once and reused. The source must support Reset, which
-            // iterator-method sequences do not.
+            // A fresh enumerator is taken from the source on each reset.
             m_iterator = list.GetEnumerator();
             // reset advances to the first element, so isDone is true at once for an empty list.
             reset();
@@ -40,7 +39,8 @@ namespace Rig.Interop
         /// </summary>
         public void reset()
         {
-            m_iterator.Reset();
+            m_iterator.Dispose();
+            m_iterator = m_source.GetEnumerator();
             // After reset the enumerator sits on an element, so get is valid unless isDone is
             // true.
             m_isDone = !m_iterator.MoveNext();
