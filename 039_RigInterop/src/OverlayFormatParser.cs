@@ -24,6 +24,7 @@ namespace Rig.Interop
 
         protected override void Dispose(bool disposing)
         {
+            PluginManager.ManagerStateChanged -= OnPluginManagerStateChanged;
             m_parser = null;
         }
 
