@@ -169,7 +169,7 @@ namespace Rig.Interop
             {
                 // compare the tag against our last known value - if they match then
                 // is self-inflicted change, otherwise it's an external change
-                if (m_accessor.Tag == tag)
+                if (m_accessor == null || m_accessor.Tag == tag)
                 {
                     return;
                 }
