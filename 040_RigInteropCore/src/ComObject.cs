@@ -58,7 +58,16 @@ namespace Rig.Interop.Core
             // The pointer is stored before Initialize runs, so overrides can already read
             // ComInterfacePointer.
             this.m_unkown = ptr;
-            this.Initialize();
+            try
+            {
+                this.Initialize();
+            }
+            catch (Exception)
+            {
+                // The calling factory releases the pointer, so the wrapper must not keep it.
+                this.m_unkown = IntPtr.Zero;
+                throw;
+            }
         }
 
         /// <summary>
