@@ -104,12 +104,6 @@ namespace Rig.Interop.Core
         /// <param name="newIndex">The zero-based index specifying the new location of the item.</param>
         protected override void MoveItem(int oldIndex, int newIndex)
         {
-            using (BlockReentrancy())
-            {
-                T item = Items[newIndex];
-                if (item != null)
-                    item.Dispose();
-            }
             base.MoveItem(oldIndex, newIndex);
         }
 
