@@ -40,6 +40,7 @@ internal interface IFootDesignModel
 	/// <summary>
 	/// Not PreserveSig: a failing HRESULT from the lookup is thrown, not returned.
 	/// </summary>
+	[return: MarshalAs(UnmanagedType.Interface)]
 	object findShape([In] ref Guid objectID);
 
 	[MethodImpl(MethodImplOptions.PreserveSig)]
