@@ -78,6 +78,10 @@ namespace Rig.Interop
                 // The engine is created while the lock is held, so concurrent callers cannot
                 // create two engines.
                 SafeNativeMethods.Create3DEngine(ref engineParams, out engine);
+                if (engine == null)
+                {
+                    throw new InvalidOperationException("The native engine could not be created.");
+                }
                 s_pInstance = new RenderManager(engine, initParams.PrimaryWindow);
                 if (s_pInstance != null)
                 {
@@ -244,11 +248,11 @@ namespace Rig.Interop
         public event EventHandler ColorTableChanged;
 
         /// <summary>
-        /// Disposes the current singleton, which is this instance unless it was already cleared.
+        /// Disposes the current singleton if it is still this instance.
         /// </summary>
         private void PrimaryWindow_Closed(object sender, EventArgs e)
         {
-            if (s_pInstance != null)
+            if (s_pInstance != null && object.ReferenceEquals(s_pInstance, this))
             {
                 RenderManager singleton = (RenderManager)s_pInstance;
                 singleton.Dispose();
