@@ -253,6 +253,29 @@ namespace Rig.Interop.Wpf
             // recomposes it.
             CompositionTarget.Rendering += OnCompositionTargetRendering;
             _backgroundBrush.Color = BackgroundColor;
+            Loaded += OnLoaded;
+            Unloaded += OnUnloaded;
+        }
+
+        void OnLoaded(object sender, RoutedEventArgs e)
+        {
+            CompositionTarget.Rendering -= OnCompositionTargetRendering;
+            CompositionTarget.Rendering += OnCompositionTargetRendering;
+            RenderManager.ManagerStateChanged -= OnEngineStateChanged;
+            RenderManager.ManagerStateChanged += OnEngineStateChanged;
+
+            // The viewport outlives an unload, so the scene only follows an engine change missed
+            // meanwhile.
+            if (_viewport == null && RenderManager.Current != null)
+                CreateScene();
+            else if (_viewport != null && RenderManager.Current == null)
+                DestroyScene();
+        }
+
+        void OnUnloaded(object sender, RoutedEventArgs e)
+        {
+            CompositionTarget.Rendering -= OnCompositionTargetRendering;
+            RenderManager.ManagerStateChanged -= OnEngineStateChanged;
         }
 
         void OnFrontBufferAvailableChanged(object sender, DependencyPropertyChangedEventArgs e)
@@ -466,7 +489,9 @@ namespace Rig.Interop.Wpf
             // is bound here.
             if (CurrentModel != null)
             {
-                _viewport.BindVisualTree(CurrentModel);
+                var rigModel = CurrentModel as RigObject;
+                if (rigModel == null || rigModel.IsBound)
+                    _viewport.BindVisualTree(CurrentModel);
                 this.RaiseEvent(new RoutedEventArgs(ModelChangedEvent, this));
             }
 
@@ -476,6 +501,9 @@ namespace Rig.Interop.Wpf
 
             if (EnableMaskStencilFx)
                 _viewport.ProcessingOptions |= PostPorcessingOption.kPProcessingMaskStencilFx;
+
+            if ((_d3dRect.Width != 0) && (_d3dRect.Height != 0))
+                InternalBindOrResize();
 
             InvalidateVisual();
         }
@@ -566,7 +594,14 @@ namespace Rig.Interop.Wpf
 
         private static void OnBackgroundColorChanged(DependencyObject obj, DependencyPropertyChangedEventArgs args)
         {
-            var view = GetPropertyTarget(obj, false);
+            var owner = obj as D3DView;
+            if (owner != null)
+            {
+                owner._backgroundBrush.Color = (Color)args.NewValue;
+                owner.InvalidateVisual();
+            }
+
+            var view = GetPropertyTarget(obj, true);
             if (view == null)
                 return;
 
@@ -652,7 +687,7 @@ namespace Rig.Interop.Wpf
 
         private static void OnEnableVignettingChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
-            var view = GetPropertyTarget(d, false);
+            var view = GetPropertyTarget(d, true);
             if (view != null)
             {
                 using (PropertyManager properties = view._viewport.CreatePropertyManager())
