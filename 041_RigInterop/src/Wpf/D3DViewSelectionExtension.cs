@@ -261,6 +261,7 @@ namespace Rig.Interop.Wpf
                     // modifiers before disposing it.
                     action(view, list, false, 0);
                     list.Dispose();
+                    ret.Dispose();
                     return 0;
                 }
                 
@@ -277,6 +278,7 @@ namespace Rig.Interop.Wpf
                 // Only released objects are disposed. Kept and newly applied ones stay in the list
                 // and remain owned by the caller.
                 unselectedObj.Dispose();
+                ret.Where(o => !selectedObj.Any(s => ReferenceEquals(s, o))).ToList().Dispose();
                 list.Clear();
                 list.AddRange(unchangedObj);
                 list.AddRange(selectedObj);
