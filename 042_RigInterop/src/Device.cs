@@ -215,7 +215,7 @@ namespace Rig.Interop
 
 		public override int GetHashCode()
 		{
-			return base.GetHashCode();
+			return (DeviceType.GetHashCode() * 397) ^ StringComparer.OrdinalIgnoreCase.GetHashCode(DeviceUri ?? String.Empty);
 		}
 	}
 }
