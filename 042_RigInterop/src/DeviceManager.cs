@@ -197,9 +197,13 @@ namespace Rig.Interop
 				}
 
 				IDeviceManager comMagager;
-				// The native return code is not checked; on failure comMagager may be null and the
-				// constructor will then fail.
+				// The native return code is not checked; on failure comMagager may be null and no
+				// instance is stored.
 				SafeNativeMethods.CreateDeviceManager(pluginManager.ExtensionInterface, out comMagager);
+				if (comMagager == null)
+				{
+					throw new InvalidOperationException("Device manager could not be created.");
+				}
 
 				s_pInstance = new DeviceManager(comMagager); 
 
