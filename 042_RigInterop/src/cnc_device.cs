@@ -140,7 +140,7 @@ namespace Rig.Interop {
 
         protected override void Dispose(bool disposing) {
             if (null != _millProgressDelegate) {
-                var evInterface = CncInterface as ICncInteropEvents;
+                var evInterface = ComPointer as ICncInteropEvents;
                 if (null != evInterface) {
                     evInterface.detachOperationProgress(_millProgressDelegate);
                     evInterface.detachOperationStarted(_operationStartedDelegate);
