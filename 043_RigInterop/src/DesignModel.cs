@@ -63,8 +63,9 @@ namespace Rig.Interop
         /// </summary>
         public MillBlockInstance MillingBlock
         {
-            // On an unbound model this yields null, because GetMillBlockInstance checks IsBound.
-            get { return m_millBlockProvider.Value; }
+            // On an unbound model this yields null, because there is no provider or
+            // GetMillBlockInstance checks IsBound.
+            get { return (m_millBlockProvider != null) ? m_millBlockProvider.Value : null; }
         }
 
         /// <summary>
@@ -265,6 +266,7 @@ namespace Rig.Interop
 
             // cache interface
             m_footDesign = (IFootDesignModel)comObject;
+            CreateMillBlockProvider();
 
             // attach delegates for model events
             IFootDesignModelEvents events = comObject as IFootDesignModelEvents;
