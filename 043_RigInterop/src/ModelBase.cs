@@ -110,10 +110,7 @@ namespace Rig.Interop
         /// <param name="disposing"><c>true</c> to release both managed and unmanaged resources; <c>false</c> to release only unmanaged resources.</param>
         protected override void Dispose(bool disposing)
         {
-            if (ComPointer != null)
-            {
-                ModelManager.ManagerStateChanged -= ManagerStateChanged;
-            }
+            ModelManager.ManagerStateChanged -= ManagerStateChanged;
             base.Dispose(disposing);
         }
 
