@@ -266,6 +266,8 @@ namespace Rig.Interop
 
                         for (int tokenIndex = 0; tokenIndex < tokens.Length - 1; tokenIndex++)
                         {
+                            if (tokenIndex > 0)
+                                subquery.Append('/');
                             subquery.AppendFormat(
                                 "preset:*[@paramName='{0}']/preset:Value",
                                 tokens[tokenIndex]);
