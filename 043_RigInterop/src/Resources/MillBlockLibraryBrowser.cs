@@ -38,10 +38,10 @@ namespace Rig.Interop.Resources
         private const string kCatalogName11 = "library.xml";
         private const string kCatalogName = kCatalogName11;
         /// <summary>
-        /// Static, so the catalog name found by the last ReadLibraryInfo call applies to every
-        /// browser instance.
+        /// Per instance, so the catalog name found by the last ReadLibraryInfo call applies only
+        /// to this browser instance.
         /// </summary>
-        private static string m_catalogName = kCatalogName;
+        private string m_catalogName = kCatalogName;
       
         protected override IResourceLibrary ReadLibraryInfo(IResourceLibrary resourceLibrary)
         {
