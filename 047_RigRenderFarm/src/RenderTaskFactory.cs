@@ -28,12 +28,20 @@ namespace Rig.RenderFarm
 
 			// Reads start from position 0 regardless of where the caller left the stream; the
 			// scoped state puts the position back afterwards.
-			using (new ScopedStreamState(data, 0L))
-			using (var reader = GeoFormatManager.Current[format].CreateReader(data))
+			try
 			{
-				result.Model.ImportDigiData(reader);
-				// Positioning runs after the whole import so it sees all of the imported data.
-				result.Model.AutoPosition();
+				using (new ScopedStreamState(data, 0L))
+				using (var reader = GeoFormatManager.Current[format].CreateReader(data))
+				{
+					result.Model.ImportDigiData(reader);
+					// Positioning runs after the whole import so it sees all of the imported data.
+					result.Model.AutoPosition();
+				}
+			}
+			catch
+			{
+				result.Dispose();
+				throw;
 			}
 
 			return result;
@@ -54,10 +62,18 @@ namespace Rig.RenderFarm
 				return null;
 			}
 
-			using (new ScopedStreamState(data, 0L))
-			using (var reader = GeoFormatManager.Current[format].CreateReader(data))
+			try
 			{
-				result.Model.Load(reader);
+				using (new ScopedStreamState(data, 0L))
+				using (var reader = GeoFormatManager.Current[format].CreateReader(data))
+				{
+					result.Model.Load(reader);
+				}
+			}
+			catch
+			{
+				result.Dispose();
+				throw;
 			}
 
 			return result;
