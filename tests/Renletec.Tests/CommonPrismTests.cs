@@ -151,6 +151,19 @@ namespace Renletec.Tests
         }
 
         [Fact]
+        public void ViewsThatTieUnderTheSortAreAllKeptInInsertionOrder()
+        {
+            var views = new FastViewsCollection();
+            var first = new RankedView();
+            var second = new RankedView();
+            views.Add(first);
+            views.Add(second);
+            views.Add("Tools");
+
+            Assert.Equal(new object[] { first, second, "Tools" }, views);
+        }
+
+        [Fact]
         public void DialogViewModelsEndWithTheCodesTheirCallersCompare()
         {
             var results = new List<IDialogResult>();
@@ -287,6 +300,13 @@ namespace Renletec.Tests
             public void Close(ButtonResult result) => EndDialog(result);
 
             public void Close(int result) => EndDialog(result);
+        }
+
+        private sealed class RankedView : IComparable
+        {
+            public int Rank { get; set; }
+
+            public int CompareTo(object obj) => Rank.CompareTo(((RankedView)obj).Rank);
         }
 
         [ViewSortHint("01")]
