@@ -54,6 +54,15 @@ namespace Renletec.Tests
         }
 
         [Fact]
+        public void AnElementAddedToTheDocumentBecomesItsRoot()
+        {
+            var doc = new XmlDocument();
+            var root = doc.AddElement("meta");
+
+            Assert.Same(root, doc.DocumentElement);
+        }
+
+        [Fact]
         public void LocalizedStringFollowsTheUICulture()
         {
             var doc = new XmlDocument();

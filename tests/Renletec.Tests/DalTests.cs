@@ -4,6 +4,7 @@ using System.IO;
 using System.Xml.Schema;
 using Renletec.Common.Xml;
 using Renletec.DAL;
+using Renletec.DAL.EditableObjects;
 using Xunit;
 
 namespace Renletec.Tests
@@ -87,6 +88,16 @@ namespace Renletec.Tests
             Assert.Equal("Brno", client.Address.City);
             Assert.Equal("Novak", client.LastName);
             Assert.False(client.IsDirty);
+        }
+
+        [Fact]
+        public void AStreamAssignedToAnEditableStreamMarksItDirty()
+        {
+            var stream = new EditableStream<MemoryStream>();
+            stream.Value = new MemoryStream(new byte[] { 1, 2, 3 });
+
+            Assert.True(stream.IsDirty);
+            Assert.Equal(3, stream.Length);
         }
 
         [Fact]
