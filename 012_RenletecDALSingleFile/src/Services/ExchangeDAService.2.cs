@@ -24,6 +24,8 @@ namespace Renletec.DAL.SingleFile.Services
         {
             FileModel model = GetDatasetModel();
             lock (model.ClientTable)
+            lock (model.OrderTable)
+            lock (model.MeasurementTable)
             {
                 return new ListItemsProvider<ExchangeDataLocator>(model.ClientTable
                     .Where(client => IsChanged(InstanceOf<ClientEntity>.Create(), client.xmlObject, e => e.CreationInfo, date)
