@@ -241,16 +241,17 @@ namespace Renletec.DAL.SingleFile.Services
                 // Truncates seekable targets so that earlier content is not left after the copied
                 // bytes.
                 if (geometry.CanSeek) { geometry.SetLength(0); }
+                long length;
                 using (FileStream stream = new FileStream(orderRow.strGeoPath, FileMode.Open, FileAccess.Read))
                 {
+                    length = stream.Length;
                     stream.CopyTo(geometry);
                 }
 
                 geometry.Flush();
                 if (geometry.CanSeek) { geometry.Position = 0; }
 
-                // Length is also read on non-seekable streams, where it can throw.
-                return (geometry.Length != 0);
+                return (length != 0);
             }
         }
 
@@ -268,15 +269,17 @@ namespace Renletec.DAL.SingleFile.Services
                 }
 
                 if (model.CanSeek) { model.SetLength(0); }
+                long length;
                 using (FileStream stream = new FileStream(orderRow.strModelPath, FileMode.Open, FileAccess.Read))
                 {
+                    length = stream.Length;
                     stream.CopyTo(model);
                 }
 
                 model.Flush();
                 if (model.CanSeek) { model.Position = 0; }
 
-                return (model.Length != 0);
+                return (length != 0);
             }
         }
 
