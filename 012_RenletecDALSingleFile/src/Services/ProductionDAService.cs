@@ -128,6 +128,7 @@ namespace Renletec.DAL.SingleFile.Services
             if (millMesh == null) { throw new ArgumentNullException("millMesh"); }
 
             FileModel dataset = GetDatasetModel();
+            long length;
             lock (dataset.ProductionTable)
             {
                 FileModel.ProductionTableRow row = dataset.ProductionTable.FindByuidProduction(uidProduction);
@@ -140,14 +141,14 @@ namespace Renletec.DAL.SingleFile.Services
                 if (millMesh.CanSeek) { millMesh.SetLength(0); }
                 using (FileStream stream = new FileStream(row.strMeshPath, FileMode.Open, FileAccess.Read))
                 {
+                    length = stream.Length;
                     stream.CopyTo(millMesh);
                 }
 
                 millMesh.Flush();
                 if (millMesh.CanSeek) { millMesh.Position = 0; }
             }
-            // Length is read after the lock is released. It can throw for non-seekable streams.
-            return (millMesh.Length != 0);
+            return (length != 0);
         }
 
         #endregion
