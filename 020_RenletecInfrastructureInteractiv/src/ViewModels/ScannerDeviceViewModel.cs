@@ -62,7 +62,9 @@ namespace Renletec.Infrastructure.Interactivity.ViewModels {
         public event EventHandler<DeviceStateEventArgs> StateChanged;
 
         public void Dispose() {
-            this.Shutdown();
+            if (null != m_scanerDevice) {
+                this.Shutdown();
+            }
             GC.SuppressFinalize(this);
         }
 
