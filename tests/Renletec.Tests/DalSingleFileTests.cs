@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.IO;
+using System.IO.Compression;
 using System.Linq;
 using System.Xml;
 using Prism.DryIoc;
@@ -56,6 +57,34 @@ namespace Renletec.Tests
             Assert.False(loaded.IsDirty);
             Assert.True(store.Resolve<IDatasetManager>().IsDirty);
             Assert.Equal(30, store.Resolve<IListDAService>().LoadList(ListType.ShoeSize).FetchCount());
+        }
+
+        [Fact]
+        public void APhotoAndAGeometryAreLoadedIntoAStreamThatCannotSeek()
+        {
+            var store = Start();
+            var client = store.NewClient("Jana", "Novak", null, 1, 2, 3);
+            var order = store.NewOrder(client, "Insole", 7, 8);
+
+            using (var packed = new GZipStream(new MemoryStream(), CompressionMode.Compress))
+            {
+                Assert.True(store.Clients.LoadPhoto(client.Uid, packed));
+                Assert.True(store.Orders.LoadGeometry(order.Uid, packed));
+            }
+        }
+
+        [Fact]
+        public void AMeasurementIsIndexedAmongItsClientsOwnAndSizedOnce()
+        {
+            var store = Start();
+            store.NewMeasurement(store.NewClient("Jana", "Novak", null), 1);
+            var client = store.NewClient("Petr", "Novak", null);
+            store.NewMeasurement(client, 4, 2);
+
+            var items = store.Resolve<IMeasurementDAService>().LoadMeasurements(client.Uid, null);
+            Assert.Equal(0, items.IndexOf(items.FetchRange(0, 1).Single()));
+            var locators = store.Resolve<IExchangeDAService3>().GetChangesForClient(client.Uid, ExchangeOptions.None).FetchRange(0, 10);
+            Assert.Equal(2UL, locators.Single(l => l.UidMeasurement.HasValue).BlobSize);
         }
 
         [Fact]

@@ -232,6 +232,15 @@ namespace Renletec.Tests
         }
 
         [Fact]
+        public void APaedusRecordWithoutABirthDateIsImported()
+        {
+            var paedus = new[] { "mo", "Muster", "Anna" }.Concat(Enumerable.Repeat("", 23)).Concat(new[] { "note" }).ToArray();
+            var client = Import(Reader("renletec://format/paedus"), Text(paedus), false);
+            Assert.Equal("Muster", client.LastName);
+            Assert.Null(client.Birthdate);
+        }
+
+        [Fact]
         public void LinePerFieldFilesAreImportedWithTheirNotes()
         {
             // Their import extension asks the user when the database is old, which needs WPF's
