@@ -107,6 +107,21 @@ namespace Renletec.Tests
             Assert.False(new OrderCompactViewModel(context, null, null, null, lists).NewOrderCommand.CanExecute(null));
         }
 
+        [Fact]
+        public void TheOrderPanelTellsItBecameEditableWhenAnOrderOfTheLoadedClientLoads()
+        {
+            var store = Start();
+            var order = store.NewOrder(store.NewClient("Jana", "Novak", null), "Insole");
+            var context = store.Resolve<ContextManager>();
+            var panel = Make(store, () => new OrderCompactViewModel(context, store.Resolve<IEventAggregator>(), null, m_editor, store.Resolve<ListManager>()));
+            Assert.True(context.LoadClient(order.UidClient));
+            var raised = new List<string>();
+            panel.PropertyChanged += (s, e) => raised.Add(e.PropertyName);
+
+            Assert.True(context.LoadOrder(order.Uid));
+            Assert.Contains("IsEditable", raised);
+        }
+
         /// <summary>
         /// A store whose event aggregator has no UI thread's context (xunit runs a test under its
         /// own), so the panels get the context's events as they are published.
