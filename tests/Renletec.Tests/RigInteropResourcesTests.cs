@@ -135,6 +135,16 @@ namespace Renletec.Tests
         }
 
         [Fact]
+        public void UniqueNameOfADottedFileNameCountsUp()
+        {
+            var accessor = new DirectoryResourceAccessor(Folder("dotted", "Derby.xpreset", "taken"), false);
+            var search = System.Threading.Tasks.Task.Run(() => accessor.GetUniqueFilePath("Derby.v2", ".xpreset"));
+
+            Assert.True(search.Wait(5000));
+            Assert.Equal("Derby(1).xpreset", search.Result);
+        }
+
+        [Fact]
         public void LoaderLoadsLibrariesPackedInZipFiles()
         {
             var scan = Folder("packs");

@@ -85,5 +85,25 @@ namespace Renletec.Tests
             Assert.True(objects.isDone());
             Assert.True(new ObjectListAdaptor(new RigObject[0]).isDone());
         }
+
+        [Fact]
+        public void ListAdaptorsWalkLazySequencesAgainAfterReset()
+        {
+            IStringIterator names = new StringListAdaptor(new[] { "arch", "heel" }.Select(n => n.ToUpperInvariant()));
+            names.next();
+            names.reset();
+            Assert.Equal("ARCH", Marshal.PtrToStringUni(names.get()));
+
+            var first = new EngineNode();
+            IObjectIterator objects = new ObjectListAdaptor(new[] { first }.Select(n => new RigObject(n)));
+            objects.reset();
+            Assert.Same(first, objects.get());
+        }
+
+        [Fact]
+        public void TwoPartVersionComesBackFromItsNativeForm()
+        {
+            Assert.Equal(new Version(2, 1), new NativeVersion(new Version(2, 1)).ToVersion());
+        }
     }
 }
