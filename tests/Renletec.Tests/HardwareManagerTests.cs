@@ -1,5 +1,7 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Threading;
 using Prism.Ioc;
 using Renletec.Common.Params;
@@ -29,6 +31,23 @@ namespace Renletec.Tests
             Assert.Throws<ArgumentNullException>(() => manager.RegisterScope(""));
 
             container.Resolve<IApplicationService>().Shutdown();
+        }
+
+        [Fact]
+        public void TheSameDeviceListedTwiceIsOneKey()
+        {
+            var plugins = PluginManager.CreateInstance();
+            var devices = DeviceManager.CreateInstance(plugins);
+            try
+            {
+                var first = devices.Devices.Single();
+                Assert.Contains(devices.Devices.Single(), new HashSet<Device> { first });
+            }
+            finally
+            {
+                devices.Dispose();
+                plugins.Dispose();
+            }
         }
 
         /// <summary>In place of 024's digitizer factory, whose view models need WPF's PresentationCore.</summary>

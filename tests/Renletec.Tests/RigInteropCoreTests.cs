@@ -41,6 +41,30 @@ namespace Renletec.Tests
             }
         }
 
+        /// <summary>A wrapper whose own initialisation fails after the pointer is stored.</summary>
+        private sealed class FailingWrapper : ComObject
+        {
+            public static FailingWrapper Last;
+
+            protected override void Initialize()
+            {
+                Last = this;
+                throw new InvalidOperationException();
+            }
+        }
+
+        [Fact]
+        public void AWrapperThatFailsToInitializeLeavesTheCallersReferenceAlone()
+        {
+            var ptr = Marshal.GetIUnknownForObject(new EngineProperties());
+            Assert.Throws<InvalidOperationException>(() => ComObject.FromPointer<FailingWrapper>(ptr));
+            FailingWrapper.Last.Dispose();
+
+            Assert.Equal(2, Marshal.AddRef(ptr));
+            Marshal.Release(ptr);
+            Marshal.Release(ptr);
+        }
+
         [Fact]
         public void FindRejectsAnUnregisteredPropertyType()
         {

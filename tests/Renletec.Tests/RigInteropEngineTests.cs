@@ -72,6 +72,23 @@ namespace Renletec.Tests
         }
 
         [Fact]
+        public void AModelDisposedBeforeTheEngineStartsIsNotMadeWhenItStarts()
+        {
+            ModelManager.Current?.Dispose();
+            var model = new DigiModel();
+            model.Dispose();
+            try
+            {
+                ModelManager.CreateInstance();
+                Assert.False(model.IsBound);
+            }
+            finally
+            {
+                ModelManager.Current?.Dispose();
+            }
+        }
+
+        [Fact]
         public void InteractionHelpersReachOnlyInteractiveNodes()
         {
             var node = new InteractiveNode();
