@@ -1,6 +1,6 @@
 using System.IO;
 
-using Dasi = Rig.Interop;
+using RigInterop = Rig.Interop;
 
 namespace Renletec.DAL
 {
@@ -13,6 +13,6 @@ namespace Renletec.DAL
 		bool HasData { get; }
 
 		Stream Data { get; }
-		Dasi::GeoFormatReader CreateGeoReader();
+		RigInterop::GeoFormatReader CreateGeoReader();
 	}
 }

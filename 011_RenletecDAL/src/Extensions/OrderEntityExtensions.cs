@@ -1,7 +1,7 @@
 using System;
 using System.Globalization;
 
-using Dasi = Rig.Interop;
+using RigInterop = Rig.Interop;
 using Rig.Interop.Core;
 using Rig.Interop.Core.Model;
 
@@ -69,7 +69,7 @@ namespace Renletec.DAL.Extensions
 			}
 
 			var mesh = InstanceOf<OrderGeometry>.Create();
-			using (var formatWriter = Dasi::GeoFormatManager.Current[kMillMeshFormat].CreateWriter(mesh.Data))
+			using (var formatWriter = RigInterop::GeoFormatManager.Current[kMillMeshFormat].CreateWriter(mesh.Data))
 			{
 				// Any side other than LeftFoot takes the right model.
 				var model = side == ShapeDesign.LeftFoot ? order.LeftModel : order.RightModel;
