@@ -16,7 +16,7 @@ namespace Renletec.DxFormat.Cosinos
 
       public override string FileExtensions => "*.txt";
 
-      private const int kMinLines = 10;
+      private const int kMinFields = 10;
       private const string kSystemName = "Baumewerd";
       private const string kHeader = "Baumewerd to RENLETEC"; 
 
@@ -41,7 +41,7 @@ namespace Renletec.DxFormat.Cosinos
          var info = data[0].Split(';');
          // Ten fields means indexes 0 to 9, exactly what ReadClient reads; only the first line is
          // checked, so a short later line throws during import.
-         if (info.Length < kMinLines) { return false; }
+         if (info.Length < kMinFields) { return false; }
 
          // Header match ignores case; a file without it is not treated as this format.
          if (string.Compare(info[0], kHeader, ignoreCase: true) != 0) { return false; };

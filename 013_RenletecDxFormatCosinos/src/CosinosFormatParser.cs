@@ -24,7 +24,7 @@ namespace Renletec.DxFormat.Cosinos
          var info = data[0].Split(';');
          // 22 fields cover indexes 0 to 21 read by ReadClient; only the first line is checked
          // against this.
-         if (info.Length < kMinLines) { return false; }
+         if (info.Length < kMinFields) { return false; }
 
          // The first two fields must be blank; a file with content there is rejected, which also
          // keeps a Baumewerd file from being accepted here.
@@ -111,7 +111,7 @@ namespace Renletec.DxFormat.Cosinos
 
       #region fields
 
-      private const int kMinLines = 22;
+      private const int kMinFields = 22;
       private const string kSystemName = "Cosinos ORTHOCalc";
       #endregion
    }
