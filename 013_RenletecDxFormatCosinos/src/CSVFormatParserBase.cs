@@ -77,12 +77,12 @@ namespace Renletec.DxFormat.Cosinos
                   client.SourceId = similarClient.SourceId;
 
                   // Restore Technical Notes
-                  var temp = InstanceOf<ClientEntity>.Create();
+                  var storedClient = InstanceOf<ClientEntity>.Create();
                   // The stored record is loaded because the search result carries no technical
                   // notes, which are kept across imports.
-                  temp.Load(similarClient.Uid, context.ClientDAService);
+                  storedClient.Load(similarClient.Uid, context.ClientDAService);
 
-                  client.TechnicalNotes = temp.TechnicalNotes;
+                  client.TechnicalNotes = storedClient.TechnicalNotes;
                }
                cancel = !context.Progress(current++, max);
 

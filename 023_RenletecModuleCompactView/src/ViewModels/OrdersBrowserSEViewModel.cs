@@ -44,8 +44,8 @@ namespace Renletec.Module.CompactView.ViewModels
       m_cmdCopyCommand = new DelegateCommand(OnCopyExecute, OnCopyCanExecute);
 
       // Shortcuts
-      if (keyService?.Shortcut["QuickAction.CopyOrder"]?.Command is ShortcutZoneAwareCommand cmdz)
-        cmdz.SetTargetCommand(CopyOrderCommand);
+      if (keyService?.Shortcut["QuickAction.CopyOrder"]?.Command is ShortcutZoneAwareCommand zoneAwareCommand)
+        zoneAwareCommand.SetTargetCommand(CopyOrderCommand);
     }
 
     #region Public Properties
