@@ -184,8 +184,6 @@ namespace Renletec.DAL
 
             var item = new MeasurementItem();
 
-            var ciTemp = InstanceOf<CreationInfo>.Create();
-
             item.Uid = loaded.Item1.DocumentElement.SelectSingleNode("entity:UID", loaded.Item2).ReadGuid();
             item.UidClient = loaded.Item1.DocumentElement.SelectSingleNode("entity:UIDClient", loaded.Item2).ReadGuid();
             item.Format = loaded.Item1.DocumentElement.SelectSingleNode("entity:Format", loaded.Item2).ReadString();

@@ -48,9 +48,8 @@ namespace Renletec.DxFormat.Cosinos
          // First and last name are required because they drive the duplicate search.
          if (string.IsNullOrWhiteSpace(info[4]) || string.IsNullOrWhiteSpace(info[5])) { return false; }
 
-         var temp = DateTime.MinValue;
          // Birth date uses the German culture, so "03.04.1975" is read as 3 April.
-         if (!DateTime.TryParse((info[6].Trim()), kFileCulture, System.Globalization.DateTimeStyles.None, out temp))
+         if (!DateTime.TryParse((info[6].Trim()), kFileCulture, System.Globalization.DateTimeStyles.None, out _))
          {
             return false;
          }

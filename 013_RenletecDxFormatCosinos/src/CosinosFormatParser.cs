@@ -31,10 +31,9 @@ namespace Renletec.DxFormat.Cosinos
          if (!string.IsNullOrWhiteSpace(info[0]) || !string.IsNullOrWhiteSpace(info[1])) { return false; }
 
          // Check Birthdate
-         var temp = DateTime.MinValue;
          // Only the birth date of the first line is validated; later lines are parsed strictly in
          // ReadClient.
-         if( !DateTime.TryParse((info[7].Trim()), kFileCulture, System.Globalization.DateTimeStyles.None, out temp) )
+         if( !DateTime.TryParse((info[7].Trim()), kFileCulture, System.Globalization.DateTimeStyles.None, out _) )
          {
             return false;
          }
