@@ -61,7 +61,7 @@ namespace Renletec.Common.Data
         {
             if (lazyValue == null || !lazyValue.IsValueCreated) return;
 
-            AsyncDispose((object)lazyValue.Value);
+            AsyncDispose(lazyValue.Value);
         }
     }
 }

@@ -155,7 +155,7 @@ namespace Renletec.DAL
         public void CancelProduction(ProductionEntity production)
         {
             if (production == null) throw new ArgumentNullException("production");
-            ((IWorkflowDAService)WorkflowDAService).CancelProduction(production);
+            WorkflowDAService.CancelProduction(production);
         }
 
         public Dictionary<int, WorkflowAction> GetActions(ProductionItem production)

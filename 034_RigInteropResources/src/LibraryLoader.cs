@@ -211,7 +211,7 @@ namespace Rig.Interop.Resources
 				library = ResourceLibrary.Create(accessor, descriptor.LibraryID, descriptor.LibraryName);
 			try
 			{
-				return m_browser.AddLibrary((IResourceLibrary)library);
+				return m_browser.AddLibrary(library);
 			}
 			catch(InvalidLibraryIdentityException)
 			{

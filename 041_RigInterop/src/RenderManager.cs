@@ -254,8 +254,7 @@ namespace Rig.Interop
         {
             if (s_pInstance != null && object.ReferenceEquals(s_pInstance, this))
             {
-                RenderManager singleton = (RenderManager)s_pInstance;
-                singleton.Dispose();
+                s_pInstance.Dispose();
             }
         }
 

@@ -732,7 +732,7 @@ namespace Rig.Interop
 
                 // The library ID comes from the resource, not from the XML. It is the one identity
                 // field not read from the document.
-                m_libraryID = ((IResourceDescriptor)resource).LibraryID;
+                m_libraryID = resource.LibraryID;
 
                 // Configure the parameter selector
                 m_serializerList.SetSelectionNamespace("preset", m_nsManager);

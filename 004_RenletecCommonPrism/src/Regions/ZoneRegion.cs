@@ -348,7 +348,7 @@ namespace Renletec.Common.Prism.Regions
         /// <param name="navigationParameters">The navigation parameters specific to the navigation request.</param>
         public void RequestNavigate(Uri target, Action<NavigationResult> navigationCallback, NavigationParameters navigationParameters)
         {
-            ((INavigateAsync)NavigationService).RequestNavigate(target, navigationCallback, navigationParameters);
+            NavigationService.RequestNavigate(target, navigationCallback, navigationParameters);
         }
 
         public void BeginEdit()

@@ -74,7 +74,7 @@ namespace Renletec.Controls.Charting
             // call cannot cause a null invocation.
             var ev = mp.ValueChanged;
             if (ev != null)
-                ev((object)mp, EventArgs.Empty);
+                ev(mp, EventArgs.Empty);
         }
     }
 }

@@ -72,7 +72,7 @@ namespace Renletec.DAL.SingleFile.Services
                 if (birthdate == SEDataConstants.kBirthdateStub.Date)
                 {
                     client.Birthdate = null;
-                    ((EditableObject)client).AcceptMemberChanges(kBirthdayFieldName);
+                    client.AcceptMemberChanges(kBirthdayFieldName);
                 }
             }
         }
@@ -157,7 +157,7 @@ namespace Renletec.DAL.SingleFile.Services
             // state.
             bool isNew = client.IsNew;
             EntityExtensions.UpdateCreationInfo(client, GetStationID());
-            ((EditableObject)client).AcceptChanges();
+            client.AcceptChanges();
 
             FileModel.ClientTableRow row;
             if (!client.Birthdate.HasValue)
@@ -214,9 +214,9 @@ namespace Renletec.DAL.SingleFile.Services
 
             // Undoes the stub birthdate on the caller's entity so it keeps its null birthdate
             // after saving.
-            if (((EditableObject)client).IsDirtyMember(kBirthdayFieldName))
+            if (client.IsDirtyMember(kBirthdayFieldName))
             {
-                ((EditableObject)client).RejectMemberChanges(kBirthdayFieldName);
+                client.RejectMemberChanges(kBirthdayFieldName);
             }
         }
 

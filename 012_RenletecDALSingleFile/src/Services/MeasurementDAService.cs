@@ -129,7 +129,7 @@ namespace Renletec.DAL.SingleFile.Services
             // update creation info in any case
             measurement.UpdateCreationInfo(GetStationID());
 
-            ((EditableObject)measurement).AcceptChanges();
+            measurement.AcceptChanges();
 
             lock (model.MeasurementTable)
             {

@@ -175,7 +175,7 @@ namespace Renletec.DAL.SingleFile.Services
                             // The same buffer is reused for both documents. Truncating it keeps
                             // the first document's bytes out of the second.
                             stream.SetLength(0);
-                            ((XmlDocument)m_production.WriteXml()).Save(stream);
+                            m_production.WriteXml().Save(stream);
                             productionRow.xmlObject = new byte[stream.Length];
                             stream.Position = 0;
                             stream.Read(productionRow.xmlObject, 0, productionRow.xmlObject.Length);

@@ -18,9 +18,8 @@ namespace Renletec.Infrastructure.Interactivity.Services
             }
             // A module type may carry several resource attributes; each non-empty URI is merged
             // once.
-            foreach (var resource in moduleInstance.GetType().GetCustomAttributes<ModuleResourceAttribute>())
+            foreach (var moduleResourceAttribute in moduleInstance.GetType().GetCustomAttributes<ModuleResourceAttribute>())
             {
-                var moduleResourceAttribute = (ModuleResourceAttribute)resource;
                 if (!String.IsNullOrEmpty(moduleResourceAttribute.ResourceUri))
                 {
                     Uri uri = new Uri(moduleResourceAttribute.ResourceUri, UriKind.RelativeOrAbsolute);

@@ -62,7 +62,7 @@ namespace Renletec.Infrastructure.Interactivity.ViewModels
         }
 
         public IDeviceViewModel CurrentScaner {
-            get => m_currentScaner as IDeviceViewModel;
+            get => m_currentScaner;
             set {
                 var newScaner = value as ScannerDeviceViewModel;
 

@@ -73,13 +73,13 @@ namespace Renletec.Module.Viewer.Views
         /// <inheritdoc />
         public void OnNavigatingFromZone( string zoneID )
         {
-            ( (IZoneNavigationAware)designView ).OnNavigatingFromZone( zoneID );
+            designView.OnNavigatingFromZone( zoneID );
         }
 
         /// <inheritdoc />
         public void OnNavigatedToZone( string zoneID )
         {
-            ( (IZoneNavigationAware)designView ).OnNavigatedToZone( zoneID );
+            designView.OnNavigatedToZone( zoneID );
         }
 
         #endregion
