@@ -197,7 +197,7 @@ namespace Renletec.Controls
 
     private void OnNextExecute(Object sender, ExecutedRoutedEventArgs e)
     {
-      m_currentMarkupRoot = (m_currentMarkupRoot + 1) % 8;
+      m_currentMarkupRoot = (m_currentMarkupRoot + 1) % kMarkupMax;
       ChangeMarkupRoot();
       UpdateBinding();
     }
@@ -206,7 +206,7 @@ namespace Renletec.Controls
     {
       // Adding 8 before the modulo keeps the result non-negative, since C# % keeps the sign of the
       // left operand.
-      m_currentMarkupRoot = (m_currentMarkupRoot + 8 - 1) % 8;
+      m_currentMarkupRoot = (m_currentMarkupRoot + kMarkupMax - 1) % kMarkupMax;
       ChangeMarkupRoot();
       UpdateBinding();
     }
@@ -219,16 +219,16 @@ namespace Renletec.Controls
     private void ChangeMarkupRoot()
     {
       // Setup data points (markup)
-      m_dataPoints[0].MarkupID = (m_currentMarkupRoot + 8 - 1) % 8;
+      m_dataPoints[0].MarkupID = (m_currentMarkupRoot + kMarkupMax - 1) % kMarkupMax;
       m_dataPoints[1].MarkupID = m_currentMarkupRoot;
-      m_dataPoints[2].MarkupID = (m_currentMarkupRoot + 1) % 8;
+      m_dataPoints[2].MarkupID = (m_currentMarkupRoot + 1) % kMarkupMax;
 
       CustomizeDataPoint(m_dataPoints[0]);
       CustomizeDataPoint(m_dataPoints[1]);
       CustomizeDataPoint(m_dataPoints[2]);
 
       // Setup profile curve point index into the chart coordinates array
-      int firstMarkup = (m_dataPoints[0].MarkupID + 8 - 1) % 8;
+      int firstMarkup = (m_dataPoints[0].MarkupID + kMarkupMax - 1) % kMarkupMax;
       // The chart starts one marker before the first text box, so its 13 points span five nodes
       // with two handles between each pair.
       m_chartMapping[0] = kProfileCvMap[firstMarkup];
@@ -274,14 +274,14 @@ namespace Renletec.Controls
     {
       switch (dataPoint.MarkupID)
       {
-        case 0: dataPoint.DisplayName = Strings.ID_MARKUP_F2; break;
-          case 1: dataPoint.DisplayName = Strings.ID_MARKUP_H2; break;
-          case 2: dataPoint.DisplayName = Strings.ID_MARKUP_AC; break;
-          case 3: dataPoint.DisplayName = Strings.ID_MARKUP_T2; break;
-          case 4: dataPoint.DisplayName = Strings.ID_MARKUP_F1; break;
-          case 5: dataPoint.DisplayName = Strings.ID_MARKUP_T1; break;
-          case 6: dataPoint.DisplayName = Strings.ID_MARKUP_LC; break;
-          case 7: dataPoint.DisplayName = Strings.ID_MARKUP_H1; break;
+        case kMarkupF2: dataPoint.DisplayName = Strings.ID_MARKUP_F2; break;
+          case kMarkupH2: dataPoint.DisplayName = Strings.ID_MARKUP_H2; break;
+          case kMarkupAC: dataPoint.DisplayName = Strings.ID_MARKUP_AC; break;
+          case kMarkupT2: dataPoint.DisplayName = Strings.ID_MARKUP_T2; break;
+          case kMarkupF1: dataPoint.DisplayName = Strings.ID_MARKUP_F1; break;
+          case kMarkupT1: dataPoint.DisplayName = Strings.ID_MARKUP_T1; break;
+          case kMarkupLC: dataPoint.DisplayName = Strings.ID_MARKUP_LC; break;
+          case kMarkupH1: dataPoint.DisplayName = Strings.ID_MARKUP_H1; break;
       }
 
       SetDataPointBackground(dataPoint);
@@ -291,14 +291,14 @@ namespace Renletec.Controls
     {
       switch (dataPoint.MarkupID)
       {
-        case 0: dataPoint.Background = HeelBrush; break;
-          case 1: dataPoint.Background = HeelBrush; break;
-          case 2: dataPoint.Background = MiddleBrush; break;
-          case 3: dataPoint.Background = ToeBrush; break;
-          case 4: dataPoint.Background = ToeBrush; break;
-          case 5: dataPoint.Background = ToeBrush; break;
-          case 6: dataPoint.Background = MiddleBrush; break;
-          case 7: dataPoint.Background = HeelBrush; break;
+        case kMarkupF2: dataPoint.Background = HeelBrush; break;
+          case kMarkupH2: dataPoint.Background = HeelBrush; break;
+          case kMarkupAC: dataPoint.Background = MiddleBrush; break;
+          case kMarkupT2: dataPoint.Background = ToeBrush; break;
+          case kMarkupF1: dataPoint.Background = ToeBrush; break;
+          case kMarkupT1: dataPoint.Background = ToeBrush; break;
+          case kMarkupLC: dataPoint.Background = MiddleBrush; break;
+          case kMarkupH1: dataPoint.Background = HeelBrush; break;
       }
     }
 
@@ -455,7 +455,7 @@ namespace Renletec.Controls
       double dY = dataPoint.Value - ProfileCurve[index].Y;
       // Marker 0 is curve point 0, its left handle is point 23, and point 24 repeats it, so all
       // four move together.
-      if (dataPoint.MarkupID == 0)
+      if (dataPoint.MarkupID == kMarkupF2)
       {
         OffsetCurvePoint(0, dY);
         OffsetCurvePoint(1, dY);
