@@ -57,7 +57,7 @@ namespace Renletec.Infrastructure.Interactivity.ViewModels
     private void OnOKExecute()
     {
       // OK ends the dialog with result 1, as opposed to 0 on Escape.
-      EndDialog(1);
+      EndDialog((int)Resources.DialogResult.OK);
     }
 
     /// <summary>

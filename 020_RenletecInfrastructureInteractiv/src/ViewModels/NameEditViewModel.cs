@@ -62,7 +62,7 @@ namespace Renletec.Infrastructure.Interactivity.ViewModels
 
         private void OnCancelExecute()
         {
-            EndDialog(0);
+            EndDialog((int)Resources.DialogResult.Cancel);
         }
 
         private bool OnSaveCanExecute()
@@ -76,7 +76,7 @@ namespace Renletec.Infrastructure.Interactivity.ViewModels
             // ".png" extension, e.g. "scan.jpg" becomes "scan.png".
             m_itemName = Path.ChangeExtension(
                 PathExtensions.ValidateFileName(m_itemName), ".png");
-            EndDialog(6);
+            EndDialog((int)Resources.DialogResult.Save);
         }
     }
 }

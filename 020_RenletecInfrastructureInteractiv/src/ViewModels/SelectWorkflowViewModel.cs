@@ -60,12 +60,12 @@ namespace Renletec.Infrastructure.Interactivity.ViewModels
 
         private void OnStartExecute()
         {
-            EndDialog(1);
+            EndDialog(DialogResult.OK);
         }
 
         private void OnCancelExecute()
         {
-            EndDialog(0);
+            EndDialog(DialogResult.Cancel);
         }
     }
 }

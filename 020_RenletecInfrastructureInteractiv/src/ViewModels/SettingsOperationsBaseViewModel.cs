@@ -123,7 +123,7 @@ namespace Renletec.Infrastructure.Interactivity.ViewModels
         }
 
         /// <summary>
-        /// Returns false only when the user cancels; 6 saves and waits for the save to finish, any
+        /// Returns false only when the user cancels; Save saves and waits for the save to finish, any
         /// other choice discards and continues.
         /// </summary>
         protected virtual bool CommitChanges() {
@@ -131,10 +131,10 @@ namespace Renletec.Infrastructure.Interactivity.ViewModels
                 return true;
 
             var result = ConfirmNavigateRequest.ShowDialog(new ConfirmNavigationViewModel());
-            if (result == 0) {
+            if (result == (int)Resources.DialogResult.Cancel) {
                 return false;
             }
-            if (result == 6) {
+            if (result == (int)Resources.DialogResult.Save) {
                 var frame = new System.Windows.Threading.DispatcherFrame();
                 this.SaveImpl().ContinueWith(t => frame.Continue = false, TaskScheduler.Default);
                 System.Windows.Threading.Dispatcher.PushFrame(frame);

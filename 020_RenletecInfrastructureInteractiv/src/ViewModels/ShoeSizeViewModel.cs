@@ -37,12 +37,12 @@ namespace Renletec.Infrastructure.Interactivity.ViewModels
 
         private void OnOKExecute()
         {
-            EndDialog(1);
+            EndDialog(DialogResult.OK);
         }
 
         private void OnCancelExecute()
         {
-            EndDialog(0);
+            EndDialog(DialogResult.Cancel);
         }
     }
 }

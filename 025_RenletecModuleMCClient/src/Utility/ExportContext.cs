@@ -173,7 +173,7 @@ namespace Renletec.Module.MC.Client.Utility
             SelectWorkflowViewModel selector = new SelectWorkflowViewModel(manager, uidWorkflow, IsPCCWorkflow);
             // A dialog result of 0 means cancel, which returns null. The selector offers only
             // workflows that pass IsPCCWorkflow.
-            return uiRequest.ShowDialog(selector) == 0 ? null : selector.SelectedWorkflow;
+            return uiRequest.ShowDialog(selector) == DialogResult.Cancel ? null : selector.SelectedWorkflow;
         }
     }
 }
