@@ -20,7 +20,7 @@ namespace Rig.Interop.Resources
             }
             else
             {
-                // Starting from FIFRIG-155 the MillBlockInstances no longer work with a
+                // The MillBlockInstances no longer work with a
                 // library serializer. They provide functionality to access the block's data
                 // in such a way, that the serializer is released after the block has been
                 // created. So we shouldn't get here unless another type of resource descriptor
