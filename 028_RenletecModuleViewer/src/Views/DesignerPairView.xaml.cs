@@ -68,11 +68,11 @@ namespace Renletec.Module.Viewer.Views
         private void OnToggle3D(bool? is3DView)
         {
             // A null argument counts as false, which restores the dual view.
-            var tobeTwin = is3DView.HasValue && is3DView.Value;
+            var use3DView = is3DView.HasValue && is3DView.Value;
 
             if (leftView.IsActive)
             {
-                if (!tobeTwin)
+                if (!use3DView)
                 {
                     leftView.ViewDirection = ViewDirection.kFront;
                     leftView.RefreshPresenter();
@@ -89,7 +89,7 @@ namespace Renletec.Module.Viewer.Views
             }
             else if (rightView.IsActive)
             {
-                if (!tobeTwin)
+                if (!use3DView)
                 {
                     rightView.ViewDirection = ViewDirection.kFront;
                     rightView.RefreshPresenter();

@@ -193,8 +193,8 @@ namespace Rig.Interop.Wpf
             var obj = GetSelectionBehavior(view);
             if (obj != null)
             {
-                var obList = new ray(pickRay);
-                var objIterator = obj.pickObjects(ref obList);
+                var nativeRay = new ray(pickRay);
+                var objIterator = obj.pickObjects(ref nativeRay);
                 if (objIterator == null)
                 {
                     return null;

@@ -69,9 +69,9 @@ namespace Rig.Interop.Xml
                                         GetDecoratedName(string.Format("Param[@paramName=\"{0}\"]", paramName)),
                                         GetDecoratedName("Value"));
 
-            XmlNode collerNode = SelectNode(rootNode, path);
+            XmlNode valueNode = SelectNode(rootNode, path);
 
-            if (collerNode == null)
+            if (valueNode == null)
             {
                 // Missing element, missing identity fields and unresolved resources all throw
                 // KeyNotFoundException, so the caller cannot tell them apart by exception type.
@@ -86,14 +86,14 @@ namespace Rig.Interop.Xml
 
             // ReadParam returns false both when no serializer exists for the type and when reading
             // throws, so a malformed ID is treated the same as an absent one.
-            if (!ReadParam(collerNode, "ResourceID", resourceID) ||
-                !ReadParam(collerNode, "LibraryID", libraryid))
+            if (!ReadParam(valueNode, "ResourceID", resourceID) ||
+                !ReadParam(valueNode, "LibraryID", libraryid))
             {
                 throw new KeyNotFoundException();
             }
 
             // version is optional.
-            ReadParam(collerNode, "ResourceVersion", version);
+            ReadParam(valueNode, "ResourceVersion", version);
 
             // An absent ResourceVersion reaches the resolver as 1.
             MillBlockResource resource = m_resourceResolver(libraryid.Value, resourceID.Value, version.Value);
@@ -111,7 +111,7 @@ namespace Rig.Interop.Xml
             // An absent Side stays kDesignUnspecified. A block with a concrete design side is then
             // mirrored, because unspecified never equals a concrete side.
             var side = new TypedValue<ShapeDesign>(ShapeDesign.kDesignUnspecified);
-            ReadParam(collerNode, "Side", side);
+            ReadParam(valueNode, "Side", side);
             // Mirroring happens before Size is applied and before the control points are read, so
             // the stored points land on the block in its final orientation.
             if (blockValue.Value.DesignSide != ShapeDesign.kDesignUnspecified && blockValue.Value.DesignSide != side.Value)
@@ -120,7 +120,7 @@ namespace Rig.Interop.Xml
             }
 
             // read bias
-            ReadParam(collerNode, "Size", blockValue.Value.Size);
+            ReadParam(valueNode, "Size", blockValue.Value.Size);
 
             // The block is updated after sizing so that the FFD properties bound below match the
             // new size.
@@ -128,7 +128,7 @@ namespace Rig.Interop.Xml
 
             // Files without the FFDRational flag are read as 3D points, each with weight 1.
             var isFfdRational = new TypedValue<bool>(false);
-            if (!ReadParam(collerNode, "FFDRational", isFfdRational))
+            if (!ReadParam(valueNode, "FFDRational", isFfdRational))
             {
                 isFfdRational.Value = false;
             }
@@ -151,7 +151,7 @@ namespace Rig.Interop.Xml
                     {
                         var ptList = new TypedValue<IList<Point4D>>(new List<Point4D>());
 
-                        if (ReadParam(collerNode, "FFDPoints", ptList))
+                        if (ReadParam(valueNode, "FFDPoints", ptList))
                         {
                             upperPoints = ptList.Value;
                             // The container is replaced so that reading the lower points cannot
@@ -159,7 +159,7 @@ namespace Rig.Interop.Xml
                             ptList.Value = new List<Point4D>();
                         }
 
-                        if (ReadParam(collerNode, "FFDLowerPoints", ptList))
+                        if (ReadParam(valueNode, "FFDLowerPoints", ptList))
                         {
                             lowerPoints = ptList.Value;
                         }
@@ -168,14 +168,14 @@ namespace Rig.Interop.Xml
                     {
                         var ptList = new TypedValue<IList<Point3D>>(new List<Point3D>());
 
-                        if (ReadParam(collerNode, "FFDPoints", ptList))
+                        if (ReadParam(valueNode, "FFDPoints", ptList))
                         {
                             // A 3D point (x, y, z) becomes (x, y, z, 1.0). For example, (2, 3, 4)
                             // becomes (2, 3, 4, 1).
                             upperPoints = ptList.Value.Select(v => { return new Point4D(v.X, v.Y, v.Z, 1.0); }).ToList();
                         }
 
-                        if (ReadParam(collerNode, "FFDLowerPoints", ptList))
+                        if (ReadParam(valueNode, "FFDLowerPoints", ptList))
                         {
                             lowerPoints = ptList.Value.Select(v => { return new Point4D(v.X, v.Y, v.Z, 1.0); }).ToList();
                         }
@@ -229,17 +229,17 @@ namespace Rig.Interop.Xml
                 paramNode.AddAttribute("groupID", XmlConvert.ToString(groupID));
             }
 
-            XmlNode collerNode = paramNode.AddElement("Value");
+            XmlNode valueNode = paramNode.AddElement("Value");
 
             // block property.
-            WriteParam(collerNode, "ResourceID", new TypedValue<Guid>(blockValue.Value.ResourceID));
-            WriteParam(collerNode, "LibraryID", new TypedValue<Guid>(blockValue.Value.LibraryID));
-            WriteParam(collerNode, "ResourceVersion", new TypedValue<int>(blockValue.Value.ResourceVersion));
+            WriteParam(valueNode, "ResourceID", new TypedValue<Guid>(blockValue.Value.ResourceID));
+            WriteParam(valueNode, "LibraryID", new TypedValue<Guid>(blockValue.Value.LibraryID));
+            WriteParam(valueNode, "ResourceVersion", new TypedValue<int>(blockValue.Value.ResourceVersion));
             // OriginalName is not read back by ReadValue. It is kept for display or for describing
             // a resource that cannot be resolved.
-            WriteParam(collerNode, "OriginalName", new TypedValue<string>(blockValue.Value.ResourceName));
-            WriteParam(collerNode, "Side", new TypedValue<ShapeDesign>(blockValue.Value.DesignSide));
-            WriteParam(collerNode, "Size", blockValue.Value.Size);
+            WriteParam(valueNode, "OriginalName", new TypedValue<string>(blockValue.Value.ResourceName));
+            WriteParam(valueNode, "Side", new TypedValue<ShapeDesign>(blockValue.Value.DesignSide));
+            WriteParam(valueNode, "Size", blockValue.Value.Size);
 
             // ffd
             {
@@ -251,16 +251,16 @@ namespace Rig.Interop.Xml
 
                     // The writer always marks points as rational and writes Point4D, so the 3D
                     // branch of the reader serves only older files.
-                    WriteParam(collerNode, "FFDRational", kTrueValue);
+                    WriteParam(valueNode, "FFDRational", kTrueValue);
 
                     if (upperPointProp.IsValid)
                     {
-                        WriteParam(collerNode, "FFDPoints", new TypedValue<IList<Point4D>>(upperPointProp));
+                        WriteParam(valueNode, "FFDPoints", new TypedValue<IList<Point4D>>(upperPointProp));
                     }
 
                     if (lowerPointProp.IsValid)
                     {
-                        WriteParam(collerNode, "FFDLowerPoints", new TypedValue<IList<Point4D>>(lowerPointProp));
+                        WriteParam(valueNode, "FFDLowerPoints", new TypedValue<IList<Point4D>>(lowerPointProp));
                     }
                 }
             }
