@@ -1,33 +1,64 @@
+using System;
 using System.Windows;
+
+using Rig.Interop;
+
+using PRESENTATION = System.Windows.Shapes;
 
 namespace Renletec.Module.Viewer.Utility
 {
     /// <summary>
-    /// Event arguments for a camera position request
+    /// Routed event data for a request to select or capture a model node. Node, attributes and
+    /// capture flag are fixed at construction; modifier flags stay settable for the raiser to fill
+    /// in.
     /// </summary>
-    public class ReflectivePositionRequestEventArgs : RoutedEventArgs
+    public class VNodeRequestEventArgs : RoutedEventArgs
     {
-        public ReflectivePositionRequestEventArgs(RoutedEvent routedEvent, Vector delta, object source)
-            : base(routedEvent, source)
-        {
-            this.Delta = delta;
-        }
-        public Vector Delta { get; private set; }
-    }
+        #region Constructors...
 
-    /// <summary>
-    /// Event arguments for a zoom request
-    /// </summary>
-    public class ReflectiveZoomRequestEventArgs : RoutedEventArgs
-    {
-        /// <summary>
-        /// Only the sign of Delta is used by the zoom handler.
-        /// </summary>
-        public ReflectiveZoomRequestEventArgs(RoutedEvent routedEvent, int delta, object source)
-            : base(routedEvent, source)
+        public VNodeRequestEventArgs(RoutedEvent routedEvent, Guid uidNode, VNodeAttributes attributes, bool acquireCapture) : base(routedEvent)
         {
-            this.Delta = delta;
+            NodeUid = uidNode;
+            Attributes = attributes;
+            AcquireCapture = acquireCapture;
         }
-        public int Delta { get; private set; }
+
+        #endregion
+        #region Auto properties...
+
+        public Guid NodeUid
+        {
+            get;
+            private set;
+        }
+
+        public VNodeAttributes Attributes
+        {
+            get;
+            private set;
+        }
+
+        public bool AcquireCapture
+        {
+            get;
+            private set;
+        }
+
+        /// <summary>
+        /// Defaults to false, so it stays unset unless the raiser assigns it after constructing the
+        /// args.
+        /// </summary>
+        public bool ShiftModifier
+        {
+            get;
+            set;
+        }
+
+        public bool ControlModifier
+        {
+            get;
+            set;
+        }
+        #endregion
     }
 }
