@@ -50,7 +50,7 @@ namespace Renletec.Common.UAC.Server
                         switch (package.Operation)
                         {
                             case UacOperations.RegistryHKLMWrite:
-                                exception = RegistryOperations.ExecuteHKMLWrite(package as RegistryPackage);
+                                exception = RegistryOperations.ExecuteHKLMWrite(package as RegistryPackage);
                                 break;
 
                             case UacOperations.RegistryHKLMDeleteKey:

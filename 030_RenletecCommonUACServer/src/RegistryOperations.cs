@@ -5,7 +5,7 @@ namespace Renletec.Common.UAC.Server
 
     internal static class RegistryOperations
     {
-        public static Exception ExecuteHKMLWrite(RegistryPackage package)
+        public static Exception ExecuteHKLMWrite(RegistryPackage package)
         {
             if (package == null)
             {

@@ -51,7 +51,7 @@ namespace Rig.Interop.Resources
             m_dataSet.Libraries.RowDeleting += OnLibrariesDeleting;
             // Any add, remove or reset of the filter IDs raises LibraryFilter and ResourceView
             // notifications.
-            m_libraryFilter.CollectionChanged += OnLibraryLilterChanged;
+            m_libraryFilter.CollectionChanged += OnLibraryFilterChanged;
         }
         #endregion
         #region INotifyPropertyChanged Members
@@ -706,7 +706,7 @@ namespace Rig.Interop.Resources
             SafeDisposeResourceAccessor(libRow.ResourceAccessor as IResourceAccessor);
         }
 
-        private void OnLibraryLilterChanged(object sender, NotifyCollectionChangedEventArgs e)
+        private void OnLibraryFilterChanged(object sender, NotifyCollectionChangedEventArgs e)
         {
             RaiseFilterChanged(FilterFlags.Library);
         }

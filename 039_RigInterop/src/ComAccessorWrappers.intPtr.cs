@@ -12,9 +12,9 @@ namespace Rig.Interop
     {
         protected A m_accessor;
 
-        public ComIntPtrAccessorWrapperBase(A acessor)
+        public ComIntPtrAccessorWrapperBase(A accessor)
         {
-            m_accessor = acessor;
+            m_accessor = accessor;
         }
 
         public override bool IsValid

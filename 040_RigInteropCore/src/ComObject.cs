@@ -14,7 +14,7 @@ namespace Rig.Interop.Core
         /// <summary>
         /// The COM interface wrapped by this object.
         /// </summary>
-        IntPtr m_unkown = IntPtr.Zero;
+        IntPtr m_unknown = IntPtr.Zero;
 
         /// <summary>
         /// Initializes the instance.
@@ -43,7 +43,7 @@ namespace Rig.Interop.Core
         /// </summary>
         protected internal IntPtr ComInterfacePointer
         {
-            get { return m_unkown; }
+            get { return m_unknown; }
         }
 
         /// <summary>
@@ -57,7 +57,7 @@ namespace Rig.Interop.Core
 
             // The pointer is stored before Initialize runs, so overrides can already read
             // ComInterfacePointer.
-            this.m_unkown = ptr;
+            this.m_unknown = ptr;
             try
             {
                 this.Initialize();
@@ -65,7 +65,7 @@ namespace Rig.Interop.Core
             catch (Exception)
             {
                 // The calling factory releases the pointer, so the wrapper must not keep it.
-                this.m_unkown = IntPtr.Zero;
+                this.m_unknown = IntPtr.Zero;
                 throw;
             }
         }
@@ -201,12 +201,12 @@ namespace Rig.Interop.Core
             // repeatedly.
             if (!m_isDisposed)
             {
-                if (m_unkown != IntPtr.Zero)
+                if (m_unknown != IntPtr.Zero)
                 {
-                    Marshal.Release(m_unkown);
+                    Marshal.Release(m_unknown);
                     // Cleared so that later reads of ComInterfacePointer return zero instead of a
                     // released pointer.
-                    m_unkown = IntPtr.Zero;
+                    m_unknown = IntPtr.Zero;
                     // Pairs with the AddObject call in Initialize. It is reached only when a
                     // pointer was set.
                     ComDiagnostics.RemoveObject(this);

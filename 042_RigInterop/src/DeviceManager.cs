@@ -196,16 +196,16 @@ namespace Rig.Interop
 					return s_pInstance;
 				}
 
-				IDeviceManager comMagager;
-				// The native return code is not checked; on failure comMagager may be null and no
+				IDeviceManager comManager;
+				// The native return code is not checked; on failure comManager may be null and no
 				// instance is stored.
-				SafeNativeMethods.CreateDeviceManager(pluginManager.ExtensionInterface, out comMagager);
-				if (comMagager == null)
+				SafeNativeMethods.CreateDeviceManager(pluginManager.ExtensionInterface, out comManager);
+				if (comManager == null)
 				{
 					throw new InvalidOperationException("Device manager could not be created.");
 				}
 
-				s_pInstance = new DeviceManager(comMagager); 
+				s_pInstance = new DeviceManager(comManager); 
 
 				if (ManagerStateChanged != null) 
 				{ 

@@ -11,7 +11,7 @@ namespace Rig.Interop
 		/// not turned into an exception.
 		/// </summary>
 		[DllImport("Rig.DeviceManager.dll", EntryPoint = "rigCreateDeviceManager", CallingConvention = CallingConvention.StdCall)]
-		public static extern int CreateDeviceManager([In, MarshalAs(UnmanagedType.Interface)] Object extensionProvier, out IDeviceManager manager);
+		public static extern int CreateDeviceManager([In, MarshalAs(UnmanagedType.Interface)] Object extensionProvider, out IDeviceManager manager);
 
 		/// <summary>
 		/// Called from DeviceManager.Dispose after the final COM release.

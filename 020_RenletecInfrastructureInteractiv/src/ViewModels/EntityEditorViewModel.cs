@@ -23,9 +23,9 @@ namespace Renletec.Infrastructure.Interactivity.ViewModels
   public abstract class EntityEditorViewModel: ContextViewModel, IEntityEditor, IConfirmZoneNavigationRequest
   {
     #region Construction
-    protected EntityEditorViewModel(ContextManager contex, IEventAggregator eventAggregator,
+    protected EntityEditorViewModel(ContextManager context, IEventAggregator eventAggregator,
         IInteractivityService interactivity, IApplicationService appService, ISettingsManager settingsManager):
-      base(contex, eventAggregator, interactivity)
+      base(context, eventAggregator, interactivity)
     {
       AppService = appService;
       SettingsManager = settingsManager;

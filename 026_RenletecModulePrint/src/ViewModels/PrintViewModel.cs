@@ -137,7 +137,7 @@ namespace Renletec.Module.Print.ViewModels
         private readonly SynchronizationContext m_syncCtx = SynchronizationContext.Current;
         private readonly Renletec.DAL.Services.ExchangeDataLocator m_entityLocator = new Renletec.DAL.Services.ExchangeDataLocator();
 
-        private readonly List<ReportParameter> m_reprortParams = new List<ReportParameter>();
+        private readonly List<ReportParameter> m_reportParams = new List<ReportParameter>();
         private readonly DelegateCommandManager m_cmdManager = new DelegateCommandManager();
         private readonly DataCollector m_dataCollector;
         private ReportSource m_reportSource;
@@ -394,19 +394,19 @@ namespace Renletec.Module.Print.ViewModels
         /// </summary>
         private void SetReportParameters()
         {
-            m_reprortParams.Clear();
+            m_reportParams.Clear();
 
             // Without an application service, fixed name and version values are used so that the
             // templates still get their parameters.
             if (AppService != null)
             {
-                m_reprortParams.Add(new ReportParameter("AppName", AppService.ProductName));
-                m_reprortParams.Add(new ReportParameter("AppVersion", AppService.ProductVersion.ToString()));
+                m_reportParams.Add(new ReportParameter("AppName", AppService.ProductName));
+                m_reportParams.Add(new ReportParameter("AppVersion", AppService.ProductVersion.ToString()));
             }
             else
             {
-                m_reprortParams.Add(new ReportParameter("AppName", "Taltefen"));
-                m_reprortParams.Add(new ReportParameter("AppVersion", "1.4.0.0"));
+                m_reportParams.Add(new ReportParameter("AppName", "Taltefen"));
+                m_reportParams.Add(new ReportParameter("AppVersion", "1.4.0.0"));
             }
 
             var company = InstanceOf<LocationSettings>.Create();
@@ -414,11 +414,11 @@ namespace Renletec.Module.Print.ViewModels
             {
                 company.Load(SettingsService);
             }
-            m_reprortParams.Add(new ReportParameter("CompanyName", company.CompanyName));
-            m_reprortParams.Add(new ReportParameter("CompanyCountry", company.Country));
-            m_reprortParams.Add(new ReportParameter("CompanyZIP", company.Zip));
-            m_reprortParams.Add(new ReportParameter("CompanyCity", company.City));
-            m_reprortParams.Add(new ReportParameter("CompanyStreet", company.Street));
+            m_reportParams.Add(new ReportParameter("CompanyName", company.CompanyName));
+            m_reportParams.Add(new ReportParameter("CompanyCountry", company.Country));
+            m_reportParams.Add(new ReportParameter("CompanyZIP", company.Zip));
+            m_reportParams.Add(new ReportParameter("CompanyCity", company.City));
+            m_reportParams.Add(new ReportParameter("CompanyStreet", company.Street));
 
             var sb = new StringBuilder(company.CompanyName);
             sb.AppendString(company.Street, ',');
@@ -427,10 +427,10 @@ namespace Renletec.Module.Print.ViewModels
 
             // Single-line address assembled from name, street, ZIP and city for templates that
             // print it in one field.
-            m_reprortParams.Add(new ReportParameter("CompanyAddress", sb.ToString()));
+            m_reportParams.Add(new ReportParameter("CompanyAddress", sb.ToString()));
 
-            m_reprortParams.Add(new ReportParameter("AppUser", Environment.UserName));
-            m_reprortParams.Add(new ReportParameter("AppPC", Environment.MachineName));
+            m_reportParams.Add(new ReportParameter("AppUser", Environment.UserName));
+            m_reportParams.Add(new ReportParameter("AppPC", Environment.MachineName));
         }
 
         private void CustomizeReportViewer()
@@ -567,7 +567,7 @@ namespace Renletec.Module.Print.ViewModels
                 }
 
                 LoadSubreportDefinitions(ctx.Resource, ctx.Report);
-                ctx.Report.SetParameters(m_reprortParams);
+                ctx.Report.SetParameters(m_reportParams);
                 ctx.Report.DisplayName = ctx.Resource.ResourceName;
 
                 IList<ExchangeDataLocator> dataLocator;

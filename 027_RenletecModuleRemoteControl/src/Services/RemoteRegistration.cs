@@ -4,19 +4,19 @@ namespace Renletec.Module.RemoteControl.Services
 {
     public class RemoteRegistration : IEquatable<RemoteRegistration>
     {
-        public RemoteRegistration(string remoteControlUri, string taregetDeviceUri)
+        public RemoteRegistration(string remoteControlUri, string targetDeviceUri)
         {
             // Empty strings are rejected as well as null.
             if (string.IsNullOrEmpty(remoteControlUri))
             {
                 throw new ArgumentNullException("Remote control URI");
             }
-            if (string.IsNullOrEmpty(taregetDeviceUri))
+            if (string.IsNullOrEmpty(targetDeviceUri))
             {
                 throw new ArgumentNullException("Target device URI");
             }
             RemoteControlUri = remoteControlUri;
-            TargetDeviceUri = taregetDeviceUri;
+            TargetDeviceUri = targetDeviceUri;
         }
 
         /// <summary>

@@ -113,7 +113,7 @@ namespace Renletec.Module.Viewer.Views
 		private readonly Rig.Interop.Property<double> m_footWidth = new Rig.Interop.Property<double>("foot/metrics/width");
 		private readonly Rig.Interop.Property<double> m_toeLineLength = new Rig.Interop.Property<double>("foot/metrics/toeline_length");
 
-		private Point? m_lastReflectivePostion;
+		private Point? m_lastReflectivePosition;
 		private bool m_shiftModifier;
 
 		/// <summary>
@@ -443,17 +443,17 @@ namespace Renletec.Module.Viewer.Views
 			{
 				modelPresenter.Scroll((Point)ctx.EventPosition);
 			}
-			else if (m_lastReflectivePostion != null)
+			else if (m_lastReflectivePosition != null)
 			{
 				// The pan delta is measured from the previous event, not from the capture point.
 				// For example, a last position of (100,50) and a current one of (110,45) give
 				// (10,-5). A 2D pan happens only between capture and release, because
-				// m_lastReflectivePostion is null outside that window.
-				var v = (Point)ctx.EventPosition - (Point)m_lastReflectivePostion;
+				// m_lastReflectivePosition is null outside that window.
+				var v = (Point)ctx.EventPosition - (Point)m_lastReflectivePosition;
 				var e = new ReflectivePositionRequestEventArgs(ReflectivePositionRequestEvent, v, view);
 				// The stored position advances before the event is raised, so the next move
 				// computes its delta from this one.
-				m_lastReflectivePostion = ctx.EventPosition;
+				m_lastReflectivePosition = ctx.EventPosition;
 				this.RaiseEvent(e);
 			}
 		}
@@ -497,7 +497,7 @@ namespace Renletec.Module.Viewer.Views
 			}
 
 			modelPresenter.SetScreenPosition((Point)ctx.EventPosition);
-			m_lastReflectivePostion = ctx.EventPosition;
+			m_lastReflectivePosition = ctx.EventPosition;
 		}
 
 		private void OnReleaseCaptureExecute(D3DView view, InputHandlerContext ctx)
@@ -513,7 +513,7 @@ namespace Renletec.Module.Viewer.Views
 			}
 
 			modelPresenter.ResetScreenPosition();
-			m_lastReflectivePostion = null;
+			m_lastReflectivePosition = null;
 
 			// 释放鼠标捕捉
 			ctx.ReleaseCapture();
@@ -769,11 +769,11 @@ namespace Renletec.Module.Viewer.Views
 
 			if (m_toeLineLength.IsValid && m_toeLineLength.Value != 0.0)
 			{
-				txtToeLineLEngth.Text = String.Format(Formats.ID_FMT_FOOT_TOELINE_LENGTH, m_toeLineLength.Value.ToString("F0"));
+				txtToeLineLength.Text = String.Format(Formats.ID_FMT_FOOT_TOELINE_LENGTH, m_toeLineLength.Value.ToString("F0"));
 			}
 			else
 			{
-				txtToeLineLEngth.Text = String.Format(Formats.ID_FMT_FOOT_TOELINE_LENGTH, "---");
+				txtToeLineLength.Text = String.Format(Formats.ID_FMT_FOOT_TOELINE_LENGTH, "---");
 			}
 		}
 

@@ -207,7 +207,7 @@ namespace RalmeLor.Module.DataFlow.ViewModels {
                 // pick a matching IExchangeImportExtension and rejects the file when none is
                 // registered.
                 metaData.ImportExtension = "fifext://import/2023/ralmelor";
-                ExchangeContext exchangeContext = CreateExchnageContext(null);
+                ExchangeContext exchangeContext = CreateExchangeContext(null);
                 // While writing, the proxy fills empty names and birthdate with stub values so the
                 // exported client has these fields set.
                 exchangeContext.ClientDAService = new ClientDAServiceProxy(exchangeContext.ClientDAService);
@@ -245,7 +245,7 @@ namespace RalmeLor.Module.DataFlow.ViewModels {
                 // cannot be opened, the current data is kept.
                 using (var stream = new FileStream(filePath, FileMode.Open, FileAccess.Read, FileShare.None)) {
                     m_dsManager.Clear();
-                    stats = reader.Read(stream, CreateExchnageContext(importExtension));
+                    stats = reader.Read(stream, CreateExchangeContext(importExtension));
                     m_dsManager.ClearDirtyState();
                 }
                 m_dsManager.FilePath = filePath;
@@ -284,7 +284,7 @@ namespace RalmeLor.Module.DataFlow.ViewModels {
                 using (var stream = new FileStream(filePath, FileMode.Open, FileAccess.Read, FileShare.None)) {
                     ExchangeArchiveInfo information = reader.ReadArchiveInfo(stream);
                     // No import extension in the metadata means the built-in context from
-                    // CreateExchnageContext is used.
+                    // CreateExchangeContext is used.
                     if (!String.IsNullOrEmpty(information.Metadata.ImportExtension)) {
                         importExtension = IocExtensions.ResolveAllInstances<IExchangeImportExtension>(ContainerLocator.Container)
                             .FirstOrDefault(e => e.Uri == information.Metadata.ImportExtension);
@@ -320,12 +320,12 @@ namespace RalmeLor.Module.DataFlow.ViewModels {
         /// current context's data services. The settings below overwrite the same values in both
         /// cases.
         /// </summary>
-        private ExchangeContext CreateExchnageContext(IExchangeImportExtension importExtension) {
-            ExchangeContext contex;
+        private ExchangeContext CreateExchangeContext(IExchangeImportExtension importExtension) {
+            ExchangeContext context;
             if (importExtension != null) {
-                contex = importExtension.CreateContext();
+                context = importExtension.CreateContext();
             } else {
-                contex = new ExchangeContext {
+                context = new ExchangeContext {
                     ClientDAService = Context.ClientDAService,
                     OrderDAService = Context.OrderDAService,
                     AttachmentDAService = Context.AttachmentDAService,
@@ -337,16 +337,16 @@ namespace RalmeLor.Module.DataFlow.ViewModels {
             }
             // Records already in the database are overwritten by the file contents, for both
             // clients and orders.
-            contex.ConflictResolution = new ExchangeConflictActions {
+            context.ConflictResolution = new ExchangeConflictActions {
                 ClientAction = ConflictResolutionAction.Overwrite,
                 OrderAction = ConflictResolutionAction.Overwrite
             };
-            contex.TempFolder = AppService.TempFolder;
-            contex.Options = ExchangeOptions.None;
+            context.TempFolder = AppService.TempFolder;
+            context.Options = ExchangeOptions.None;
             // The station ID from settings is the target database ID, matching the SourceId
             // written by SaveImpl.
-            contex.TargetDBID = m_settings.StationID;
-            return contex;
+            context.TargetDBID = m_settings.StationID;
+            return context;
         }
 
         private void NotifyStateChanged() {
