@@ -1,6 +1,5 @@
 using System;
 using System.Runtime.InteropServices;
-using Ri = Rig.Interop;
 
 namespace Rig.Interop
 {

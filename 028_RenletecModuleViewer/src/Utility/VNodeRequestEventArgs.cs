@@ -3,7 +3,6 @@ using System.Windows;
 
 using Rig.Interop;
 
-using PRESENTATION = System.Windows.Shapes;
 
 namespace Renletec.Module.Viewer.Utility
 {
