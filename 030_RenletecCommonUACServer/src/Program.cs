@@ -24,7 +24,7 @@ namespace Renletec.Common.UAC.Server
 
             try
             {
-                var serializer = new BinaryFormatter { AssemblyFormat = FormatterAssemblyStyle.Simple };
+                var serializer = new BinaryFormatter { AssemblyFormat = FormatterAssemblyStyle.Simple, Binder = new PackageBinder() };
 
                 using (var pipe = new NamedPipeClientStream(".", pipename, PipeDirection.InOut))
                 {

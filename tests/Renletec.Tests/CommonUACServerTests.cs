@@ -44,6 +44,21 @@ namespace Renletec.Tests
             Directory.Delete(folder, true);
         }
 
+        [Fact]
+        public async Task ServerEndsTheSessionOnAnObjectThatIsNoPackage()
+        {
+            var pipeName = "Renletec.UAC.Test_" + Guid.NewGuid().ToString("N");
+            using (var pipe = new NamedPipeServerStream(pipeName, PipeDirection.InOut, 1, PipeTransmissionMode.Byte))
+            {
+                var server = Task.Run(() => Assembly.Load("RenletecUACServer").EntryPoint.Invoke(null, new object[] { new[] { pipeName } }));
+                pipe.WaitForConnection();
+
+                m_formatter.Serialize(pipe, new System.Collections.ArrayList { "HKLM" });
+                Assert.Same(server, await Task.WhenAny(server, Task.Delay(5000)));
+                Assert.Equal(0, await server);
+            }
+        }
+
         private ResponsePackage Send(Stream pipe, DataPackage package)
         {
             m_formatter.Serialize(pipe, package);
