@@ -77,10 +77,10 @@ namespace Renletec.Common.UAC.Client {
         /// Must be called when elevation is no longer necessary
         /// </summary>
         public static void RevertElevation() {
-            if (0 != Interlocked.Decrement(ref s_instanceRef)) {
-                return;
-            }
             lock (s_instanceLock) {
+                if (0 != Interlocked.Decrement(ref s_instanceRef)) {
+                    return;
+                }
                 s_instance.Dispose();
                 s_instance = null;
             }
