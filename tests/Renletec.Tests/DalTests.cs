@@ -189,5 +189,17 @@ namespace Renletec.Tests
             Assert.Equal(3, item.State);
             Assert.Null(item.ModificationDate);
         }
+
+        [Fact]
+        public void ACountryIsFoundByItsCodeBeforeAnEarlierNameThatStartsWithIt()
+        {
+            // Without the geo service the list is the system's, sorted by name: Denmark comes
+            // before Germany and starts with "De".
+            var countries = new Renletec.DAL.Models.GeoLocationManager(null, new Prism.Events.EventAggregator());
+
+            Assert.Equal("DE", countries.GetCountryCodeByCountryName("de"));
+            Assert.Equal("DK", countries.GetCountryCodeByCountryName("Denmark"));
+            Assert.Equal("DK", countries.GetCountryCodeByCountryName("Denm"));
+        }
     }
 }

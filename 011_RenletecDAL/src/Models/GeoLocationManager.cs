@@ -100,11 +100,11 @@ namespace Renletec.DAL.Models
                 return null;
             }
 
-            // Matches by exact name, then exact code, then name prefix, all case-insensitive; the
-            // first country in list order wins, so a short prefix can return an unintended
-            // country.
-            return Countries.Where(c => (string.Compare(countryName, c.Name, true) == 0) || (string.Compare(countryName, c.Code, true) == 0) || c.Name.StartsWith(countryName, true, null))
-                            .FirstOrDefault();
+            // Matches by exact name, then exact code, then name prefix, all case-insensitive;
+            // among prefix matches the first country in list order wins.
+            return Countries.FirstOrDefault(c => string.Compare(countryName, c.Name, true) == 0)
+                ?? Countries.FirstOrDefault(c => string.Compare(countryName, c.Code, true) == 0)
+                ?? Countries.FirstOrDefault(c => c.Name.StartsWith(countryName, true, null));
         }
 
       // ManagerViewModel
