@@ -3,7 +3,6 @@ using System.ComponentModel;
 using System.IO;
 using System.Linq;
 using System.Text;
-using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Input;
 using BLToolkit.EditableObjects;
@@ -104,8 +103,8 @@ namespace RalmeLor.Module.DataFlow.ViewModels {
 
         protected override void SubscribeEvents() {
             base.SubscribeEvents();
-            // The order events run on the publisher thread because orders are also loaded from the
-            // Task.Run in LoadImpl. The handler only raises property notifications.
+            // The order events run on the publisher thread; the handler only raises property
+            // notifications.
             m_tokenOrderEvents = EventAggregator.GetEvent<ContextManagerOrderEvent>().Subscribe(OnOrderAction, ThreadOption.PublisherThread, true);
             m_tokenSettings = EventAggregator.GetEvent<SettingsChangedEvent>().Subscribe(OnSettingsChanged, ThreadOption.UIThread, true);
             m_tokenCommandLine = EventAggregator.GetEvent<OpenFileEvent>().Subscribe(OnOpenFileRequest, ThreadOption.UIThread, true);
@@ -250,22 +249,20 @@ namespace RalmeLor.Module.DataFlow.ViewModels {
                 }
                 m_dsManager.FilePath = filePath;
                 NotifyStateChanged();
+                // The client and order are loaded into the context on this thread, before the
+                // success popup, so no command runs on the context meanwhile and a failure is
+                // reported by the catch below.
+                if (stats.LastClient.HasValue) {
+                    Context.LoadClient(stats.LastClient.Value);
+                    if (stats.LastOrder.HasValue) {
+                        Context.LoadOrder(stats.LastOrder.Value);
+                    } else if (!String.Equals(reader.Uri, m_defaultFileReader.Uri, StringComparison.Ordinal) && stats.ProcessedOrders == 0) {
+                        Context.NewOrder();
+                        Context.SaveOrder();
+                    }
+                }
                 InteractionService.SafeEndWaitingCursor();
                 InteractionService.SafeShowPopup(RalmeLor.Module.DataFlow.Resources.Messages.ID_S_LOADED);
-                // Loading the client and order into the context runs off the UI thread, after the
-                // success popup. Exceptions thrown in this task are not caught by the surrounding
-                // catch.
-                Task.Run(() => {
-                    if (stats.LastClient.HasValue) {
-                        Context.LoadClient(stats.LastClient.Value);
-                        if (stats.LastOrder.HasValue) {
-                            Context.LoadOrder(stats.LastOrder.Value);
-                        } else if (!String.Equals(reader.Uri, m_defaultFileReader.Uri, StringComparison.Ordinal) && stats.ProcessedOrders == 0) {
-                            Context.NewOrder();
-                            Context.SaveOrder();
-                        }
-                    }
-                });
             } catch (System.Exception exc) {
                 InteractionService.SafeEndWaitingCursor();
                 InteractionService.SafeShowMessage(Resources.Messages.ID_E_LOAD, MessageBoxButton.OK, MessageBoxImage.Error, exc);
