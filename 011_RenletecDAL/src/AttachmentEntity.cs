@@ -160,8 +160,8 @@ namespace Renletec.DAL
         {
             lock (SyncRoot)
             {
-                AcceptChanges();
                 service.Save(this);
+                AcceptChanges();
             }
         }
 

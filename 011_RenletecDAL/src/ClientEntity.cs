@@ -261,15 +261,15 @@ namespace Renletec.DAL
         }
 
         /// <summary>
-        /// Changes are accepted before the service call, so if Save throws the entity no longer
+        /// Changes are accepted after the service call, so if Save throws the entity still
         /// shows them as pending.
         /// </summary>
         public void Save(IClientDAService service)
         {
             lock (SyncRoot)
             {
-                AcceptChanges();
                 service.Save(this);
+                AcceptChanges();
             }
         }
 

@@ -99,10 +99,10 @@ namespace Renletec.DAL
         {
             lock (SyncRoot)
             {
-                // Changes are accepted before the service saves, so the entity reads as unmodified
-                // even if saving then fails.
+                // Changes are accepted after the service saves, so the entity still reads as
+                // modified if saving fails.
+                service.Save(this);
                 AcceptChanges();
-                service.Save(this);       
             }
         }
 

@@ -261,14 +261,14 @@ namespace Renletec.DAL
 		{
 			lock (SyncRoot)
 			{
-				// Changes are accepted before the streams are built and the service is called. If
-				// the service throws, the entity already reports itself as clean.
-				AcceptChanges();
+				// Changes are accepted after the service is called. If the service throws, the
+				// entity still reports its changes as pending.
 				using (var modelData = CompressGeometry())
 				using (var geometryData = CompressModel())
 				{
 					service.Save(this, modelData, geometryData);
 				}
+				AcceptChanges();
 			}
 		}
 

@@ -241,6 +241,29 @@ namespace Renletec.Tests
         }
 
         [Fact]
+        public void EntitiesThatFailToSaveKeepTheirChangesPending()
+        {
+            var store = Start();
+            var client = store.NewClient("Jana", "Novak", null);
+            var measurement = store.NewMeasurement(client, 1);
+            var order = InstanceOf<OrderEntity>.Create();
+            store.Orders.Load(store.NewOrder(client, "Insole").Uid, order);
+            client.LastName = "Kovac";
+            measurement.Format = "stl";
+            order.Kind = "Shoe";
+
+            // The store is closed, as at shutdown: each save throws before anything is stored.
+            store.Resolve<Renletec.DAL.SingleFile.Services.DatasetManager>().Dispose();
+
+            Assert.Throws<InvalidOperationException>(() => client.Save(store.Clients));
+            Assert.Throws<InvalidOperationException>(() => measurement.Save(store.Resolve<IMeasurementDAService>()));
+            Assert.Throws<InvalidOperationException>(() => order.Save(store.Orders));
+            Assert.True(client.IsDirty);
+            Assert.True(measurement.IsDirty);
+            Assert.True(order.IsDirty);
+        }
+
+        [Fact]
         public void ABranchTakesOverTheOriginalsOrdersUnderItsOwnSource()
         {
             var store = Start();
