@@ -6,7 +6,8 @@ namespace Renletec.Common.UAC.Server
 
     /// <summary>
     /// Lets the elevated server read only the package types the client sends and the registry
-    /// values they carry; any other type in the pipe's stream ends the session.
+    /// value kind they carry (the values themselves are primitives, strings and arrays, which the
+    /// formatter reads without asking); any other type in the pipe's stream ends the session.
     /// </summary>
     internal sealed class PackageBinder : SerializationBinder
     {
@@ -14,8 +15,7 @@ namespace Renletec.Common.UAC.Server
         {
             var type = Type.GetType(typeName + ", " + assemblyName, false);
 
-            if (type != null && (type.Assembly == typeof(DataPackage).Assembly || type == typeof(RegistryValueKind)
-                || type.IsPrimitive || type == typeof(string) || type == typeof(byte[]) || type == typeof(string[])))
+            if (type != null && (type.Assembly == typeof(DataPackage).Assembly || type == typeof(RegistryValueKind)))
             {
                 return type;
             }
